@@ -1,0 +1,368 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Booking_Delivery_App.Model;
+using Booking_Delivery_App.Renderer;
+using Booking_Delivery_App.ViewModel;
+using Newtonsoft.Json;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Booking_Delivery_App.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GCItemsDetailPage : ContentPage
+    {
+        LrDetail _ItemDetail;
+        float ActualWgt, ChargedWgt;
+        public GCItemsDetailPage(LrDetail _itemDetail)
+        {
+            InitializeComponent();
+
+            if (Preferences.Get("LoginType","") != "CUSTOMER")
+            {
+                RateStack.IsVisible = true;
+            }
+            else
+            {
+                RateStack.IsVisible = false;
+            }
+
+            _ItemDetail = _itemDetail;
+            BindingContext = new GCItemDetailViewModel(Navigation);
+
+            if (_itemDetail != null)
+            {
+                Populatedetails(_itemDetail);
+            }
+            else
+            {
+                var itemDetailtype = BindingContext as GCItemDetailViewModel;
+                Itemtype.SelectedItem = itemDetailtype.ItemType.Where(x => x.Text == "ANY").FirstOrDefault();
+                if (itemDetailtype.selectedItem != null)
+                {
+                    Itemtype.SelectedIndex = GetSelectedIdex(itemDetailtype.ItemType, itemDetailtype.selectedItem);
+                }
+
+                Packingtype.SelectedItem = itemDetailtype.PackingType.Where(x => x.Text == "Cartons").FirstOrDefault();
+                if (itemDetailtype.selectedPacking != null)
+                {
+                    Packingtype.SelectedIndex = GetSelectedIdex(itemDetailtype.PackingType, itemDetailtype.selectedPacking);
+                }
+
+                units.SelectedItem = itemDetailtype.GeneralUnits.Where(x => x.Text == "Kg").FirstOrDefault();
+                if (itemDetailtype.selectedUnit != null)
+                {
+                    units.SelectedIndex = GetSelectedIdex(itemDetailtype.GeneralUnits, itemDetailtype.selectedUnit);
+                }
+            }
+        }
+
+        private int GetSelectedIdex(List<ObjectReference> itemType, ObjectReference selectedItem)
+        {
+            int index = 0;
+            foreach (var item in itemType)
+            {
+                if (item.Code == selectedItem.Code || item.Text == selectedItem.Text)
+                {
+                    return index;
+                }
+                index++;
+            }
+            return index;
+        }
+
+        void Populatedetails(LrDetail itemDetail)
+        {
+            var viewmodel = BindingContext as GCItemDetailViewModel;
+            var itemlist = viewmodel.ItemType;
+            var packlist = viewmodel.PackingType;
+            var unitlist = viewmodel.GeneralUnits;
+            viewmodel.selectedItem= itemDetail.ItemType;
+            viewmodel.selectedPacking = itemDetail.PackingType;
+            viewmodel.selectedUnit = itemDetail.GeneralUnits;
+            
+            Itemtype.SelectedIndex = GetSelectedItemtypeIdex(itemDetail, itemlist);
+
+            Packingtype.SelectedIndex = GetSelectedPackingtypeIdex(itemDetail, packlist);
+
+            units.SelectedIndex = GetSelectedUnitsIdex(itemDetail, unitlist);
+
+            Qty.Text = itemDetail.ItemQty.ToString();
+            Weight.Text = itemDetail.ItemActualWeight.ToString();
+            ChargedWeight.Text = itemDetail.ItemChargedWeight.ToString();
+            if (!string.IsNullOrEmpty(itemDetail.InvoiceNo))
+            {
+                InvoiceNo.Text = itemDetail.InvoiceNo.ToString();
+            }
+
+            if (!string.IsNullOrEmpty(itemDetail.ItemRate.ToString()))
+            {
+                Rate.Text = itemDetail.ItemRate.ToString();
+            }
+
+            InvoiceAmount.Text = itemDetail.InvoiceAmount.ToString();
+            AddItem.Text = "Update Item";
+            Title = "Edit Item";
+        }
+
+        private void OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (!string.IsNullOrEmpty(e.NewTextValue))
+            {
+                double value;
+                if (!(Double.TryParse(e.NewTextValue, out value)))
+                {
+                    ((Entry)sender).Text = e.OldTextValue;
+                }
+            }
+        }
+
+        private int GetSelectedItemtypeIdex(LrDetail itemDetail, List<ObjectReference> list)
+        {
+            int index = 0;
+            foreach (var item in list)
+            {
+                if (item.Code.ToString() == itemDetail.ItemType.Code.ToString())
+                {
+                    return index;
+                }
+                index++;
+            }
+            return index;
+        }
+
+        private int GetSelectedPackingtypeIdex(LrDetail itemDetail, List<ObjectReference> list)
+        {
+            int index = 0;
+            foreach (var item in list)
+            {
+                if (item.Code.ToString() == itemDetail.PackingType.Code.ToString())
+                {
+                    return index;
+                }
+                index++;
+            }
+            return index;
+        }
+
+        private int GetSelectedUnitsIdex(LrDetail itemDetail, List<ObjectReference> list)
+        {
+            int index = 0;
+            foreach (var item in list)
+            {
+                if (item.Code.ToString() == itemDetail.GeneralUnits.Code.ToString())
+                {
+                    return index;
+                }
+                index++;
+            }
+            return index;
+        }
+
+        void AddItem_Clicked(System.Object sender, System.EventArgs e)
+        {
+            LrDetail itemDetail = new LrDetail();
+            var list = BindingContext as GCItemDetailViewModel;
+            if (ValidateInput())
+            {
+                if (list.selectedItem != null)
+                {
+                    itemDetail.ItemType = new ObjectReference()
+                    {
+                        Text = list.selectedItem.Text,
+                        Code = list.selectedItem.Code
+                    };
+                }
+                else
+                {
+                    foreach (var ct in list.ItemType)
+                    {
+                        if (ct.Text == "Medicine")
+                        {
+                            itemDetail.ItemType = new ObjectReference()
+                            {
+                                Code = ct.Code,
+                                Text = ct.Text
+                            };
+                        }
+                    }
+                }
+
+                if (list.selectedPacking != null)
+                {
+                    itemDetail.PackingType = new ObjectReference()
+                    {
+                        Text = list.selectedPacking.Text,
+                        Code = list.selectedPacking.Code
+                    };
+                }
+                else
+                {
+                    var pac = list.PackingType.Where(ct => ct.Text == "Cartons");
+                    foreach (var ct in pac)
+                    {
+                        itemDetail.PackingType = new ObjectReference()
+                        {
+                            Code = ct.Code,
+                            Text = ct.Text
+                        };
+                    }
+                }
+
+                if (list.selectedUnit != null)
+                {
+                    itemDetail.GeneralUnits = new ObjectReference()
+                    {
+                        Text = list.selectedUnit.Text,
+                        Code = list.selectedUnit.Code
+                    };
+                }
+                else
+                {
+                    var gune = list.GeneralUnits.Where(ct => ct.Text == "Kg");
+                    foreach (var ct in gune)
+                    {
+                        itemDetail.GeneralUnits = new ObjectReference()
+                        {
+                            Code = ct.Code,
+                            Text = ct.Text
+                        };
+                    }
+                }
+
+                if (!string.IsNullOrEmpty(Weight.Text))
+                {
+                    ActualWgt = float.Parse(Weight.Text);
+                    itemDetail.ItemActualWeight = float.Parse(Weight.Text);
+                }
+
+                if (!string.IsNullOrEmpty(ChargedWeight.Text))
+                {
+                    ChargedWgt = float.Parse(ChargedWeight.Text);
+                    itemDetail.ItemChargedWeight = float.Parse(ChargedWeight.Text);
+                }
+
+                if (!string.IsNullOrEmpty(Qty.Text))
+                {
+                    itemDetail.ItemQty = float.Parse(Qty.Text);
+                }
+
+                itemDetail.InvoiceNo = InvoiceNo.Text;
+                itemDetail.InvoiceAmount = float.Parse(InvoiceAmount.Text);
+
+                if (!string.IsNullOrEmpty(Rate.Text))
+                {
+                    itemDetail.ItemRate =float.Parse(Rate.Text);
+                }
+                
+
+                if (AddItem.Text == "Add Item")
+                {
+                    var GCItemsPage = BindingContext as LrDetailViewModel;
+                    itemDetail.DataState = new DataState();
+                    itemDetail.DataState.DBAction = 2;
+                    if (App.LrEntryEntity != null)
+                        App.LrEntryEntity.lrDetails.Add(itemDetail);
+                    else
+                    {
+                        LrEntryEntity lrEntry = new LrEntryEntity();
+                        List<LrDetail> lrdetails = new List<LrDetail>();
+                        lrdetails.Add(itemDetail);
+                        MessagingCenter.Send(itemDetail, "LrItem");
+                    }
+                    DisplayAlert("Alert!", "Data successfully saved!!", "Okay");
+                    Navigation.PopAsync();
+                }
+                else if (AddItem.Text == "Update Item")
+                {
+                    if (!string.IsNullOrEmpty(Weight.Text))
+                    {
+                        ActualWgt = float.Parse(Weight.Text);
+                    }
+
+                    if (!string.IsNullOrEmpty(ChargedWeight.Text))
+                    {
+                        ChargedWgt = float.Parse(ChargedWeight.Text);
+                    }
+                    if (ValidateInput() && ChargedWgt >= ActualWgt)
+                    {
+                        _ItemDetail.ItemType.Text = list.selectedItem.Text;
+                        _ItemDetail.ItemType.Code = list.selectedItem.Code;
+
+                        _ItemDetail.PackingType.Text = list.selectedPacking.Text;
+                        _ItemDetail.PackingType.Code = list.selectedPacking.Code;
+
+                        _ItemDetail.GeneralUnits.Text = list.selectedUnit.Text;
+                        _ItemDetail.GeneralUnits.Code = list.selectedUnit.Code;
+
+                        if (!string.IsNullOrEmpty(Qty.Text))
+                        {
+                            _ItemDetail.ItemQty = float.Parse(Qty.Text);
+                        }
+                        _ItemDetail.ItemActualWeight = ActualWgt;
+                        _ItemDetail.ItemChargedWeight = ChargedWgt;
+
+                        _ItemDetail.InvoiceNo = InvoiceNo.Text;
+                        _ItemDetail.InvoiceAmount = float.Parse(InvoiceAmount.Text);
+
+                        if (!string.IsNullOrEmpty(Rate.Text))
+                        {
+                            _ItemDetail.ItemRate = float.Parse(Rate.Text);
+                        }
+
+                        var data = App.Itemlistdata;
+                        var index = data.FindIndex(el => el.InvoiceNo == _ItemDetail.InvoiceNo);
+                        if (index >= 0) data[index] = _ItemDetail;
+                        var decodedJsonData1 = JsonConvert.SerializeObject(data);
+                        MessagingCenter.Send(decodedJsonData1, "LrItemdetail");
+
+                        DisplayAlert("Alert!", "Data successfully updated!!", "Okay");
+
+                    }
+                    Navigation.PopAsync();
+                }
+                else
+                {
+                    DisplayAlert("Alert!", "Data failed to update!!", "Okay");
+                }
+            }
+        }
+
+        public bool ValidateInput()
+        {
+            if (string.IsNullOrEmpty(Qty.Text))
+            {
+                Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Enter Quantity!!", "Ok");
+                return false;
+            }
+            else if (ChargedWgt < ActualWgt)
+            {
+                Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Enter Proper Charged Weight!!", "Ok");
+                return false;
+            }
+
+            else if (Preferences.Get("LoginType","" ) != "CUSTOMER")
+            {
+                if (InvoiceNo.Text == null)
+                {
+                    Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Enter Invoice No!!", "Ok");
+                    return false;
+                }
+            }
+            else if (InvoiceAmount.Text == null)
+            {
+                Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Enter Invoice Amount!!", "Ok");
+                return false;
+            }
+
+            return true;
+        }
+
+        void Weight_focused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
+        {
+            ChargedWeight.Text = Weight.Text;
+        }
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using Booking_Delivery_App.Model;
+using Booking_Delivery_App.ViewModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Extended;
+using Booking_Delivery_App.Resx;
+using System.Resources;
+using Booking_Delivery_App.Services;
+using System.Net.Http;
+using Booking_Delivery_App.Interfaces;
+using Booking_Delivery_App.Helper;
+using Plugin.Media;
+using Plugin.Media.Abstractions;
+using Booking_Delivery_App.ViewModel.Print_Bluetooth;
+using Application = Xamarin.Forms.Application;
+using Button = Xamarin.Forms.Button;
+using Color = Xamarin.Forms.Color;
+using Page = Xamarin.Forms.Page;
+using Rg.Plugins.Popup.Services;
+
+namespace Booking_Delivery_App.View
+{
+    public partial class QuickBookingPage : ContentPage
+    {
+        private void StartLrNo_Clicked(Object sender, EventArgs e)
+        {
+            button1 = sender as ImageButton;
+            name = button1.FindByName("StartLrNo");
+            if (name.Equals(StartLrNo))
+            {
+                try
+                {
+                    _speechRecongnitionInstance.StartSpeechToText();
+                }
+                catch (Exception ex)
+                {
+                    LrNo.Text = ex.Message;
+                }
+
+            }
+        }
+
+        private void StartQty_Clicked(Object sender, EventArgs e)
+        {
+            ImageButton b = sender as ImageButton;
+            name = b.FindByName("StartQty");
+            if (name.Equals(StartQty))
+            {
+                try
+                {
+                    _speechRecongnitionInstance.StartSpeechToText();
+                }
+                catch (Exception ex)
+                {
+                    Qty.Text = ex.Message;
+                }
+
+            }
+        }
+
+        private void StartWeight_Clicked(Object sender, EventArgs e)
+        {
+            ImageButton b = sender as ImageButton;
+            name = b.FindByName("StartWeight");
+            if (name.Equals(StartWeight))
+            {
+                try
+                {
+                    _speechRecongnitionInstance.StartSpeechToText();
+                }
+                catch (Exception ex)
+                {
+                    Weight.Text = ex.Message;
+                }
+
+            }
+        }
+
+        private void StartInvoice_Clicked(Object sender, EventArgs e)
+        {
+            ImageButton b = sender as ImageButton;
+            name = b.FindByName("StartInvoice");
+            if (name.Equals(StartInvoice))
+            {
+                try
+                {
+                    _speechRecongnitionInstance.StartSpeechToText();
+                }
+                catch (Exception ex)
+                {
+                    InvoiceNo.Text = ex.Message;
+                }
+
+            }
+        }
+
+        private void DeleteItem_Clicked(object sender, EventArgs e)
+        {
+            var viewModel = BindingContext as LrDetailViewModel;
+            var i = sender as MenuItem;
+
+            viewModel.ItemList.Remove((LrDetail)i.CommandParameter);
+
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Booking_Delivery_App.Data;
+using Booking_Delivery_App.Model;
+using Booking_Delivery_App.Repository;
+using Booking_Delivery_App.View.PopupViews;
+using Plugin.Media;
+using Plugin.Media.Abstractions;
+using Rg.Plugins.Popup.Extensions;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ZXing.Net.Mobile.Forms;
+
+namespace Booking_Delivery_App.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TSSettelemenPage : ContentPage
+    {
+        public TSSettelemenPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -517,10 +517,10 @@ namespace Booking_Delivery_App.Services
                     seedData.ChargeTemplate = JsonConvert.DeserializeObject<List<ChargeTemplate>>(oapiDataOutWrap.dataOutPacket[4]);
                     seedData.GcId = JsonConvert.DeserializeObject<GcId>(oapiDataOutWrap.dataOutPacket[5]);
                     seedData.WeightMasterData = JsonConvert.DeserializeObject<List<WeightMasterData>>(oapiDataOutWrap.dataOutPacket[6]);
-                    seedData.GstTaxDetails = JsonConvert.DeserializeObject<List<GstTaxDetails>>(oapiDataOutWrap.dataOutPacket[7]);
+                    seedData.GstTaxDetails = JsonConvert.DeserializeObject<List<Model.GstTaxDetails>>(oapiDataOutWrap.dataOutPacket[7]);
                     if (oapiDataOutWrap.dataOutPacket.Count == 9)
                     {
-                        seedData.DDCRate = JsonConvert.DeserializeObject<List<DDCRate>>(oapiDataOutWrap.dataOutPacket[8]);
+                        seedData.DDCRate = JsonConvert.DeserializeObject<List<Model.DDCRate>>(oapiDataOutWrap.dataOutPacket[8]);
                     }
                     App.seedData = seedData;
                 }

@@ -1,0 +1,6 @@
+namespace Booking_Delivery_App.Model
+{
+    public static class GridCallList
+    {
+    }
+}

@@ -1,0 +1,90 @@
+// Stand-in for Xamarin.Essentials: Preferences (kept as a JSON object in <LocalApplicationData>/preferences.json),
+// VersionTracking and DeviceDisplay (plain values of this build and a general-size phone), Permissions (type only).
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+
+namespace Xamarin.Essentials
+{
+    public static class Preferences
+    {
+        static readonly object gate = new object();
+
+        static string FilePath => Path.Combine(LocalData.Folder(""), "preferences.json");
+
+        static JObject Load(string path) => File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+
+        static T Read<T>(string key, T defaultValue)
+        {
+            lock (gate)
+            {
+                var token = Load(FilePath)[key];
+                if (token == null || token.Type == JTokenType.Null) return defaultValue;
+                try { return token.ToObject<T>(); }
+                catch (Exception) { return defaultValue; }
+            }
+        }
+
+        static void Write(string key, JToken value)
+        {
+            lock (gate)
+            {
+                var path = FilePath;
+                var all = Load(path);
+                if (value == null) all.Remove(key); else all[key] = value;
+                File.WriteAllText(path, all.ToString());
+            }
+        }
+
+        public static string Get(string key, string defaultValue) => Read(key, defaultValue);
+        public static bool Get(string key, bool defaultValue) => Read(key, defaultValue);
+        public static int Get(string key, int defaultValue) => Read(key, defaultValue);
+        public static long Get(string key, long defaultValue) => Read(key, defaultValue);
+
+        // Setting a null string removes the key.
+        public static void Set(string key, string value) => Write(key, value == null ? null : new JValue(value));
+        public static void Set(string key, bool value) => Write(key, new JValue(value));
+        public static void Set(string key, int value) => Write(key, new JValue(value));
+        public static void Set(string key, long value) => Write(key, new JValue(value));
+
+        public static void Clear()
+        {
+            lock (gate) File.WriteAllText(FilePath, "{}");
+        }
+    }
+
+    public static class VersionTracking
+    {
+        public static string CurrentVersion => "1.0";
+        public static string CurrentBuild => "1";
+    }
+
+    public struct DisplayInfo
+    {
+        public DisplayInfo(double width, double height) { Width = width; Height = height; }
+        public double Width { get; }
+        public double Height { get; }
+    }
+
+    public static class DeviceDisplay
+    {
+        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2340);
+    }
+
+    public static class Permissions
+    {
+    }
+
+    // The phone's app-data folder (or a folder in it), created if missing. Looked up on each call, so that a folder
+    // changed through XDG_DATA_HOME takes effect. Shared by the plug-ins that store files.
+    static class LocalData
+    {
+        internal static string Folder(string sub)
+        {
+            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                Environment.SpecialFolderOption.DoNotVerify), sub);
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}

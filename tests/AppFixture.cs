@@ -1,0 +1,47 @@
+// Runs each job against a fresh server stand-in (free port, fresh seed data) and a fresh phone (new data folder).
+using Host;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public abstract class AppFixture : IDisposable
+    {
+        readonly WebApplication server;
+        protected readonly string ServerUrl;
+        protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "bda-test-" + Guid.NewGuid().ToString("N"));
+        protected Phone Phone { get; private set; }
+
+        protected AppFixture()
+        {
+            server = Server.ServerApp.Create("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            server.StartAsync().GetAwaiter().GetResult();
+            ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First() + "/";
+            Phone = Phone.Start(ServerUrl, DataDir);
+        }
+
+        // the phone restarts: a new App on the same saved data
+        protected void Restart() => Phone = Phone.Start(ServerUrl, DataDir);
+
+        protected string Do(params string[] commands)
+        {
+            string screen = null;
+            foreach (var c in commands) screen = Phone.Do(c);
+            return screen;
+        }
+
+        public void Dispose()
+        {
+            server.StopAsync().GetAwaiter().GetResult();
+            try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        }
+    }
+}

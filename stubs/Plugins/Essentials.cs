@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Essentials: Preferences (kept as a JSON object in <LocalApplicationData>/preferences.json),
-// VersionTracking and DeviceDisplay (plain values of this build and a general-size phone), Permissions (type only).
+// VersionTracking and DeviceDisplay (plain values of this build and a general-size phone), Permissions (all granted).
 using System;
+using System.Threading.Tasks;
 using System.IO;
 using Newtonsoft.Json.Linq;
 
@@ -71,9 +72,19 @@ namespace Xamarin.Essentials
         public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2340);
     }
 
+    // the phone's user has allowed every permission the app asks for
     public static class Permissions
     {
+        public abstract class BasePermission { }
+        public class Camera : BasePermission { }
+        public class StorageRead : BasePermission { }
+        public class StorageWrite : BasePermission { }
+
+        public static Task<PermissionStatus> CheckStatusAsync<T>() where T : BasePermission, new() => Task.FromResult(PermissionStatus.Granted);
+        public static Task<PermissionStatus> RequestAsync<T>() where T : BasePermission, new() => Task.FromResult(PermissionStatus.Granted);
     }
+
+    public enum PermissionStatus { Denied, Granted }
 
     // The phone's app-data folder (or a folder in it), created if missing. Looked up on each call, so that a folder
     // changed through XDG_DATA_HOME takes effect. Shared by the plug-ins that store files.

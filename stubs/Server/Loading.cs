@@ -89,7 +89,8 @@ namespace Server
             {
                 var rows = list.Where(x => S(x, "LrRowid")?.Trim() == id).ToList();
                 var lr = s.Lr(id) ?? s.LrByNo(rows.Select(x => S(x, "Lrid")).FirstOrDefault());
-                if (lr == null || !Open(lr)) continue;
+                // only LRs lying at the loading branch (booked there or unloaded there in transit)
+                if (lr == null || !Open(lr) || S(lr, "Stage") == "OutForDelivery" || (S(lr, "At") != null && S(lr, "At") != from)) continue;
                 var qty = rows.Count > 0 ? L(rows[0], "Qty") : L(H(lr), "TotalQty");
                 lines.Add(new JObject
                 {
@@ -153,10 +154,13 @@ namespace Server
             {
                 var lr = s.Lr(id);
                 if (lr == null || !Open(lr)) continue;
-                lr["Stage"] = "Arrived";
+                // at its destination it waits for delivery; elsewhere it waits for the next loading sheet
+                bool home = !Has(Code(H(lr), "ToBranch")) || Code(H(lr), "ToBranch") == branch;
+                lr["Stage"] = home ? "Arrived" : "Booked";
                 lr["At"] = branch;
                 lr["ArrivedOn"] = Iso(DateTime.Now);
-                s.Event(lr, "Arrived at " + s.BranchName(branch) + " (LAR " + no + ")" + (direct.Contains(id) ? ", direct delivery" : ""), branch, user, no);
+                s.Event(lr, (home ? "Arrived at " : "Reached in transit ") + s.BranchName(branch) + " (LAR " + no + ")" + (home && direct.Contains(id) ? ", direct delivery" : ""),
+                    branch, user, no);
             }
             foreach (var x in sheets) { x["Status"] = "Unloaded"; x["LARNo"] = no; }
             s.T("Lars").Add(new JObject

@@ -74,8 +74,8 @@ namespace Server
             if (rowId > 0 && t == null) return Fail("No tempo sheet " + rowId);
             var list = (G(b, "LHSList") as JArray)?.OfType<JObject>().ToList() ?? new List<JObject>();
             var ids = (S(b, "Lr_RowIds") ?? "").Split(',').Concat(list.Select(x => S(x, "LrRowid"))).Select(x => x?.Trim())
-                .Where(x => !string.IsNullOrEmpty(x)).Distinct().Where(id => s.Lr(id) is JObject lr && Open(lr)).ToList();
-            if (ids.Count == 0) return Fail("No open LR on the tempo sheet");
+                .Where(x => !string.IsNullOrEmpty(x)).Distinct().Where(id => s.Lr(id) is JObject lr && S(lr, "Stage") is "Arrived" or "OutForDelivery").ToList();
+            if (ids.Count == 0) return Fail("No LR on the tempo sheet has arrived for delivery");
             if (t == null)
             {
                 t = new JObject

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Xaml: the run-time XAML reader. Two passes, like the real build: first every object of the
+// Stand-in for Xamarin.Forms.Xaml: the run-time XAML reader. Two passes: first every object of the
 // tree is created and its x:Name registered (and the root's field of that name filled, so handlers fired during load see
 // them); then attributes (document order), property elements and content are applied and children added to parents.
 // DataTemplate subtrees are built afresh on each CreateContent, with their own name scope falling back to the page's.

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using ZXing.Net.Mobile.Forms;
@@ -31,12 +32,16 @@ namespace Host
             }
             UiLoop.Install();
             Forms.Init(typeof(Platform.Hud).Assembly);
-            var phone = new Phone { App = new App() };
+            var phone = new Phone { ui = SynchronizationContext.Current };
+            phone.App = new App();
             phone.Settle();
             return phone;
         }
 
         public List<string> Errors { get; } = new List<string>();
+
+        // the phone's UI thread: the user's actions run on it, whichever thread passes them on
+        SynchronizationContext ui;
 
         void Settle()
         {
@@ -70,6 +75,7 @@ namespace Host
         {
             var parts = line.Trim().Split(new[] { ' ' }, 2);
             string verb = parts[0].ToLowerInvariant(), rest = parts.Length > 1 ? parts[1].Trim() : "";
+            SynchronizationContext.SetSynchronizationContext(ui);
             try
             {
                 Run(verb, rest);
@@ -163,7 +169,7 @@ namespace Host
 
         static void Pick(Picker picker, string text)
         {
-            var items = Items(picker.ItemsSource ?? picker.Items);
+            var items = Items(picker.ItemsSource ?? (IEnumerable)picker.Items);
             int index = items.FindIndex(i => Display(picker, i) == text);
             picker.SelectedIndex = index >= 0 ? index : int.Parse(text) - 1;
         }
@@ -172,7 +178,7 @@ namespace Host
         Element FindTappable(string key)
         {
             var all = Elements(CurrentPage).ToList();
-            var named = all.Where(e => e.StyleId == key).ToList();
+            var named = all.Where(e => NameOf(e) == key).ToList();
             if (named.Count > 0) return named[0];
             int n = 1;
             string name = key;
@@ -184,8 +190,16 @@ namespace Host
                 ?? throw new InvalidOperationException("no element " + key);
         }
 
+        // a name is an x:Name, or Kind#n for the n-th unnamed control of that kind on the page
         Element Find(string name) =>
-            Elements(CurrentPage).FirstOrDefault(e => e.StyleId == name) ?? throw new InvalidOperationException("no element " + name);
+            Elements(CurrentPage).FirstOrDefault(e => NameOf(e) == name) ?? throw new InvalidOperationException("no element " + name);
+
+        string NameOf(Element e)
+        {
+            if (e.StyleId != null) return e.StyleId;
+            var same = Elements(CurrentPage).Where(x => x.StyleId == null && x.GetType() == e.GetType()).ToList();
+            return e.GetType().Name + "#" + (same.IndexOf(e) + 1);
+        }
 
         static IEnumerable<Element> Ancestors(Element e)
         {
@@ -224,7 +238,7 @@ namespace Host
                 sb.AppendLine("  tabs: " + string.Join(" | ", tabbed.Children.Select(c => c == tabbed.CurrentPage ? "*" + c.Title : c.Title)));
             foreach (var e in Elements(page))
             {
-                string line = Describe(e);
+                string line = Describe(e, NameOf(e));
                 if (line != null) sb.AppendLine("  " + line);
             }
             foreach (var p in Prompt.Open)
@@ -234,9 +248,8 @@ namespace Host
             return sb.ToString();
         }
 
-        static string Describe(Element e)
+        static string Describe(Element e, string name)
         {
-            string name = e.StyleId;
             switch (e)
             {
                 case ToolbarItem tb: return "toolbar [" + tb.Text + "]";
@@ -247,13 +260,13 @@ namespace Host
             if (e.Parent is ViewCell || Ancestors(e).Any(a => a is ViewCell)) return null;
             switch (e)
             {
-                case Label l when name != null: return "Label " + name + ": " + LabelText(l);
+                case Label l when e.StyleId != null: return "Label " + name + ": " + LabelText(l);
                 case Button b: return "Button " + (name ?? "") + " [" + b.Text + "]" + (b.IsEnabled ? "" : " (disabled)");
                 case AutoSuggestBox s:
                     var sugg = Items(s.ItemsSource).Select((i, n) => (n + 1) + ". " + (s.DisplayMemberPath != null ? Value(i, s.DisplayMemberPath) : i)).ToList();
                     return "Suggest " + name + ": \"" + s.Text + "\"" + (sugg.Count > 0 ? "  suggestions: " + string.Join("  ", sugg) : "");
                 case InputView i: return "Entry " + name + ": \"" + i.Text + "\"" + (string.IsNullOrEmpty(i.Text) && e is Entry en && en.Placeholder != null ? " (" + en.Placeholder + ")" : "");
-                case Picker p: return "Picker " + name + ": " + (p.SelectedItem != null ? Display(p, p.SelectedItem) : "(" + p.Title + ")") + "  of " + string.Join(", ", Items(p.ItemsSource ?? p.Items).Select(x => Display(p, x)));
+                case Picker p: return "Picker " + name + ": " + (p.SelectedItem != null ? Display(p, p.SelectedItem) : "(" + p.Title + ")") + "  of " + string.Join(", ", Items(p.ItemsSource ?? (IEnumerable)p.Items).Select(x => Display(p, x)));
                 case DatePicker d: return "Date " + name + ": " + d.Date.ToString("yyyy-MM-dd");
                 case Switch sw: return "Switch " + name + ": " + (sw.IsToggled ? "on" : "off");
                 case CheckBox c: return "Check " + name + ": " + (c.IsChecked ? "[x]" : "[ ]");

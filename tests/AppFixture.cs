@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
@@ -22,14 +23,26 @@ namespace Tests
 
         protected AppFixture()
         {
-            server = Server.ServerApp.Create("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            EditSeed(seed);
+            Directory.CreateDirectory(DataDir);
+            string seedFile = Path.Combine(DataDir, "seed.json");
+            File.WriteAllText(seedFile, seed.ToString());
+            server = Server.ServerApp.Create("http://127.0.0.1:0", seedFile);
             server.StartAsync().GetAwaiter().GetResult();
             ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First() + "/";
             Phone = Phone.Start(ServerUrl, DataDir);
         }
 
+        // a job that needs other data than the seed's changes its copy here
+        protected virtual void EditSeed(JObject seed) { }
+
         // the phone restarts: a new App on the same saved data
         protected void Restart() => Phone = Phone.Start(ServerUrl, DataDir);
+
+        // signs in on a fresh phone as a WebTrans user and chooses the user's default site, department, branch and year
+        protected string SignIn(string user, string password) =>
+            Do("type txtClientcode DEMO", "tap btnAdd", "type txtUsername " + user, "type txtPassword " + password, "tap btnsignin", "tap BtnContinue");
 
         protected string Do(params string[] commands)
         {
@@ -40,6 +53,7 @@ namespace Tests
 
         public void Dispose()
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             server.StopAsync().GetAwaiter().GetResult();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }

@@ -106,12 +106,12 @@ namespace Server
             var session = G(r.Body, "ClientSessionInfo");
             var lr = s.Lr(S(h, "RowId"));
             if (lr == null && L(h, "RowId") > 0) return Fail("No entry with RowId " + S(h, "RowId"));
+            JObject fromIndent = null;
             if (lr != null && S(lr, "Kind") != kind)
             {
                 if (indent) return Fail("Entry " + S(H(lr), "LrId") + " is not an indent");
                 // an indent turned into a consignment note ("Generate CN"): a new LR, the indent goes to "Booking"
-                H(lr)["OperationalStatus"] = s.Option("LR_OPS_STATUS", "Booking");
-                s.Event(lr, "Consignment note booked", Code(H(lr), "FromBranch"), null);
+                fromIndent = lr;
                 h["IndentRowId"] = H(lr)["RowId"];
                 h["IndentId"] = H(lr)["LrId"];
                 lr = null;
@@ -138,14 +138,21 @@ namespace Server
                     lr["Stage"] = from != null && from == Code(h, "ToBranch") ? "Arrived" : "Booked";
                     lr["At"] = from;
                 }
-                s.Event(lr, indent ? status ?? "Indent Received" : "Booked" + (status != null && status != "Booking" ? " (" + status + ")" : ""),
+                s.Event(lr, indent ? status ?? "Indent Received" : "Booked" + (status != null && status != "Booking" ? " (" + status + ")" : "") + (fromIndent != null ? " from indent " + S(H(fromIndent), "LrId") : ""),
                     Code(h, "FromBranch"), null, no);
+                if (fromIndent != null)
+                {
+                    H(fromIndent)["OperationalStatus"] = s.Option("LR_OPS_STATUS", "Booking");
+                    s.Event(fromIndent, "Booked as " + no, Code(H(fromIndent), "FromBranch"), null, no);
+                }
             }
             else
             {
                 var old = H(lr);
                 if (status != null && status != Text(old, "OperationalStatus")) s.Event(lr, status, Code(old, "FromBranch"), null);
-                foreach (var p in h.Properties().Where(p => p.Value.Type != JTokenType.Null && p.Name != "RowId" && p.Name != "CreationDate"))
+                // only what was sent: nulls and unset references ({Code:"-1", Text:null}) keep the stored value
+                foreach (var p in h.Properties().Where(p => p.Value.Type != JTokenType.Null && p.Name != "RowId" && p.Name != "CreationDate"
+                    && !(p.Value is JObject o && !Has(S(o, "Code")) && S(o, "Text") == null)))
                     if (!(p.Name == "LrId" && string.IsNullOrWhiteSpace((string)p.Value))) old[p.Name] = p.Value;
             }
             Rows(s, lr, "lrCharges", G(r.P, "lrCharges"));

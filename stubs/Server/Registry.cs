@@ -52,16 +52,16 @@ namespace Server
             {
                 var u = Who(s, r.P);
                 if (u == null) return Fail("Unknown user");
-                return new JArray(u["Features"].Select(f => new JObject
+                return new JArray(Ids(u, "Features").Select(f => new JObject
                 {
-                    ["Features"] = f, ["Features2Access_Class"] = s.Db["Features"][(string)f], ["Id"] = u["Id"], ["IsValid"] = true
+                    ["Features"] = f, ["Features2Access_Class"] = S(s.Db["Features"], f), ["Id"] = u["Id"], ["IsValid"] = true
                 }));
             });
             a.B("GetSite", r =>
             {
                 var u = Who(s, r.P);
                 if (u == null) return Invalid("Unknown user");
-                var sites = s.Rows("Sites").Where(x => u["Sites"].Any(id => S(x, "Id") == (string)id));
+                var sites = s.Rows("Sites").Where(x => Ids(u, "Sites").Contains(S(x, "Id")));
                 return new JObject { ["IsValid"] = true, ["Message"] = "", ["CompanyList"] = new JArray(sites.Select(x => IdName(x))) };
             });
             a.B("GetDept", r =>
@@ -119,7 +119,9 @@ namespace Server
 
         /// <summary>The user's branches that belong to the department.</summary>
         static System.Collections.Generic.IEnumerable<JObject> Branches(Store s, JObject u, string dept) =>
-            s.Rows("Branches").Where(b => u["Branches"].Any(id => S(b, "Id") == (string)id) && b["Depts"].Any(d => (string)d == dept));
+            s.Rows("Branches").Where(b => Ids(u, "Branches").Contains(S(b, "Id")) && Ids(b, "Depts").Contains(dept));
+
+        static string[] Ids(JToken o, string key) => (G(o, key) as JArray)?.Select(x => (string)x).ToArray() ?? new string[0];
 
         static JObject IdName(JObject x) => new JObject { ["Id"] = x["Id"], ["Name"] = x["Name"] };
     }

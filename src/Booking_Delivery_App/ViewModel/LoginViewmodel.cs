@@ -19,8 +19,8 @@ namespace Booking_Delivery_App.ViewModel
             Navigation = navigation;
             logoimg = App.Company?.LogoImage;
             username = Preferences.Get("Username", "");
-            password = username.Length > 0 ? Preferences.Get("Password", "") : "";
-            rememberMe = username.Length > 0;
+            password = Preferences.Get("Password", "");
+            rememberMe = password.Length > 0;
             mobileNo = Preferences.Get("MobileNo", "");
             driverRememberMe = mobileNo.Length > 0;
             LoginClicked = new Command(WebTransLogin);
@@ -106,7 +106,6 @@ namespace Booking_Delivery_App.ViewModel
                 return;
             }
             login.Password = "DriverLogin";
-            Preferences.Set("MobileNo", login.MobileNo);
             Preferences.Set("UserId", login.Id);
             await new RestService().GetUserRole(login);
             DependencyService.Get<IHud>().Dismiss();

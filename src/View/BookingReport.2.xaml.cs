@@ -5,14 +5,15 @@ using Xamarin.Forms.Xaml;
 
 namespace Booking_Delivery_App.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookingReport : ContentPage
     {
-        public BookingReport()
+        // builds a row of BookingReportList: InitializeComponent makes the list's ItemTemplate from LoadDataTemplate
+        class ItemTemplateLoader
         {
-            InitializeComponent();
+            public Page root;
+            public object[] parentValues;
 
-            LRSummary.ItemTemplate = new DataTemplate(() =>
+            public object LoadDataTemplate()
             {
                 ColumnDefinition column1 = new ColumnDefinition();
                 ColumnDefinition column2 = new ColumnDefinition();
@@ -22,7 +23,7 @@ namespace Booking_Delivery_App.View
 
                 Label Lr_id = new Label
                 {
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     TextColor = Color.Navy,
                     HorizontalOptions = LayoutOptions.Start,
                     VerticalOptions = LayoutOptions.Center,
@@ -40,7 +41,7 @@ namespace Booking_Delivery_App.View
 
                 Label Lrcno = new Label
                 {
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     VerticalOptions = LayoutOptions.Center,
                 };
@@ -87,14 +88,14 @@ namespace Booking_Delivery_App.View
                 Label Fb = new Label
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 };
                 Fb.SetBinding(Label.TextProperty, new Binding("FromBranch", stringFormat: "FromBranch -{0}"));
                 fbgrid.Children.Add(Fb, 0, 0);
 
                 Label Tb = new Label
                 {
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                 };
 
@@ -134,14 +135,14 @@ namespace Booking_Delivery_App.View
                 Label Consignor = new Label
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 };
                 Consignor.SetBinding(Label.TextProperty, new Binding("Consignor", stringFormat: "Consignor -{0}"));
                 Fcgrid.Children.Add(Consignor, 0, 0);
 
                 Label Consignee = new Label
                 {
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     Margin = new Thickness(0, 0, 0, 0)
                 };
@@ -179,7 +180,7 @@ namespace Booking_Delivery_App.View
 
                 Label Quantity = new Label
                 {
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     Padding = new Thickness(0, 0, 0, 0),
                     Margin = new Thickness(0, 0, 0, 0),
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -192,7 +193,7 @@ namespace Booking_Delivery_App.View
 
                 Label Weight = new Label
                 {
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     Padding = new Thickness(0, 0, 0, 0),
                     Margin = new Thickness(0, 0, 0, 0),
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -203,7 +204,7 @@ namespace Booking_Delivery_App.View
 
                 Label Amount = new Label
                 {
-                    FontSize = Device.OnIdiom<double>(Device.GetNamedSize(NamedSize.Small, typeof(Label)), Device.GetNamedSize(NamedSize.Medium, typeof(Label))),
+                    FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     Padding = new Thickness(0, 0, 0, 0),
                     Margin = new Thickness(0, 0, 0, 0),
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -290,7 +291,7 @@ namespace Booking_Delivery_App.View
                     Padding = new Thickness(5, 5, 5, 5),
                     Content = topstack
                 }
-                }; });
+                }; }
         }
     }
 }

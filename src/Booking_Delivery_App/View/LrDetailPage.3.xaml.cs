@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Booking_Delivery_App.View {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class LrDetailPage : TabbedPage {
         private object CreateChargeCell () {
             var lblChargeHead = new Label {

@@ -1,13 +1,8 @@
 using Booking_Delivery_App.Helper;
-using Booking_Delivery_App.Interface;
-using Booking_Delivery_App.Microcharts;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Model.GcEntry;
-using Booking_Delivery_App.Model.IndentEntity;
-using Booking_Delivery_App.Printer;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.Services;
 using Booking_Delivery_App.View;
-using Booking_Delivery_App.View.LrEntry;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -21,7 +16,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Color = Xamarin.Forms.Color;
 using Page = Xamarin.Forms.Page;
-using PrintersPage = Booking_Delivery_App.View.LrEntry.PrintersPage;
 
 namespace Booking_Delivery_App.ViewModel
 {
@@ -43,7 +37,7 @@ namespace Booking_Delivery_App.ViewModel
                 ChargeList = new ObservableCollection<LrCharge>(lrEntryEntity.lrCharges);
                 foreach(LrCharge c in ChargeList)
                 {
-                    c.DataState.DBAction = (char)ActionForDB.Update;
+                    c.DataState.DBAction = (sbyte)ActionForDB.Update;
                 }
             }
             else

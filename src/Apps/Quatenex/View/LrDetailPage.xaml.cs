@@ -1,6 +1,5 @@
 using Booking_Delivery_App.Helper;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Popups;
 using Booking_Delivery_App.ViewModel;
 using LinkOS.Plugin;
 using LinkOS.Plugin.Abstractions;
@@ -19,9 +18,14 @@ namespace Booking_Delivery_App.View
     public partial class LrDetailPage : TabbedPage
     {
         LrHead olrHead = new LrHead();
+        LrEntryEntity lrdetails;
+        ObjectReference Selectedbookingloc;
+        System.Collections.Generic.IEnumerable<ObjectReference> BillingSuggestions;
         public LrDetailPage(LrEntryEntity _olrentry)
         {
             InitializeComponent();
+            GCList.ItemTemplate = LoadDataTemplate();
+            ChargeList.ItemTemplate = new DataTemplate(CreateChargeCell);
             if (App.IsASmallDevice())
             {
                 SGcNo.Padding = new Thickness(-60, 0, 0, 0);

@@ -1,7 +1,6 @@
 using Booking_Delivery_App.Model;
 using Booking_Delivery_App.Renderer;
 using Booking_Delivery_App.Services;
-using Booking_Delivery_App.View.AddDocketPages;
 using Booking_Delivery_App.ViewModel;
 using Microcharts;
 using Plugin.Connectivity;

@@ -1,15 +1,11 @@
 using Booking_Delivery_App.Renderer;
-using Booking_Delivery_App.View.IFace;
 using Booking_Delivery_App.ViewModel;
-using Booking_Delivery_App.ViewModel.HeperModel;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Booking_Delivery_App.Data;
 
 namespace Booking_Delivery_App.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuickBookingPage : ContentPage
     {
         public QuickBookingPage()
@@ -18,6 +14,14 @@ namespace Booking_Delivery_App.View
         }
 
         private static readonly Color LabelTextColor = Color.FromHex("#343434");
+
+        private BorderlessEntry LrNo, Qty, Weight, InvoiceNo;
+        private ImageButton StartLrNo, StartQty, StartWeight, StartInvoice;
+        private Label lblToBranch, lblItemQty, lblWeight, lblInVoiceNo;
+        private BorderlessAutoSuggestBox ToBranch;
+        private Frame FrmToBranch;
+        private MyButton btnSave, btnSave_print;
+        private BoxView rectangle_263;
 
         private static double IdiomFontSize(Type elementType)
         {

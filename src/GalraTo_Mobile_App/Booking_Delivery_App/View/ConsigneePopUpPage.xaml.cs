@@ -9,7 +9,6 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Newtonsoft.Json;
-using Booking_Delivery_App.Service;
 using Booking_Delivery_App.Renderer;
 
 namespace Booking_Delivery_App.View
@@ -17,10 +16,10 @@ namespace Booking_Delivery_App.View
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsigneePopUpPage : Rg.Plugins.Popup.Pages.PopupPage
     {
-        public ConsigneePopUpPage()
-        {
-            InitializeComponent();
-        }
+        private Label lblParty, lblGst, lblline1, lblline2, lblCountry, lblState, lblPincode, lblMobile, lblemail;
+        private Frame FrmParty, FrmGst, Frmline1, Frmline2, FrmCountry, FrmState, FrmPincode, FrmMobile, Frmemail;
+        private BorderlessEntry Party, PartyGST, line1, line2, Pincode, Mobile, Email;
+        private CustomPicker Country, State;
 
         private void InitializeComponent()
         {
@@ -273,131 +272,6 @@ namespace Booking_Delivery_App.View
                 return value as Style;
             }
             return null;
-        }
-
-        private void Button_Clicked(object sender, EventArgs e)
-        {
-            this.Animation = new Rg.Plugins.Popup.Animations.ScaleAnimation();
-            Navigation.PopPopupAsync();
-        }
-
-        private async void CreateParty_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                if(string.IsNullOrWhiteSpace(Party.Text))
-                {
-                    await DisplayAlert("Alert", "Party Name Required", "OK");
-                }
-                else if (string.IsNullOrWhiteSpace(PartyGST.Text))
-                {
-                    await DisplayAlert("Alert", "Party GST Required", "OK");
-                }
-                else if (string.IsNullOrWhiteSpace(line1.Text))
-                {
-                    await DisplayAlert("Alert", "Party Line 1 Required", "OK");
-                }
-                else if (string.IsNullOrWhiteSpace(Email.Text))
-                {
-                    await DisplayAlert("Alert", "Email Required", "OK");
-                }
-                else if (string.IsNullOrWhiteSpace(Pincode.Text))
-                {
-                    await DisplayAlert("Alert", "Pincode Required", "OK");
-                }
-                else if (string.IsNullOrWhiteSpace(Mobile.Text))
-                {
-                    await DisplayAlert("Alert", "Mobile Number Required", "OK");
-                }
-                else if (Country.SelectedItem == null || string.IsNullOrWhiteSpace(Country.SelectedItem.ToString()))
-                {
-                    await DisplayAlert("Alert", "Country Required", "OK");
-                }
-                else if (State.SelectedItem == null || string.IsNullOrWhiteSpace(State.SelectedItem.ToString()))
-                {
-                    await DisplayAlert("Alert", "State Required", "OK");
-                }
-                else
-                {
-                    NewParty _NewParam = new NewParty();
-                    _NewParam.AddressCountry = Country.SelectedItem.ToString();
-                    _NewParam.AddressState = State.SelectedItem.ToString();
-                    _NewParam.PartyGST = PartyGST.Text;
-                    _NewParam.AddressLine1 = line1.Text;
-                    _NewParam.AddressLine2 = line2.Text;
-                    _NewParam.Pincode = Pincode.Text;
-                    _NewParam.PartyEmail = Email.Text;
-                    _NewParam.PartyMobileNo = Mobile.Text;
-                    _NewParam.ConsignorName = Constants.PartyName;
-                    _NewParam.ConsignorGST = Constants.PartyGST;
-
-                    using (HttpClient _httpClient = new HttpClient())
-                    {
-                        _httpClient.BaseAddress = new Uri(string.Concat(Constants.CBns_URL ,"/api/Booking/CreateParty/"));
-                        _httpClient.DefaultRequestHeaders.Accept.Clear();
-                        _httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
-                        var json = JsonConvert.SerializeObject(_NewParam);
-                        var content = new StringContent(json,
-                        System.Text.Encoding.UTF8, "Application/json");
-                        HttpResponseMessage response = await _httpClient.PostAsync(_httpClient.BaseAddress, content);
-
-                        if (response.IsSuccessStatusCode)
-                        {
-                            string _responseData = await response.Content.ReadAsStringAsync();
-                            var partyRsp = JsonConvert.DeserializeObject<NewPartyRsp>(_responseData);
-                            if (partyRsp.status_cd == 1)
-                            {
-                                RestService service = new RestService();
-                                var data = await service.GetConsigneeDataAsync(Constants.ConsignorURL);
-                                Constants.ConsigneeData.Clear();
-                                if (data != null && data.Count > 0)
-                                {
-                                    foreach (var item in data)
-                                    {
-                                        Constants.ConsigneeData.Add(item);
-                                    }
-                                }
-                                await DisplayAlert("Alert", "Party Created Sucessfully", "OK");
-                                Login_Request _loginReq = new Login_Request
-                                {
-                                    username = Application.Current.Properties["UserName"].ToString(),
-                                    password = Application.Current.Properties["Password"].ToString()
-                                };
-                                await LoginAttampt(_loginReq);
-
-                                Button_Clicked(null, null);
-                            }
-                            else if(partyRsp.status_cd == 702)
-                            {
-                                await DisplayAlert("Alert", "Login Expired", "OK");
-                            }
-                            else
-                            {
-                                await DisplayAlert("Alert", partyRsp.status_desc, "OK");
-                            }
-                        }
-                        else if ((int)response.StatusCode == 401)
-                        {
-                            Login_Request _loginReq = new Login_Request
-                            {
-                                username = Application.Current.Properties["UserName"].ToString(),
-                                password = Application.Current.Properties["Password"].ToString()
-                            };
-                            await LoginAttampt(_loginReq);
-                            await DisplayAlert("Alert", "Invalid Token, Please try again..!", "OK");
-                        }
-                        else
-                        {
-                            await DisplayAlert("Alert", "Error, Please Try Again..!", "OK");
-                        }
-                    }
-                }
-            }
-            catch(Exception ex)
-            {
-                await DisplayAlert("Alert", ex.Message, "OK");
-            }
-            
         }
     }
 }

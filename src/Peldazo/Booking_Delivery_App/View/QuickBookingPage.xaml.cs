@@ -1,6 +1,3 @@
-using Booking_Delivery_App.AppConstant;
-using Booking_Delivery_App.Control;
-using Booking_Delivery_App.Converters;
 using Booking_Delivery_App.Interfaces;
 using Booking_Delivery_App.Model;
 using Booking_Delivery_App.ViewModel;

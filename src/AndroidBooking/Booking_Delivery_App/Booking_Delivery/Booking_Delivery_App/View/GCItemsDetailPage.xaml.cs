@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Booking_Delivery_App.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GCItemsDetailPage : ContentPage
     {
         LrDetail _ItemDetail;

@@ -1,4 +1,4 @@
-using Booking_Delivery_App.Model.IndentEntity;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.Renderer;
 using Booking_Delivery_App.Services;
 using Booking_Delivery_App.ViewModel;
@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Booking_Delivery_App.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsigneePopUpPage : PopupPage
     {
         public ConsigneePopUpPage()

@@ -16,7 +16,6 @@ using Xamarin.Forms.PlatformConfiguration;
 
 namespace Booking_Delivery_App.View
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class QuickBookingPage : ContentPage
 	{
 		private async void PrintLrEntry_Clicked(object sender, System.EventArgs e)

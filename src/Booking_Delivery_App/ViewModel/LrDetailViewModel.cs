@@ -48,6 +48,13 @@ namespace Booking_Delivery_App.ViewModel
            
         }
 
+        // for pages that use only the pick lists and the look-ups (DispatchPage, LHS_LoadingPage)
+        public LrDetailViewModel(INavigation navigation)
+        {
+            Navigation = navigation;
+            GetLrDetails();
+        }
+
         private void GetChargeList()
         {
             List<LrCharge> chargelist = new List<LrCharge>();

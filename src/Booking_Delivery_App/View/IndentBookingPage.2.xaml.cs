@@ -1,8 +1,7 @@
 using Booking_Delivery_App.Helper;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Model.IndentEntity;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.Services;
-using Booking_Delivery_App.View.CustomElements;
 using Booking_Delivery_App.ViewModel;
 using Newtonsoft.Json;
 using System;
@@ -15,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Booking_Delivery_App.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickupPage : TabbedPage
     {
         private async void SaveLrEntry_Clicked(object sender, EventArgs e)

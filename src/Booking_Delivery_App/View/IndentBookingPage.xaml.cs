@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using Booking_Delivery_App.Helper;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Model.IndentEntity;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.ViewModel;
 using dotMorten.Xamarin.Forms;
 using Newtonsoft.Json;
@@ -16,6 +16,8 @@ namespace Booking_Delivery_App.View
     public partial class PickupPage : TabbedPage
     {
         IndentHead olrHead = new IndentHead();
+        IndentEntryEntity lrdetails;
+        ConsigneePopUpPage _ConsigneePopup;
 
         public PickupPage(IndentEntryEntity _olrentry)
         {

@@ -1,6 +1,6 @@
 using Booking_Delivery_App.Common;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Model.IndentEntity;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.ViewModel;
 using Newtonsoft.Json;
 using Plugin.Connectivity;

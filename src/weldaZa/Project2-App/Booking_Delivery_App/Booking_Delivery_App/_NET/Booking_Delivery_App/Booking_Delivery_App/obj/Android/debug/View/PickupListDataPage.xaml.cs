@@ -1,6 +1,6 @@
 using Booking_Delivery_App.Interfaces;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Model.IndentEntity;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.Services;
 using Booking_Delivery_App.ViewModel;
 using Newtonsoft.Json;

@@ -182,7 +182,7 @@ namespace Host
             if (named.Count > 0) return named[0];
             int n = 1;
             string name = key;
-            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out n)) name = key.Substring(0, key.LastIndexOf(' '));
+            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out var k)) { n = k; name = key.Substring(0, key.LastIndexOf(' ')); }
             named = all.Where(e => e.StyleId == name).ToList();
             if (named.Count >= n) return named[n - 1];
             return all.FirstOrDefault(e => e is MenuItem m && m.Text == key || e is Button b && b.Text == key)
@@ -190,9 +190,14 @@ namespace Host
                 ?? throw new InvalidOperationException("no element " + key);
         }
 
-        // a name is an x:Name, or Kind#n for the n-th unnamed control of that kind on the page
-        Element Find(string name) =>
-            Elements(CurrentPage).FirstOrDefault(e => NameOf(e) == name) ?? throw new InvalidOperationException("no element " + name);
+        // a name is an x:Name, Kind#n for the n-th unnamed control of that kind on the page, or NAME:n for the n-th of that name (list rows)
+        Element Find(string name)
+        {
+            int at = name.LastIndexOf(':');
+            if (at > 0 && int.TryParse(name.Substring(at + 1), out var n))
+                return Elements(CurrentPage).Where(e => e.StyleId == name.Substring(0, at)).Skip(n - 1).FirstOrDefault() ?? throw new InvalidOperationException("no element " + name);
+            return Elements(CurrentPage).FirstOrDefault(e => NameOf(e) == name) ?? throw new InvalidOperationException("no element " + name);
+        }
 
         string NameOf(Element e)
         {

@@ -88,12 +88,23 @@ namespace Server
             return Page(rows, r.N("PageNo"));
         }
 
-        // ---- InvokeApi 11/2, 3/2: the graph as saved ----
-        static JObject Graph(JObject lr) => lr == null ? null : new JObject
+        // ---- InvokeApi 11/2, 3/2: the graph as saved; every reference of the head is an object, unset ones {Code:"-1"} ----
+        static readonly string[] Refs = ("FranchiseAgent ChallanId UserCreated CollectionType Consignor Consignee BillingParty FromBranch ToBranch DeliveryArea "
+            + "CollectionArea CreatedByBranch ChargeTmpl TaxTmpl VehicleType DeliveryType OperationalStatus LrType CurrentBranch PaymentType CreatedForAccount "
+            + "Route BillingStatus CreatedForBusDept CollectionStatus CollectionAddress DeliveryAddress LrState BillingStationBranch ServiceTaxPayableBy InsuranceBy "
+            + "InsuranceCompany Contact VehicleNo PayableBy GowdownBranch CCType ToCity City ReceiptMode TransportMode ModificationReason AddressCountry AddressState "
+            + "AddressDistrict AddressCity Vendor NewVehicleType TransportVendor PickupCity DropCity SubDivision").Split(' ');
+        static JObject Graph(JObject lr)
         {
-            ["ReadOnly"] = false, ["LockedByUserId"] = null, ["CargoData"] = null, ["Issaved"] = true,
-            ["lrHead"] = lr["lrHead"].DeepClone(), ["lrCharges"] = lr["lrCharges"].DeepClone(), ["lrDetails"] = lr["lrDetails"].DeepClone()
-        };
+            if (lr == null) return null;
+            var h = (JObject)lr["lrHead"].DeepClone();
+            foreach (var k in Refs.Where(k => G(h, k) is not JObject)) h[k] = Ref("-1", null);
+            return new JObject
+            {
+                ["ReadOnly"] = false, ["LockedByUserId"] = null, ["CargoData"] = null, ["Issaved"] = true,
+                ["lrHead"] = h, ["lrCharges"] = lr["lrCharges"].DeepClone(), ["lrDetails"] = lr["lrDetails"].DeepClone()
+            };
+        }
 
         // ---- InvokeApi 11/16, 3/16: insert or update, numbering new entries ----
         static object Save(Store s, Req r, bool indent)
@@ -151,7 +162,9 @@ namespace Server
                 var old = H(lr);
                 if (status != null && status != Text(old, "OperationalStatus")) s.Event(lr, status, Code(old, "FromBranch"), null);
                 // only what was sent: nulls and unset references ({Code:"-1", Text:null}) keep the stored value
+                // an LR's indent link is set when it is made from an indent; the LR page sends its own RowId there on an update
                 foreach (var p in h.Properties().Where(p => p.Value.Type != JTokenType.Null && p.Name != "RowId" && p.Name != "CreationDate"
+                    && !(kind == "LR" && p.Name is "IndentRowId" or "IndentId")
                     && !(p.Value is JObject o && !Has(S(o, "Code")) && S(o, "Text") == null)))
                     if (!(p.Name == "LrId" && string.IsNullOrWhiteSpace((string)p.Value))) old[p.Name] = p.Value;
             }

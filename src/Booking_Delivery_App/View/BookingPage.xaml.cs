@@ -52,7 +52,7 @@ namespace Booking_Delivery_App.View
                     {
                         ["LrId"] = "%",
                         ["ClientCode"] = App.Company.ClientCode,
-                        ["PageNo"] =(bookingDataList.Count / PageSize).ToString()
+                        ["PageNo"] =(vm.LrHeadList.Count / PageSize).ToString()
                     };
 
                     RestService restservice = new RestService();

@@ -102,6 +102,8 @@ namespace Booking_Delivery_App.View
                     }
                     GCPayableBy.SelectedItem = lrdetails.lrHead.PayableBy;
                     GCPayableBy.SelectedIndex = GetSelectedGCType(viewModel.PayableBy, viewModel.selectedGCPayableBy);
+                    olrHead.BillingParty = lrdetails.lrHead.BillingParty;
+                    BillingParty.Text = lrdetails.lrHead.BillingParty.Text;
                     BillingStation.Text = lrdetails.lrHead.BillingStationBranch.Text;
                     TransportMode.SelectedItem = lrdetails.lrHead.TransportMode;
                     if (viewModel.selectedTransportMode != null)

@@ -164,6 +164,8 @@ namespace Booking_Delivery_App.View
         {
             LrDetail itemDetail = new LrDetail();
             var list = BindingContext as GCItemDetailViewModel;
+            float.TryParse(Weight.Text, out ActualWgt);
+            float.TryParse(ChargedWeight.Text, out ChargedWgt);
             if (ValidateInput())
             {
                 if (list.selectedItem != null)
@@ -350,7 +352,7 @@ namespace Booking_Delivery_App.View
                     return false;
                 }
             }
-            else if (InvoiceAmount.Text == null)
+            if (InvoiceAmount.Text == null)
             {
                 Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Enter Invoice Amount!!", "Ok");
                 return false;

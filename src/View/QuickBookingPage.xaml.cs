@@ -114,7 +114,7 @@ namespace Booking_Delivery_App.View
             }
 
             LrDetailViewModel viewModel1;
-            BindingContext = vm = viewModel1 = new LrDetailViewModel(Navigation, null);
+            BindingContext = vm = viewModel1 = new LrDetailViewModel(Navigation, lrdetails);
             vm.BranchList = App.BranchList;
 
             

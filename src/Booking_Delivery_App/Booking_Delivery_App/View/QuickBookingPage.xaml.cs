@@ -218,6 +218,15 @@ namespace Booking_Delivery_App.View
             btnSave_print.TranslationX = 30;
             btnSave_print.HorizontalOptions = LayoutOptions.FillAndExpand;
             formGrid.Children.Add(btnSave_print);
+            // the page's names, as XAML's x:Name gives them (the mic handlers find their button by name)
+            var names = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, names);
+            foreach (var (n, e) in new (string, Element)[] { ("LrNo", LrNo), ("ToBranch", ToBranch), ("Qty", Qty), ("Weight", Weight), ("InvoiceNo", InvoiceNo),
+                ("StartLrNo", StartLrNo), ("StartQty", StartQty), ("StartWeight", StartWeight), ("StartInvoice", StartInvoice), ("btnSave", btnSave), ("btnSave_print", btnSave_print) })
+            {
+                names.RegisterName(n, e);
+                e.StyleId = n;
+            }
 
             var formScroll = new ScrollView
             {

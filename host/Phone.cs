@@ -233,7 +233,9 @@ namespace Host
         static string Display(Picker picker, object item) =>
             picker.ItemDisplayBinding is Binding b && !string.IsNullOrEmpty(b.Path) && b.Path != "." ? Value(item, b.Path)?.ToString() : item?.ToString();
 
-        // what the phone shows: page title, named controls, tiles, list rows, toolbar, open alerts
+        int urisShown = Device.OpenedUris.Count;
+
+        // what the phone shows: page title, named controls, tiles, list rows, toolbar, open alerts, URIs opened since the last screen
         public string Screen()
         {
             var page = CurrentPage;
@@ -248,6 +250,11 @@ namespace Host
             }
             foreach (var p in Prompt.Open)
                 sb.AppendLine("  ! " + p.Kind + ": " + p.Title + (p.Message != null ? " - " + p.Message : "") + " [" + string.Join(" / ", p.Buttons) + "]");
+            lock (Device.OpenedUris)
+            {
+                foreach (var uri in Device.OpenedUris.Skip(urisShown)) sb.AppendLine("  opened: " + uri);
+                urisShown = Device.OpenedUris.Count;
+            }
             foreach (var err in Errors) sb.AppendLine("  !! " + err);
             Errors.Clear();
             return sb.ToString();

@@ -79,7 +79,7 @@ namespace Booking_Delivery_App.View
 
             Filter = new MyButton()
             {
-                Style = (Style)Resources["MainButtonStyle"],
+                Style = (Style)Application.Current.Resources["MainButtonStyle"],
                 ImageSource = ImageSource.FromFile("Filter.png"),
                 Margin = new Thickness(10, 10, 10, 10),
                 Padding = new Thickness(0, 0, 0, 0),
@@ -95,7 +95,7 @@ namespace Booking_Delivery_App.View
 
             Btncancel = new MyButton()
             {
-                Style = (Style)Resources["MainButtonStyle"],
+                Style = (Style)Application.Current.Resources["MainButtonStyle"],
                 HorizontalOptions = LayoutOptions.End,
                 ImageSource = ImageSource.FromFile("cancel.png"),
                 VerticalOptions = LayoutOptions.Center,
@@ -110,7 +110,7 @@ namespace Booking_Delivery_App.View
 
             downloaddoc = new MyButton()
             {
-                Style = (Style)Resources["MainButtonStyle"],
+                Style = (Style)Application.Current.Resources["MainButtonStyle"],
                 ImageSource = ImageSource.FromFile("downloaddoc.png"),
                 Padding = new Thickness(0, 0, 0, 0),
                 Margin = new Thickness(0, 10, 0, 0),
@@ -202,7 +202,7 @@ namespace Booking_Delivery_App.View
 
             LrSearch = new MyButton()
             {
-                Style = (Style)Resources["MainButtonStyle"],
+                Style = (Style)Application.Current.Resources["MainButtonStyle"],
                 ImageSource = ImageSource.FromFile("search.png"),
                 Padding = new Thickness(0, 0, 0, 0),
                 Margin = new Thickness(5),
@@ -218,7 +218,7 @@ namespace Booking_Delivery_App.View
 
             cancel = new MyButton()
             {
-                Style = (Style)Resources["MainButtonStyle"],
+                Style = (Style)Application.Current.Resources["MainButtonStyle"],
                 ImageSource = ImageSource.FromFile("cancel.png"),
                 VerticalOptions = LayoutOptions.Center,
                 HeightRequest = 25,

@@ -44,6 +44,7 @@ namespace Booking_Delivery_App.View
                     FrmNo.IsVisible = false;
                     FrmToNo.IsVisible = false;
                     vm.FromNo = 1;
+                    vm.ToNo = 0;
                     break;
                 default:
                     break;

@@ -126,7 +126,7 @@ namespace Booking_Delivery_App.View
         {
             var vm = BindingContext as LrDetailViewModel;
 
-            if (vm.IsGCChecked)
+            if (e.Value)
             {
                 App.seedData.GcId.GcIdScheme = 3;
                 App.seedData.GcId.PrintType = 3;

@@ -231,7 +231,6 @@ namespace Booking_Delivery_App.View
                     if (App.SaveLREntry != null)
                     {
                         GCNo.Text = App.SaveLREntry.NextGcIdHint;
-                        olrHead.RowId = int.Parse(App.SaveLREntry.SavedRowId);
                     }
                     olrHead.BillingPartyGstNo = BillingPartyGst.Text;
                     BindingContext = new LrDetailViewModel(this.Navigation, lrdetails);

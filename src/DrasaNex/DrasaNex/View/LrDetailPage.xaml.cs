@@ -169,6 +169,7 @@ namespace Booking_Delivery_App.View
                                             olrCharges.Add(lrCharges);
                                         }
                                     }
+                                    lrEntryEntity.lrCharges = olrCharges;
                                 }
                             }
                             if (vm.ItemList != null)

@@ -1,5 +1,5 @@
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Model.IndentEntity;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.Services;
 using Booking_Delivery_App.ViewModel;
 using Microcharts;

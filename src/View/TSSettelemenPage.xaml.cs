@@ -1,4 +1,3 @@
-using Booking_Delivery_App.Controller;
 using Booking_Delivery_App.Model;
 using Booking_Delivery_App.Renderer;
 using Plugin.Media;
@@ -14,6 +13,13 @@ namespace Booking_Delivery_App.View
     public partial class TSSettelemenPage : ContentPage
     {
         private static readonly Color TitleTextColor = Color.FromHex("#343434");
+        private ToolbarItem SaveTS, LRScan;
+        private BorderlessEntry TSNo, LrNo, ConsigneeName, LRQty, DeliveredQty, Amount, Remark;
+        private RadioButton Deliverd, Returned;
+        private CustomPicker PayType;
+        private Grid AmountStack;
+        private Image captureImage;
+        private ImageButton PODImage;
 
         public TSSettelemenPage()
         {

@@ -1,7 +1,4 @@
-using Booking_Delivery_App.Data;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Repository;
-using Booking_Delivery_App.View.PopupViews;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Extensions;
@@ -14,12 +11,7 @@ using ZXing.Net.Mobile.Forms;
 
 namespace Booking_Delivery_App.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TSSettelemenPage : ContentPage
     {
-        public TSSettelemenPage()
-        {
-            InitializeComponent();
-        }
     }
 }

@@ -6,7 +6,6 @@ using Booking_Delivery_App.Interfaces;
 using Booking_Delivery_App.Model;
 using Booking_Delivery_App.Services;
 using Booking_Delivery_App.View;
-using Booking_Delivery_App.View.Statuspopup;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Booking_Delivery_App.Helper;
-using Booking_Delivery_App.View.Outward_Tabbed_Screen;
-using Booking_Delivery_App.Helper.CustomMessageBox;
 using Booking_Delivery_App.Model;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Booking_Delivery_App.View.Popup_View;
 
 namespace Booking_Delivery_App.ViewModel
 {

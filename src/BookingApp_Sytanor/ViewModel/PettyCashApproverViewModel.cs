@@ -126,6 +126,8 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    PettyCashApproverList.Clear();
+                    Entriescount = "Count :0";
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
             }

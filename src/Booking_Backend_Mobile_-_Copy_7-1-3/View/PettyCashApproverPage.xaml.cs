@@ -19,6 +19,8 @@ namespace Booking_Delivery_App.View
         public PettyCashApproverPage(CashApprover _olrentry)
         {
             InitializeComponent();
+			BindingContext = viewModel = new PettyCashApproverViewModel(Navigation);
+            PettyChargeList.ItemTemplate = new DataTemplate(CreateChargeCell);
             OPettyCashApproverdocket = _olrentry;
 
             DocketNo.Text = _olrentry.DocketNo;
@@ -30,7 +32,6 @@ namespace Booking_Delivery_App.View
             Customer.Text = _olrentry.Customer;
             PettyCashPerson.Text = _olrentry.PettyCashPerson;
             TotalAmount.Text = _olrentry.TotalAmount;
-			BindingContext = viewModel = new PettyCashApproverViewModel(Navigation);
 
 			viewModel.PettyChargeHeadList = _olrentry.LrCharges;
         }

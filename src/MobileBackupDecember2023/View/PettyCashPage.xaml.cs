@@ -86,7 +86,7 @@ namespace Booking_Delivery_App.View
                 }
             };
 
-            LoadCashApproverList();
+            viewModel.LoadCashApproverList();
         }
 
 

@@ -124,8 +124,8 @@ namespace Booking_Delivery_App.View
 
 					VehicleType.SelectedIndex = GetSelectedIdex(e.ChosenSuggestion as ObjectReference, viewModel.VehicleType);
 					olrHead.VehicleType = new ObjectReference();
-					olrHead.VehicleType.Text = viewModel.selectedVehicleType.Text;
-					olrHead.VehicleType.Code = viewModel.selectedVehicleType.Code;
+					olrHead.VehicleType.Text = viewModel.selectedVehicleType?.Text;
+					olrHead.VehicleType.Code = viewModel.selectedVehicleType?.Code;
 					MasterAccount.VehicleType = new ObjectReference();
 					MasterAccount.VehicleType = olrHead.VehicleType;
 				}
@@ -225,6 +225,7 @@ namespace Booking_Delivery_App.View
 
 		private async void btnSave_Clicked(object sender, EventArgs e)
 		{
+			MasterAccount.VehicleType = (BindingContext as LrDetailViewModel).selectedVehicleType ?? MasterAccount.VehicleType;
 			if (ValidateInput())
 			{
 				if (btnSave.Text == "Save")

@@ -127,6 +127,8 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    TransactionList.Clear();
+                    Entriescount = "Count :0";
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
             }
@@ -281,7 +283,7 @@ namespace Booking_Delivery_App.ViewModel
 
             if (result.Rowid > 0)
             {
-                await Application.Current.MainPage.DisplayAlert("Alert", pendingData.Status + " Status updated!", "Ok");
+                await Application.Current.MainPage.DisplayAlert("Alert", pendingData.Status.Text + " Status updated!", "Ok");
 
                 LoadTransactionList();
             }

@@ -94,6 +94,7 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    PendingDataList.Clear();
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
             }
@@ -145,6 +146,7 @@ namespace Booking_Delivery_App.ViewModel
             if (result.Result > 0)
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alert", pendingData.Status + " Status updated!", "Ok");
+                LoadPendingList();
             }
             DependencyService.Get<IHud>().Dismiss();
         }

@@ -79,6 +79,7 @@ namespace Booking_Delivery_App.View
       this.SearchText.Text = null;
       status.Text = null;
       viewModel.LoadPendingList();
+      PendingList.ItemsSource = viewModel.PendingDataList;
     }
 
     void PendingList_ItemTapped(object sender, ItemTappedEventArgs e)

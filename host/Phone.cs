@@ -243,6 +243,7 @@ namespace Host
             }
             foreach (var p in Prompt.Open)
                 sb.AppendLine("  ! " + p.Kind + ": " + p.Title + (p.Message != null ? " - " + p.Message : "") + " [" + string.Join(" / ", p.Buttons) + "]");
+            lock (Device.OpenedUris) { foreach (var uri in Device.OpenedUris) sb.AppendLine("  opened: " + uri); Device.OpenedUris.Clear(); }
             foreach (var err in Errors) sb.AppendLine("  !! " + err);
             Errors.Clear();
             return sb.ToString();

@@ -257,6 +257,10 @@ namespace Host
                 case ListView list:
                     var rows = list.TemplatedItems.Select((c, i) => "    " + (i + 1) + ". " + string.Join(" | ", Texts(c))).ToList();
                     return "list " + name + " (" + rows.Count + " rows)" + (rows.Count > 0 ? "\n" + string.Join("\n", rows) : "");
+                case ItemsView items:
+                    return "list " + name + " (" + items.TemplatedItems.Count + " rows)" + string.Concat(items.TemplatedItems.Select((v, i) => "\n    " + (i + 1) + ". " + string.Join(" | ", Texts(v))));
+                case Microcharts.Forms.ChartView chart:
+                    return "Chart " + name + ": " + string.Join("  ", chart.Chart?.Entries?.Select(x => x.Label + " " + x.Value + " (" + x.ValueLabel + ")") ?? new string[0]);
             }
             if (e.Parent is ViewCell || Ancestors(e).Any(a => a is ViewCell)) return null;
             switch (e)

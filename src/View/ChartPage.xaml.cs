@@ -103,6 +103,7 @@ namespace Booking_Delivery_App.View
                 Listdata = JsonConvert.DeserializeObject<List<ChartData>>(data.dataOutPacket[0]);
                 ChartViewModel vm = this.BindingContext as ChartViewModel;
                 vm.Dashboarddata = Listdata;
+                Datalist.ItemsSource = Listdata;
             }
             foreach (var chartData in Listdata)
             {

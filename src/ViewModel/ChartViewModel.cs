@@ -9,9 +9,9 @@ namespace Booking_Delivery_App.ViewModel
     {
         public INavigation Navigation { get; set; }
         private List<ChartData> _dashboarddata;
-        private DateTime _fromDate = DateTime.Today.AddMonths(-1);
+        private DateTime _fromDate = new DateTime(2021, 1, 1);   // the first load asks for all dates: show the earliest
         private DateTime _toDate = DateTime.Today;
-        private DateTime _fromMiminumDate;
+        private DateTime _fromMiminumDate = new DateTime(2021, 1, 1);
         private DateTime _toMiminumDate;
         public ChartViewModel(INavigation navigation)
         {

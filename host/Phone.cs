@@ -31,6 +31,10 @@ namespace Host
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.GetFullPath(dataDir));
             }
             UiLoop.Install();
+            // a new phone process: App's statics (session, seed data, last save, local database) start empty, the database in this phone's folder
+            foreach (var f in typeof(App).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Where(f => f.Name.EndsWith("k__BackingField") || f.Name == "database"))
+                f.SetValue(null, null);
             Forms.Init(typeof(Platform.Hud).Assembly);
             var phone = new Phone { ui = SynchronizationContext.Current };
             phone.App = new App();

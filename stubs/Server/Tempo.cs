@@ -38,9 +38,12 @@ namespace Server
 
             a.W("GetTSListData", r =>
             {
-                var mobile = r["Contactno"];
+                // a driver sees his own sheets; branch staff (their own mobile is sent too) the sheets of their branches
+                var mobile = s.Find("Drivers", "MobileNo", r["Contactno"]) != null ? r["Contactno"] : null;
+                var branches = mobile == null ? G(s.Find("Users", "Id", r["LoginId"]), "Branches") as JArray : null;
                 return Page(s.Rows("TempoLines").Where(x => S(x, "Settled") == null && Like(S(x, "Lrid"), r["LrNo"])
-                        && (string.IsNullOrEmpty(mobile) || S(s.Find("Tempos", "RowId", S(x, "Sheet")), "DriverContact") == mobile))
+                        && s.Find("Tempos", "RowId", S(x, "Sheet")) is JObject t && (mobile != null ? S(t, "DriverContact") == mobile
+                            : branches == null || branches.Any(b => (string)b == S(t, "Branch"))))
                     .OrderByDescending(x => L(x, "Rowid")).Select(x => Settlement(s, x)), r.N("pageno"));
             });
             a.W("GetTSData", r => new JArray(s.Rows("TempoLines")

@@ -34,6 +34,7 @@ namespace Booking_Delivery_App.View
                     _temposheet = temposheetEntity;
                     vm = new TemposheetDetailViewModel(Navigation, temposheetEntity);
                     BindingContext = vm;
+                    vmodel = new LrDetailViewModel(Navigation, null);
                     
                     TsNo.Text = _temposheet.Select(x => x.TemposheetNo).FirstOrDefault();
                     VehicleNo.Text = _temposheet.Select(x => x.VehicleNo_Text).FirstOrDefault();
@@ -71,6 +72,7 @@ namespace Booking_Delivery_App.View
             {
                 TsNo.IsEnabled = false;
                 vm = new TemposheetDetailViewModel(Navigation, null);
+                vm.TSScanList = new System.Collections.ObjectModel.ObservableCollection<LHS>();
                 BindingContext = vm;
                 BindingContext = vmodel = new LrDetailViewModel(Navigation, null);
             }
@@ -92,7 +94,7 @@ namespace Booking_Delivery_App.View
         }
         private void VehicleNo_QuerySubmitted(object sender, AutoSuggestBoxQuerySubmittedEventArgs e)
         {
-            var vehicleNoData = BindingContext as LrDetailViewModel;
+            var vehicleNoData = vmodel;
             if (e.ChosenSuggestion is ObjectReference)
             {
                 vehicleNoData.selectedVehicleNo = e.ChosenSuggestion as ObjectReference;
@@ -162,7 +164,7 @@ namespace Booking_Delivery_App.View
                 if (SaveTemposheetEntry.Text == "Update")
                 {
                     _temposheetEntity.Row_id = _temposheet.Select(x => x.Row_id).FirstOrDefault();
-                    _temposheetEntity.VehicleNo_Code = _temposheet.Select(x => x.VehicleNo_Code).FirstOrDefault();
+                    _temposheetEntity.VehicleNo_Code = _temposheetEntity.VehicleNo_Code ?? _temposheet.Select(x => x.VehicleNo_Code).FirstOrDefault();
                 }
                 else
                 {

@@ -106,6 +106,8 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    LrHeadList.Clear();
+                    TSEntriescount = "Count :0";
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
 

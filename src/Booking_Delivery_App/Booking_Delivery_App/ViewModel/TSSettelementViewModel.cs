@@ -49,6 +49,7 @@ namespace Booking_Delivery_App.ViewModel
         {
             Navigation = navigation;
             PendingPoddata = data;
+            App.PodImages.Clear();
         }
 
         public Xamarin.Forms.Command CapturePODImage

@@ -129,8 +129,8 @@ namespace Booking_Delivery_App.View
                 {
                     _tsEntity.Amount = int.Parse(Amount.Text);
                 }
-                _tsEntity.From_Branch_Code = App.SelectedBranch.Id.ToString();
-                _tsEntity.From_Branch_Text = App.SelectedBranch.Name;
+                _tsEntity.From_Branch_Code = App.SelectedBranch?.Id.ToString();
+                _tsEntity.From_Branch_Text = App.SelectedBranch?.Name;
                 _tsEntity.Remark = Remark.Text;
                 _tsEntity.Userid = App.Login.Id;
                 if (vm.Deliverd_Checked)

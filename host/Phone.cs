@@ -182,7 +182,7 @@ namespace Host
             if (named.Count > 0) return named[0];
             int n = 1;
             string name = key;
-            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out n)) name = key.Substring(0, key.LastIndexOf(' '));
+            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out int index)) { n = index; name = key.Substring(0, key.LastIndexOf(' ')); }
             named = all.Where(e => e.StyleId == name).ToList();
             if (named.Count >= n) return named[n - 1];
             return all.FirstOrDefault(e => e is MenuItem m && m.Text == key || e is Button b && b.Text == key)

@@ -86,8 +86,21 @@ namespace Tests
             var home = SignIn("agent", "agent123");
             Assert.Contains("Tile CustomerDeliveryEntry", home);
             Assert.DoesNotContain("Tile BookingEntry", home);
-            Assert.Contains("[DeliveryPage]", Do("tap CustomerDeliveryEntry"));
-            Assert.Empty(Phone.Errors);
+            Restart();
+            Do("menu Logout", "type txtUsername admin", "type txtPassword admin123", "tap btnsignin", "tap BtnContinue");
+            var tiles = new[] { ("BookingEntry", "BookingPage"), ("DeliveryEntry", "DeliveryPage"), ("TrackLr", "TrackingPage"),
+                ("StickerPrint", "PrintDocPage"), ("Transaction", "TransactionListDataPage"), ("QuickBook", "QuickBookingListPage"),
+                ("PettyCashApprover", "PettyCashPage"), ("IndentBookingEntry", "IndentBookingList"), ("LHS", "LHSLoadingListPage"),
+                ("LAR", "LARUnlodingListPage"), ("GateKeeper", "GateKeeperPage"), ("Temposheet", "TemposheetListPage"),
+                ("TSSettlement", "TSSettelementListPage"), ("Chart Analytics", "ChartPage"), ("Reports", "AllReports"), ("Dispatch", "DispatchPage") };
+            foreach (var (tile, page) in tiles)
+            {
+                var screen = Do("tap " + tile);
+                Assert.Contains("[" + page + "]", screen);
+                Assert.DoesNotContain("  !! ", screen);
+                while (Xamarin.Forms.Internals.Prompt.Open.Count > 0) Do("answer OK");
+                Do("back");
+            }
         }
     }
 

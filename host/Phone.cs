@@ -280,7 +280,7 @@ namespace Host
         static string LabelText(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
         static IEnumerable<string> Texts(Element root) =>
-            Elements(root).Select(e => e is Label l ? LabelText(l) : e is Button b ? "[" + b.Text + "]" : null).Where(s => !string.IsNullOrEmpty(s));
+            Elements(root).Select(e => e is Label l ? LabelText(l) : e is Button b ? "[" + b.Text + "]" : e is CheckBox c ? (c.IsChecked ? "[x]" : "[ ]") : null).Where(s => !string.IsNullOrEmpty(s));
 
         static string FirstWord(string s) => s.Split(' ')[0];
         static string AfterFirstWord(string s) => s.Contains(' ') ? s.Substring(s.IndexOf(' ') + 1) : "";

@@ -43,6 +43,8 @@ namespace Booking_Delivery_App.View
                     BindingContext = vm;
                     VehicleNo.Text = vehicleNo;
                     ToBranch.Text = toBranch;
+                    lHS_Head.To_Branch_Code = lardetails.Select(x => x.To_Branch_Code).FirstOrDefault(); lHS_Head.To_Branch_Text = toBranch;
+                    lHS_Head.Vehicle_NO_Code = lardetails.Select(x => x.VehicleNo_Code).FirstOrDefault(); lHS_Head.Vehicle_NO_Text = vehicleNo;
                     vm.LHSList = new ObservableCollection<LHS>();
                     foreach (var item in lardetails)
                     {
@@ -59,6 +61,7 @@ namespace Booking_Delivery_App.View
                         lHS.LoadingStatus = item.Qty == item.ScannedQty ? "Complete" : "Partial";
 
                         vm.LHSList.Add(lHS);
+                        ScanListdata.AddRange(Enumerable.Repeat(lHS, item.ScannedQty));
                     }
                     LHSListData.ItemsSource = vm.LHSList;
                 }
@@ -130,7 +133,7 @@ namespace Booking_Delivery_App.View
                 Application.Current.MainPage.DisplayAlert("Message", "Please Select To Branch!!", "Ok");
                 return false;
             }
-            if (vm.LRList.Where(c => c.Qty != c.ScannedQty).Any())
+            if (vm.LRList?.Where(c => c.Qty != c.ScannedQty).Any() == true)
             {
                 Application.Current.MainPage.DisplayAlert("Message", "Please Scan All QRCode!!", "Ok");
                 return true;
@@ -193,6 +196,8 @@ namespace Booking_Delivery_App.View
             
             var RemoveItem = sender as MenuItem;
             vm.LRList.Remove((LHS)RemoveItem.CommandParameter);
+            ScanListdata.RemoveAll(x => x.LrRowid == ((LHS)RemoveItem.CommandParameter).LrRowid);
+            vm.LHSList = new ObservableCollection<LHS>(ScanListdata);
         }
         private async void btnLRScan_Clicked(object sender, EventArgs e)
         {

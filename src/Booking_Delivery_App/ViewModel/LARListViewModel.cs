@@ -199,6 +199,7 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    LARHeadList.Clear(); Entriescount = "Count :0";
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
             }

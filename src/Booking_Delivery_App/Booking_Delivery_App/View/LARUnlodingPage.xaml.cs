@@ -174,6 +174,7 @@ namespace Booking_Delivery_App.View
                 _lAREntity.LHSNo = LHSNo.Text;
                 _lAREntity.GDM_Rowid = _lAR.Select(x => x.GDM_Rowid).FirstOrDefault();
                 _lAREntity.LARList = new List<LHS>();
+                _lAREntity.DeliveryList = new List<LHS>();
                 var lhslist = vm.LARList.GroupBy(l => new { l.LrRowid, l.Lrid, l.GDMToBranch, l.LrToBranch, l.Qty }).Select(g => new LHS { LrRowid = g.Key.LrRowid, Lrid = g.Key.Lrid, Qty = g.Key.Qty, LrToBranch = g.Key.LrToBranch, GDMToBranch = g.Key.GDMToBranch, ScannedQty = g.Count(), LoadingStatus = g.Key.Qty == g.Count() ? "Complete" : "Partial" }).ToList();
 
                 var gdmList = new List<string>();
@@ -186,7 +187,7 @@ namespace Booking_Delivery_App.View
                 var lrList = new List<string>();
                 foreach (var items in lhslist)
                 {
-                    var cnt = vm.LRList.Where(u => u.Lrid == items.Lrid).Select(x => x.ScannedQty).ToList().Count();
+                    var cnt = vm.LRList.Where(u => u.Lrid == items.Lrid).Select(x => x.ScannedQty).Sum();
                     if (cnt > items.Qty)
                     {
                         await Application.Current.MainPage.DisplayAlert("Message", "Exceeds the scan "+items.Lrid+" Qty!", "Ok");
@@ -200,8 +201,7 @@ namespace Booking_Delivery_App.View
                     }
 
                     lrList.Add(items.LrRowid.ToString());
-                    var CheckedItemList = vm.LARList.Where(m => m.Lrid == items.Lrid && m.IsChecked == true).ToList();
-                    _lAREntity.DeliveryList = new List<LHS>();
+                    var CheckedItemList = vm.LRList.Where(m => m.Lrid == items.Lrid && m.IsChecked == true).ToList();
                     _lAREntity.DeliveryList.AddRange(CheckedItemList);
                     var datalist = vm.LRList.Where(l => l.Lrid == items.Lrid).ToList();
                     _lAREntity.LARList.AddRange(datalist);
@@ -288,9 +288,9 @@ namespace Booking_Delivery_App.View
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var data = JsonConvert.DeserializeObject<LHS>(result.Text);
+                    LHS data = null; try { data = JsonConvert.DeserializeObject<LHS>(result.Text); } catch (JsonException) { }
 
-                    if (!string.IsNullOrEmpty(data.Itemid))
+                    if (!string.IsNullOrEmpty(data?.Itemid))
                     {
 
                         bool containsItem = ScanListdata.Any(item => item.Itemid == data.Itemid && item.Lrid == data.Lrid);
@@ -335,7 +335,8 @@ namespace Booking_Delivery_App.View
 
 
             var menuItem = sender as MenuItem;
-            App.LARScanLRList.Remove(menuItem.CommandParameter as LHS);
+            foreach (var x in App.LARScanLRList.Where(x => x.Lrid == (menuItem.CommandParameter as LHS).Lrid).ToList()) App.LARScanLRList.Remove(x);
+            ScanListdata.RemoveAll(x => x.Lrid == (menuItem.CommandParameter as LHS).Lrid);
             bindingContext.LRList.Remove(menuItem.CommandParameter as LHS);
         }
 

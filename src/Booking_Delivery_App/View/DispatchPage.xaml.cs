@@ -40,6 +40,7 @@ namespace Booking_Delivery_App.View
         {
             MenuItem mi = sender as MenuItem;
             vm.LrScanList.Remove((Dispatch)mi.CommandParameter);
+            LrScanListdata.Remove((Dispatch)mi.CommandParameter);
         }
         async void VehicleNo_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
         {

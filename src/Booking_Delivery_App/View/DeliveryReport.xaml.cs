@@ -60,7 +60,7 @@ namespace Booking_Delivery_App.View
 				{
 
 					oPending = JsonConvert.DeserializeObject<List<ReportData>>(res.dataOutPacket[0]);
-					DeliveryReportList.ItemsSource = oPending;
+					viewModel.DeliveryReportDataList.Clear(); viewModel.DeliveryReportDataList.AddRange(oPending);
 					DependencyService.Get<IHud>().Dismiss();
 
 					if (oPending.Count == 0)
@@ -100,7 +100,7 @@ namespace Booking_Delivery_App.View
 			SearchText.Text = null;
 			status.Text = null;
 			viewModel.LoadPendingList();
-			DeliveryReportList.ItemsSource = viewModel.DeliveryReportDataList;
+			DeliveryReportList.SetBinding(ListView.ItemsSourceProperty, "DeliveryReportDataList");
 		}
 		private async void Filter_Clicked(object sender, EventArgs e)
 		{

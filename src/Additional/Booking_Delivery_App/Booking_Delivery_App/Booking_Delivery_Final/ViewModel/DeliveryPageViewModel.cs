@@ -182,6 +182,7 @@ namespace Booking_Delivery_App.ViewModel
                 else
                 {
                     // no records
+                    LrHeadList.Clear(); DeliveryEntriescount = "Count :" + lrlists.TotalCount;
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
 
                 }

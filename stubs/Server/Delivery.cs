@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -59,6 +60,21 @@ namespace Server
                 }
                 await Json(c, res);
             });
+            // the POD picture(s) of an LR, as the Download page opens them: one picture as it is, several in a zip; 404 when none
+            app.MapGet("API/PODImage", (HttpContext c) =>
+            {
+                string lrid = c.Request.Query["Lrid"], client = c.Request.Query["ClientName"];
+                List<(string Name, byte[] Data)> files = null;
+                lock (s)
+                    if (s.Find("Clients", "ClientName", client) != null && s.Images.TryGetValue(lrid ?? "", out var kept)) files = kept.ToList();
+                if (files == null || files.Count == 0) return Results.NotFound("No POD picture for LR " + lrid);
+                if (files.Count == 1) return Results.File(files[0].Data, Mime(files[0].Name), Path.GetFileName(files[0].Name));
+                var zip = new MemoryStream();
+                using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+                    for (int i = 0; i < files.Count; i++)
+                        using (var e = archive.CreateEntry(i + 1 + "_" + Path.GetFileName(files[i].Name)).Open()) e.Write(files[i].Data);
+                return Results.File(zip.ToArray(), "application/zip", lrid + "_POD.zip");
+            });
             a.B("SaveDeliveryData", r => Pod(s, r.P));
             a.B("SaveLRDeliveryData", r =>
             {
@@ -69,6 +85,8 @@ namespace Server
                 return new JObject { ["Status"] = res["IsValid"], ["PODRowid"] = res["PODRowid"] ?? 0, ["Message"] = res["Message"] };
             });
         }
+
+        static string Mime(string name) => name.EndsWith(".png", StringComparison.OrdinalIgnoreCase) ? "image/png" : "image/jpeg";
 
         static void Keep(Store s, string lrid, List<(string, byte[])> files)
         {

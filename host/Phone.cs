@@ -24,6 +24,8 @@ namespace Host
         // server: the company's registration server; dataDir: where the phone keeps its preferences and database
         public static Phone Start(string server, string dataDir)
         {
+            // a new phone process: no site, department, branch or year chosen until the app reads them from the saved data
+            App.SelectedCompany = null; App.SelectedDepartment = null; App.SelectedBranch = null; App.SelectedFinYear = null;
             if (server != null) Constants.serviceURL = server.EndsWith("/") ? server : server + "/";
             if (dataDir != null)
             {
@@ -39,6 +41,7 @@ namespace Host
         }
 
         public List<string> Errors { get; } = new List<string>();
+        int urisShown = Device.OpenedUris.Count;
 
         // the phone's UI thread: the user's actions run on it, whichever thread passes them on
         SynchronizationContext ui;
@@ -241,6 +244,7 @@ namespace Host
                 string line = Describe(e, NameOf(e));
                 if (line != null) sb.AppendLine("  " + line);
             }
+            foreach (var u in Device.OpenedUris.Skip(urisShown).ToList()) sb.AppendLine("  opened: " + u); urisShown = Device.OpenedUris.Count;
             foreach (var p in Prompt.Open)
                 sb.AppendLine("  ! " + p.Kind + ": " + p.Title + (p.Message != null ? " - " + p.Message : "") + " [" + string.Join(" / ", p.Buttons) + "]");
             foreach (var err in Errors) sb.AppendLine("  !! " + err);

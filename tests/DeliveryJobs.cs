@@ -1,6 +1,4 @@
 // J18-J22: delivery list, POD entry, delivery reports, dispatch scans, the customer's POD download.
-using Booking_Delivery_App.Model;
-using Booking_Delivery_App.View;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
@@ -9,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace Tests
@@ -23,14 +20,6 @@ namespace Tests
             var path = Path.Combine(DataDir, name);
             File.WriteAllText(path, text);
             return "photo " + path;
-        }
-
-        // AllReports (another area's page, not yet in every build) opens the report pages just so
-        string OpenReport(string type)
-        {
-            Phone.CurrentPage.Navigation.PushAsync(new DeliveryReport(new ReportData { Type = type }));
-            UiLoop.RunUntilIdle();
-            return Phone.Screen();
         }
 
         static HttpResponseMessage Get(Uri uri) => new HttpClient().GetAsync(uri).GetAwaiter().GetResult();
@@ -93,7 +82,7 @@ namespace Tests
             Assert.Equal("front", pic.Content.ReadAsStringAsync().Result);
             Assert.Equal("image/jpeg", pic.Content.Headers.ContentType.MediaType);
             // receiver and delivery date reach the delivery report
-            var report = OpenReport("DeliveryReport");
+            var report = Do("back", "tap Reports", "tap Deliveryreport");
             Assert.Contains("Doc No. DM000101 | Date - " + DateTime.Today.AddDays(-9).ToString("dd/MM/yy") + " | Del.Date -"
                 + DateTime.Today.ToString("dd/MM/yy") + " |  Receiver -Suresh Patil", report);
         }
@@ -127,12 +116,11 @@ namespace Tests
         public void J20_delivery_reports_list_link_a_PDF_and_open_tracking()
         {
             SignIn("agent", "agent123");
-            var report = OpenReport("DeliveryReport");
+            var report = Do("tap Reports", "tap Deliveryreport");
             Assert.Contains("== Delivery Report [DeliveryReport]", report);
             Assert.Contains("list DeliveryReportList (1 rows)\n    1.  Doc No. DM000102", report);
             Assert.Contains("Receiver -R. Joshi", report);
-            Do("back");
-            report = OpenReport("DeliveryPendingReport");
+            report = Do("back", "tap Deliverypendingreport");
             Assert.Contains("== Delivery Pending Report [DeliveryReport]", report);
             Assert.Contains("list DeliveryReportList (3 rows)", report);
             Assert.Contains("toolbar [Count :3]", report);
@@ -149,8 +137,7 @@ namespace Tests
         public void J20_report_list_follows_search_clear_filter_and_refresh()
         {
             SignIn("agent", "agent123");
-            OpenReport("DeliveryPendingReport");
-            var r = Do("type SearchText 106", "tap lrSearch");
+            var r = Do("tap Reports", "tap Deliverypendingreport", "type SearchText 106", "tap lrSearch");
             Assert.Contains("list DeliveryReportList (1 rows)\n    1.  Doc No. DM000106", r);
             Assert.Contains("list DeliveryReportList (3 rows)", Do("refresh DeliveryReportList"));
             Do("tap lrSearch");

@@ -25,9 +25,6 @@ namespace Tests
         {
             var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
             EditSeed(seed);
-            // a fresh phone is a fresh process: no site, department, branch or year left chosen by an earlier test
-            Booking_Delivery_App.App.SelectedCompany = null; Booking_Delivery_App.App.SelectedDepartment = null;
-            Booking_Delivery_App.App.SelectedBranch = null; Booking_Delivery_App.App.SelectedFinYear = null;
             Directory.CreateDirectory(DataDir);
             string seedFile = Path.Combine(DataDir, "seed.json");
             File.WriteAllText(seedFile, seed.ToString());

@@ -24,6 +24,8 @@ namespace Host
         // server: the company's registration server; dataDir: where the phone keeps its preferences and database
         public static Phone Start(string server, string dataDir)
         {
+            // a new phone process: no site, department, branch or year chosen until the app reads them from the saved data
+            App.SelectedCompany = null; App.SelectedDepartment = null; App.SelectedBranch = null; App.SelectedFinYear = null;
             if (server != null) Constants.serviceURL = server.EndsWith("/") ? server : server + "/";
             if (dataDir != null)
             {
@@ -31,10 +33,6 @@ namespace Host
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.GetFullPath(dataDir));
             }
             UiLoop.Install();
-            // a new phone process: App's statics (session, seed data, last save, local database) start empty, the database in this phone's folder
-            foreach (var f in typeof(App).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .Where(f => f.Name.EndsWith("k__BackingField") || f.Name == "database"))
-                f.SetValue(null, null);
             Forms.Init(typeof(Platform.Hud).Assembly);
             var phone = new Phone { ui = SynchronizationContext.Current };
             phone.App = new App();
@@ -43,6 +41,7 @@ namespace Host
         }
 
         public List<string> Errors { get; } = new List<string>();
+        int urisShown = Device.OpenedUris.Count;
 
         // the phone's UI thread: the user's actions run on it, whichever thread passes them on
         SynchronizationContext ui;
@@ -186,7 +185,7 @@ namespace Host
             if (named.Count > 0) return named[0];
             int n = 1;
             string name = key;
-            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out n)) name = key.Substring(0, key.LastIndexOf(' '));
+            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out int index)) { n = index; name = key.Substring(0, key.LastIndexOf(' ')); }
             named = all.Where(e => e.StyleId == name).ToList();
             if (named.Count >= n) return named[n - 1];
             return all.FirstOrDefault(e => e is MenuItem m && m.Text == key || e is Button b && b.Text == key)
@@ -245,9 +244,9 @@ namespace Host
                 string line = Describe(e, NameOf(e));
                 if (line != null) sb.AppendLine("  " + line);
             }
+            foreach (var u in Device.OpenedUris.Skip(urisShown).ToList()) sb.AppendLine("  opened: " + u); urisShown = Device.OpenedUris.Count;
             foreach (var p in Prompt.Open)
                 sb.AppendLine("  ! " + p.Kind + ": " + p.Title + (p.Message != null ? " - " + p.Message : "") + " [" + string.Join(" / ", p.Buttons) + "]");
-            lock (Device.OpenedUris) { foreach (var uri in Device.OpenedUris) sb.AppendLine("  opened: " + uri); Device.OpenedUris.Clear(); }
             foreach (var err in Errors) sb.AppendLine("  !! " + err);
             Errors.Clear();
             return sb.ToString();
@@ -289,7 +288,7 @@ namespace Host
         static string LabelText(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
         static IEnumerable<string> Texts(Element root) =>
-            Elements(root).Select(e => e is Label l ? LabelText(l) : e is Button b ? "[" + b.Text + "]" : e is InputView iv ? iv.Text : null).Where(s => !string.IsNullOrEmpty(s));
+            Elements(root).Select(e => e is Label l ? LabelText(l) : e is Button b ? "[" + b.Text + "]" : e is CheckBox c ? (c.IsChecked ? "[x]" : "[ ]") : e is InputView iv ? iv.Text : null).Where(s => !string.IsNullOrEmpty(s));
 
         static string FirstWord(string s) => s.Split(' ')[0];
         static string AfterFirstWord(string s) => s.Contains(' ') ? s.Substring(s.IndexOf(' ') + 1) : "";

@@ -124,8 +124,8 @@ namespace Booking_Delivery_App.View
 
 					VehicleType.SelectedIndex = GetSelectedIdex(e.ChosenSuggestion as ObjectReference, viewModel.VehicleType);
 					olrHead.VehicleType = new ObjectReference();
-					olrHead.VehicleType.Text = viewModel.selectedVehicleType?.Text;
-					olrHead.VehicleType.Code = viewModel.selectedVehicleType?.Code;
+					olrHead.VehicleType.Text = viewModel.selectedVehicleType.Text;
+					olrHead.VehicleType.Code = viewModel.selectedVehicleType.Code;
 					MasterAccount.VehicleType = new ObjectReference();
 					MasterAccount.VehicleType = olrHead.VehicleType;
 				}

@@ -183,6 +183,7 @@ namespace Host
             int n = 1;
             string name = key;
             if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out n)) name = key.Substring(0, key.LastIndexOf(' '));
+            else n = 1;
             named = all.Where(e => e.StyleId == name).ToList();
             if (named.Count >= n) return named[n - 1];
             return all.FirstOrDefault(e => e is MenuItem m && m.Text == key || e is Button b && b.Text == key)

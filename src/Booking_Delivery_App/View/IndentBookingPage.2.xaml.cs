@@ -44,8 +44,6 @@ namespace Booking_Delivery_App.View
                         olrHead.FromBranch = new ObjectReference();
                         olrHead.FromBranch.Code = App.SelectedBranch.Id.ToString();
 
-                        olrHead.ToBranch = new ObjectReference();
-
                         olrHead.DeliveryArea = new ObjectReference();
 
                         olrHead.CreatedByBranch = new ObjectReference();
@@ -85,9 +83,12 @@ namespace Booking_Delivery_App.View
                             {
                                 IndentCharge lrCharges = new IndentCharge();
 
-                                lrCharges.ChargeHead = new ObjectReference();
-                                lrCharges.ChargeBusinessProcess = new ObjectReference();
-                                lrCharges.BusinessProcessOwner = new ObjectReference();
+                                lrCharges.RowId = i.RowId;
+                                lrCharges.Amount = i.Amount;
+                                lrCharges.ChargeCode = i.ChargeCode;
+                                lrCharges.ChargeHead = i.ChargeHead;
+                                lrCharges.ChargeBusinessProcess = i.ChargeBusinessProcess;
+                                lrCharges.BusinessProcessOwner = i.BusinessProcessOwner;
                                 lrCharges.DataState = new DataState();
                                 if (App.seedData.NewLrEntities.lrCharges != null)
                                 {
@@ -184,6 +185,7 @@ namespace Booking_Delivery_App.View
                             olrHead.TransportMode.Text = "Surface";
                             olrHead.TransportMode.Code = "268436534";
                             olrHead.Remarks = vm.SpecialRemarks;
+                            if (Freight.Text != null) olrHead.Freight = Int32.Parse(Freight.Text);
                             olrHead.OperationalStatus = new ObjectReference();
                             var opstaus = vm.OperationalStatus.Where(ct => ct.Text == "Indent Received");
                             foreach (var c in opstaus)
@@ -317,9 +319,12 @@ namespace Booking_Delivery_App.View
                             {
                                 IndentCharge lrCharges = new IndentCharge();
 
-                                lrCharges.ChargeHead = new ObjectReference();
-                                lrCharges.ChargeBusinessProcess = new ObjectReference();
-                                lrCharges.BusinessProcessOwner = new ObjectReference();
+                                lrCharges.RowId = i.RowId;
+                                lrCharges.Amount = i.Amount;
+                                lrCharges.ChargeCode = i.ChargeCode;
+                                lrCharges.ChargeHead = i.ChargeHead;
+                                lrCharges.ChargeBusinessProcess = i.ChargeBusinessProcess;
+                                lrCharges.BusinessProcessOwner = i.BusinessProcessOwner;
                                 lrCharges.DataState = new DataState();
                                 if (i.DataState.DBAction > 1)
                                 {
@@ -553,9 +558,12 @@ namespace Booking_Delivery_App.View
                             {
                                 IndentCharge lrCharges = new IndentCharge();
 
-                                lrCharges.ChargeHead = new ObjectReference();
-                                lrCharges.ChargeBusinessProcess = new ObjectReference();
-                                lrCharges.BusinessProcessOwner = new ObjectReference();
+                                lrCharges.RowId = i.RowId;
+                                lrCharges.Amount = i.Amount;
+                                lrCharges.ChargeCode = i.ChargeCode;
+                                lrCharges.ChargeHead = i.ChargeHead;
+                                lrCharges.ChargeBusinessProcess = i.ChargeBusinessProcess;
+                                lrCharges.BusinessProcessOwner = i.BusinessProcessOwner;
                                 lrCharges.DataState = new DataState();
                                 if (i.DataState.DBAction > 1)
                                 {
@@ -746,9 +754,12 @@ namespace Booking_Delivery_App.View
                             {
                                 IndentCharge lrCharges = new IndentCharge();
 
-                                lrCharges.ChargeHead = new ObjectReference();
-                                lrCharges.ChargeBusinessProcess = new ObjectReference();
-                                lrCharges.BusinessProcessOwner = new ObjectReference();
+                                lrCharges.RowId = i.RowId;
+                                lrCharges.Amount = i.Amount;
+                                lrCharges.ChargeCode = i.ChargeCode;
+                                lrCharges.ChargeHead = i.ChargeHead;
+                                lrCharges.ChargeBusinessProcess = i.ChargeBusinessProcess;
+                                lrCharges.BusinessProcessOwner = i.BusinessProcessOwner;
                                 lrCharges.DataState = new DataState();
                                 if (i.DataState.DBAction > 1)
                                 {

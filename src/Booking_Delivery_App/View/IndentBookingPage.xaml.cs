@@ -225,8 +225,8 @@ namespace Booking_Delivery_App.View
                     if (App.SaveLREntry != null)
                     {
                         GCNo.Text = App.SaveLREntry.NextGcIdHint;
-                        olrHead.RowId = int.Parse(App.SaveLREntry.SavedRowId);
                     }
+                    else GCNo.Text = App.seedData.GcId.NextGcIdHint;
 
                     var jsonString1 = JsonConvert.SerializeObject(_olrentry);
                     var _newLrDetails = JsonConvert.DeserializeObject<LrEntryEntity>(jsonString1);

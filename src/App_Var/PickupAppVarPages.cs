@@ -6,9 +6,8 @@ namespace Booking_Delivery_App.View
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickupPage : TabbedPage
     {
-        public PickupPage()
+        public PickupPage() : this(null)
         {
-            InitializeComponent();
             
         }
     }

@@ -30,7 +30,7 @@ namespace Booking_Delivery_App.View
             {
                 base.OnAppearing();
                 PickupReqListData readmodel = (PickupReqListData)this.BindingContext;
-                readmodel.GetOpenList();
+                if (Title == "Close List") readmodel.GetCloseList(); else readmodel.GetOpenList();
             }
 
         async void PickupOpenList_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -52,6 +52,7 @@ namespace Booking_Delivery_App.View
                 PickupReqListData readmodel = (PickupReqListData)this.BindingContext;
                 readmodel.GetCloseList();
             }
+            else ((PickupReqListData)this.BindingContext).GetOpenList();
         }
         async void New_Clicked(object sender, EventArgs e)
         {

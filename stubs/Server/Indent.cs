@@ -23,7 +23,8 @@ namespace Server
                 var by = r["Created_by"];
                 var rows = s.Rows("Pickups").Where(p => Text(p, "Status") == r["Type"] && (string.IsNullOrEmpty(by) || S(p, "Created_by") == by))
                     .OrderByDescending(p => L(p, "Row_id")).Select(p => (JObject)p.DeepClone()).ToList();
-                foreach (var p in rows) p["Totalcount"] = rows.Count;
+                // Type carries the status as the request form saves it (PickupViewModel reads it as the code)
+                foreach (var p in rows) { p["Totalcount"] = rows.Count; p["Type"] = Code(p, "Status") == "268435759" ? "268435472" : "268435473"; }
                 return new JArray(rows);
             });
             a.B("SavePickupRequest", r =>

@@ -19,7 +19,7 @@ namespace Booking_Delivery_App.View
             BindingContext = new PickupViewModel(this.Navigation, pickupRequest);
 
             PickupViewModel rec = this.BindingContext as PickupViewModel;
-            statusType.SelectedItem = rec.SatatusType.Where(x => x.Text == "Open").FirstOrDefault();
+            statusType.SelectedItem = rec.SatatusType.Where(x => x.Text == (rec.selectedType?.Text ?? "Open")).FirstOrDefault();
         }
 
         async void PickupSubmit_Clicked(object sender, EventArgs e)

@@ -27,7 +27,7 @@ namespace Booking_Delivery_App.View
         {
             if (!string.IsNullOrWhiteSpace(SearchText.Text))
             {
-                if (App.Login.UserType == "CUSTOMER")
+                if (App.Login?.UserType == "CUSTOMER")
                 {
                     GetUserData(SearchText.Text);
                 }

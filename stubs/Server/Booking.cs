@@ -110,6 +110,7 @@ namespace Server
             if (lr != null && S(lr, "Kind") != kind)
             {
                 if (indent) return Fail("Entry " + S(H(lr), "LrId") + " is not an indent");
+                if (Text(H(lr), "OperationalStatus") == "Booking") return Fail("Indent " + S(H(lr), "LrId") + " is already booked");
                 // an indent turned into a consignment note ("Generate CN"): a new LR, the indent goes to "Booking"
                 fromIndent = lr;
                 h["IndentRowId"] = H(lr)["RowId"];

@@ -221,7 +221,7 @@ namespace Booking_Delivery_App.View
                                         sumItemActualWeight += (double)i.ItemActualWeight;
                                     }
                                     sumInvoiceAmount += (double)i.InvoiceAmount;
-                                    histList.Add(i.InvoiceNo.ToString());
+                                    histList.Add(i.InvoiceNo?.ToString());
                                     olrDetail.Add(lrDetail);
                                 }
                                 olrHead.InvoiceNumber = string.Join(",", histList);

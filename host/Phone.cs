@@ -33,6 +33,8 @@ namespace Host
             UiLoop.Install();
             Forms.Init(typeof(Platform.Hud).Assembly);
             var phone = new Phone { ui = SynchronizationContext.Current };
+            // a new phone has its own local database (App keeps the open one in a static)
+            typeof(App).GetField("database", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
             phone.App = new App();
             phone.Settle();
             return phone;

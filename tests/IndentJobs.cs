@@ -64,7 +64,9 @@ namespace Tests
         public void J15_each_new_indent_gets_its_own_number_and_keeps_what_was_typed()
         {
             SignIn("customer", "cust123");
-            Do("tap IndentBookingEntry");
+            Assert.Contains("Please Select Consignee!!", Do("tap IndentBookingEntry", "tap BtnNewLrEntry", "tap Pickup Done"));
+            Assert.Contains("Please Add Items", Do("answer Ok", "type Consignee Patil", "suggest Consignee 1", "tap Pickup Done"));
+            Do("answer Okay", "back");
             Assert.Contains("GC No-IN000003 Saved", Do(NewIndent("Sharma", "Patil", "Hadap", "2500")));
             Do("answer Ok");
             Assert.Contains("GC No-IN000004 Saved", Do(NewIndent("Kulkarni", "Deshmukh", "Butib", "1800")));
@@ -120,7 +122,9 @@ namespace Tests
             SignIn("customer", "cust123");
             var open = Do("tap PickUpRequest");
             Assert.Contains("list PickupOpenList (1 rows)", open);
-            Do("tap New Pickup Request", "type Consignee Deshmukh Textiles", "type DelLocation Butibori, Nagpur", "type Qty 8", "type Remark Ready after 4 pm");
+            // a request without consignee is refused and the form stays
+            Assert.Contains("Failed to Save", Do("tap New Pickup Request", "tap Save Pickup Request", "answer Okay"));
+            Do("answer Ok", "type Consignee Deshmukh Textiles", "type DelLocation Butibori, Nagpur", "type Qty 8", "type Remark Ready after 4 pm");
             open = Do("tap Save Pickup Request");
             Assert.Contains("1.  No. 3 | Quantity - 8 |  Consignee -Deshmukh Textiles |  Del.Location -Butibori, Nagpur", open);
             Assert.Contains("Count :2", open);

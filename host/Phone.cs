@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xamarin.Forms;
@@ -33,12 +34,16 @@ namespace Host
             UiLoop.Install();
             Forms.Init(typeof(Platform.Hud).Assembly);
             var phone = new Phone { ui = SynchronizationContext.Current };
-            // a new phone has its own local database (App keeps the open one in a static)
-            typeof(App).GetField("database", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
+            // a started phone is a new process: App's statics (session, selections, the open database) as before any App ran
+            var statics = typeof(App).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly);
+            if (fresh == null) fresh = statics.ToDictionary(f => f, f => f.GetValue(null));
+            else foreach (var f in fresh) f.Key.SetValue(null, f.Value is IList list ? Activator.CreateInstance(list.GetType()) : f.Value);
             phone.App = new App();
             phone.Settle();
             return phone;
         }
+
+        static Dictionary<FieldInfo, object> fresh;
 
         public List<string> Errors { get; } = new List<string>();
 

@@ -1,11 +1,8 @@
 // J15-J17: indent booking (class PickupPage), customers' pickup requests, LR tracking.
-using Booking_Delivery_App.Model;
-using Booking_Delivery_App.View;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace Tests
@@ -167,10 +164,8 @@ namespace Tests
             Assert.Contains("| PUNE | Delivered to R. Joshi | Ramesh Patil | POD 1", track);
             Assert.Contains("(0 rows)", Do("tap MyButton#2"));
 
-            // the reports hub (AllReports) opens the delivery report so; its rows open tracking with the LR filled in
-            Do("menu WebTrans", "pick BranchPicker PUNE", "tap BtnContinue");
-            Phone.CurrentPage.Navigation.PushAsync(new DeliveryReport(new ReportData { Type = "DeliveryReport" }));
-            UiLoop.RunUntilIdle();
+            // a delivery report row opens tracking with the LR filled in
+            Do("menu WebTrans", "pick BranchPicker PUNE", "tap BtnContinue", "tap Reports", "tap Deliveryreport");
             Assert.Contains("Entry SearchText: \"DM000102\"", Do("item DeliveryReportList 1"));
             Assert.Contains("Delivered to R. Joshi", Do("tap Track"));
         }

@@ -25,8 +25,6 @@ namespace Host
         // server: the company's registration server; dataDir: where the phone keeps its preferences and database
         public static Phone Start(string server, string dataDir)
         {
-            // a new phone process: no site, department, branch or year chosen until the app reads them from the saved data
-            App.SelectedCompany = null; App.SelectedDepartment = null; App.SelectedBranch = null; App.SelectedFinYear = null;
             if (server != null) Constants.serviceURL = server.EndsWith("/") ? server : server + "/";
             if (dataDir != null)
             {

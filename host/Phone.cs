@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xamarin.Forms;
@@ -31,18 +32,21 @@ namespace Host
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.GetFullPath(dataDir));
             }
             UiLoop.Install();
-            // a new phone process: App's statics (session, seed data, last save, local database) start empty, the database in this phone's folder
-            foreach (var f in typeof(App).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .Where(f => f.Name.EndsWith("k__BackingField") || f.Name == "database"))
-                f.SetValue(null, null);
             Forms.Init(typeof(Platform.Hud).Assembly);
             var phone = new Phone { ui = SynchronizationContext.Current };
+            // a started phone is a new process: App's statics (session, selections, the open database) as before any App ran
+            var statics = typeof(App).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly);
+            if (fresh == null) fresh = statics.ToDictionary(f => f, f => f.GetValue(null));
+            else foreach (var f in fresh) f.Key.SetValue(null, f.Value is IList list ? Activator.CreateInstance(list.GetType()) : f.Value);
             phone.App = new App();
             phone.Settle();
             return phone;
         }
 
+        static Dictionary<FieldInfo, object> fresh;
+
         public List<string> Errors { get; } = new List<string>();
+        int urisShown = Device.OpenedUris.Count;
 
         // the phone's UI thread: the user's actions run on it, whichever thread passes them on
         SynchronizationContext ui;
@@ -186,7 +190,7 @@ namespace Host
             if (named.Count > 0) return named[0];
             int n = 1;
             string name = key;
-            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out var k)) { n = k; name = key.Substring(0, key.LastIndexOf(' ')); }
+            if (key.Contains(' ') && int.TryParse(key.Substring(key.LastIndexOf(' ') + 1), out int index)) { n = index; name = key.Substring(0, key.LastIndexOf(' ')); }
             named = all.Where(e => e.StyleId == name).ToList();
             if (named.Count >= n) return named[n - 1];
             return all.FirstOrDefault(e => e is MenuItem m && m.Text == key || e is Button b && b.Text == key)
@@ -237,9 +241,7 @@ namespace Host
         static string Display(Picker picker, object item) =>
             picker.ItemDisplayBinding is Binding b && !string.IsNullOrEmpty(b.Path) && b.Path != "." ? Value(item, b.Path)?.ToString() : item?.ToString();
 
-        int urisShown = Device.OpenedUris.Count;
-
-        // what the phone shows: page title, named controls, tiles, list rows, toolbar, open alerts, URIs opened since the last screen
+        // what the phone shows: page title, named controls, tiles, list rows, toolbar, open alerts
         public string Screen()
         {
             var page = CurrentPage;
@@ -252,13 +254,9 @@ namespace Host
                 string line = Describe(e, NameOf(e));
                 if (line != null) sb.AppendLine("  " + line);
             }
+            foreach (var u in Device.OpenedUris.Skip(urisShown).ToList()) sb.AppendLine("  opened: " + u); urisShown = Device.OpenedUris.Count;
             foreach (var p in Prompt.Open)
                 sb.AppendLine("  ! " + p.Kind + ": " + p.Title + (p.Message != null ? " - " + p.Message : "") + " [" + string.Join(" / ", p.Buttons) + "]");
-            lock (Device.OpenedUris)
-            {
-                foreach (var uri in Device.OpenedUris.Skip(urisShown)) sb.AppendLine("  opened: " + uri);
-                urisShown = Device.OpenedUris.Count;
-            }
             foreach (var err in Errors) sb.AppendLine("  !! " + err);
             Errors.Clear();
             return sb.ToString();
@@ -272,6 +270,10 @@ namespace Host
                 case ListView list:
                     var rows = list.TemplatedItems.Select((c, i) => "    " + (i + 1) + ". " + string.Join(" | ", Texts(c))).ToList();
                     return "list " + name + " (" + rows.Count + " rows)" + (rows.Count > 0 ? "\n" + string.Join("\n", rows) : "");
+                case ItemsView items:
+                    return "list " + name + " (" + items.TemplatedItems.Count + " rows)" + string.Concat(items.TemplatedItems.Select((v, i) => "\n    " + (i + 1) + ". " + string.Join(" | ", Texts(v))));
+                case Microcharts.Forms.ChartView chart:
+                    return "Chart " + name + ": " + string.Join("  ", chart.Chart?.Entries?.Select(x => x.Label + " " + x.Value + " (" + x.ValueLabel + ")") ?? new string[0]);
             }
             if (e.Parent is ViewCell || Ancestors(e).Any(a => a is ViewCell)) return null;
             switch (e)
@@ -296,7 +298,7 @@ namespace Host
         static string LabelText(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
         static IEnumerable<string> Texts(Element root) =>
-            Elements(root).Select(e => e is Label l ? LabelText(l) : e is Button b ? "[" + b.Text + "]" : null).Where(s => !string.IsNullOrEmpty(s));
+            Elements(root).Select(e => e is Label l ? LabelText(l) : e is Button b ? "[" + b.Text + "]" : e is CheckBox c ? (c.IsChecked ? "[x]" : "[ ]") : e is InputView iv ? iv.Text : null).Where(s => !string.IsNullOrEmpty(s));
 
         static string FirstWord(string s) => s.Split(' ')[0];
         static string AfterFirstWord(string s) => s.Contains(' ') ? s.Substring(s.IndexOf(' ') + 1) : "";

@@ -1,5 +1,5 @@
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Model.IndentEntity;
+using static Booking_Delivery_App.Model.IndentEntity;
 using Booking_Delivery_App.Services;
 using Booking_Delivery_App.ViewModel;
 using Microcharts;
@@ -103,6 +103,7 @@ namespace Booking_Delivery_App.View
                 Listdata = JsonConvert.DeserializeObject<List<ChartData>>(data.dataOutPacket[0]);
                 ChartViewModel vm = this.BindingContext as ChartViewModel;
                 vm.Dashboarddata = Listdata;
+                Datalist.ItemsSource = Listdata;
             }
             foreach (var chartData in Listdata)
             {

@@ -225,6 +225,7 @@ namespace Booking_Delivery_App.View
 
 		private async void btnSave_Clicked(object sender, EventArgs e)
 		{
+			MasterAccount.VehicleType = (BindingContext as LrDetailViewModel).selectedVehicleType ?? MasterAccount.VehicleType;
 			if (ValidateInput())
 			{
 				if (btnSave.Text == "Save")

@@ -53,6 +53,7 @@ namespace Tests
 
         public void Dispose()
         {
+            Xamarin.Forms.Internals.UiLoop.RunUntilIdle(); // what the test's last action started ends before the next test
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             server.StopAsync().GetAwaiter().GetResult();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }

@@ -116,8 +116,9 @@ namespace Host
                     list.SendItemTapped(Items(list.ItemsSource)[int.Parse(text) - 1]);
                     break;
                 case "scroll":
-                    var items = Items(((ListView)Find(rest)).ItemsSource);
-                    if (items.Count > 0) ((ListView)Find(rest)).SendItemAppearing(items[items.Count - 1]);
+                    var scrolled = (ListView)Find(rest);
+                    var items = Items(scrolled.ItemsSource);
+                    if (items.Count > 0) scrolled.SendItemAppearing(items[items.Count - 1]);
                     break;
                 case "refresh": ((ListView)Find(rest)).SendRefresh(); break;
                 case "suggest":
@@ -186,7 +187,7 @@ namespace Host
         Element FindTappable(string key)
         {
             var all = Elements(CurrentPage).ToList();
-            var named = all.Where(e => NameOf(e) == key).ToList();
+            var named = Named().Where(x => x.name == key).Select(x => x.e).ToList();
             if (named.Count > 0) return named[0];
             int n = 1;
             string name = key;
@@ -204,14 +205,19 @@ namespace Host
             int at = name.LastIndexOf(':');
             if (at > 0 && int.TryParse(name.Substring(at + 1), out var n))
                 return Elements(CurrentPage).Where(e => e.StyleId == name.Substring(0, at)).Skip(n - 1).FirstOrDefault() ?? throw new InvalidOperationException("no element " + name);
-            return Elements(CurrentPage).FirstOrDefault(e => NameOf(e) == name) ?? throw new InvalidOperationException("no element " + name);
+            return Named().FirstOrDefault(x => x.name == name).e ?? throw new InvalidOperationException("no element " + name);
         }
 
-        string NameOf(Element e)
+        // the visible elements of the current page with their names: the x:Name, else Kind#n (n-th unnamed of that kind)
+        IEnumerable<(Element e, string name)> Named()
         {
-            if (e.StyleId != null) return e.StyleId;
-            var same = Elements(CurrentPage).Where(x => x.StyleId == null && x.GetType() == e.GetType()).ToList();
-            return e.GetType().Name + "#" + (same.IndexOf(e) + 1);
+            var counts = new Dictionary<Type, int>();
+            foreach (var e in Elements(CurrentPage))
+            {
+                if (e.StyleId != null) { yield return (e, e.StyleId); continue; }
+                counts[e.GetType()] = counts.TryGetValue(e.GetType(), out int c) ? c + 1 : 1;
+                yield return (e, e.GetType().Name + "#" + counts[e.GetType()]);
+            }
         }
 
         static IEnumerable<Element> Ancestors(Element e)
@@ -249,9 +255,9 @@ namespace Host
             sb.AppendLine("== " + (page.Title ?? "") + " [" + page.GetType().Name + "]" + (page.Parent is TabbedPage t ? " tab of " + t.GetType().Name : ""));
             if (Ancestors(page).OfType<TabbedPage>().FirstOrDefault() is TabbedPage tabbed)
                 sb.AppendLine("  tabs: " + string.Join(" | ", tabbed.Children.Select(c => c == tabbed.CurrentPage ? "*" + c.Title : c.Title)));
-            foreach (var e in Elements(page))
+            foreach (var (e, name) in Named())
             {
-                string line = Describe(e, NameOf(e));
+                string line = Describe(e, name);
                 if (line != null) sb.AppendLine("  " + line);
             }
             foreach (var u in Device.OpenedUris.Skip(urisShown).ToList()) sb.AppendLine("  opened: " + u); urisShown = Device.OpenedUris.Count;
@@ -279,7 +285,7 @@ namespace Host
             switch (e)
             {
                 case Label l when e.StyleId != null: return "Label " + name + ": " + LabelText(l);
-                case Button b: return "Button " + (name ?? "") + " [" + b.Text + "]" + (b.IsEnabled ? "" : " (disabled)");
+                case Button b: return "Button " + name + " [" + b.Text + "]" + (b.IsEnabled ? "" : " (disabled)");
                 case AutoSuggestBox s:
                     var sugg = Items(s.ItemsSource).Select((i, n) => (n + 1) + ". " + (s.DisplayMemberPath != null ? Value(i, s.DisplayMemberPath) : i)).ToList();
                     return "Suggest " + name + ": \"" + s.Text + "\"" + (sugg.Count > 0 ? "  suggestions: " + string.Join("  ", sugg) : "");
@@ -288,9 +294,9 @@ namespace Host
                 case DatePicker d: return "Date " + name + ": " + d.Date.ToString("yyyy-MM-dd");
                 case Switch sw: return "Switch " + name + ": " + (sw.IsToggled ? "on" : "off");
                 case CheckBox c: return "Check " + name + ": " + (c.IsChecked ? "[x]" : "[ ]");
-                case RadioButton r: return "Radio " + (name ?? "") + ": " + (r.IsChecked ? "(o) " : "( ) ") + r.Content;
+                case RadioButton r: return "Radio " + name + ": " + (r.IsChecked ? "(o) " : "( ) ") + r.Content;
                 case View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
-                    return "Tile " + (name ?? "") + " [" + string.Join(" ", Texts(v)) + "]";
+                    return "Tile " + name + " [" + string.Join(" ", Texts(v)) + "]";
             }
             return null;
         }

@@ -22,6 +22,17 @@ namespace Tests
         }
 
         [Fact]
+        public void J1_a_restart_resumes_only_a_finished_session_of_the_last_user()
+        {
+            Do("type txtClientcode DEMO", "tap btnAdd", "type txtUsername customer", "type txtPassword cust123", "tap btnsignin");
+            Restart();
+            Assert.Contains("[WebTransPage]", Phone.Screen());
+            Do("tap BtnContinue", "menu Logout", "tap DriverLogin", "type txtdriverMobile 9876500001", "tap btnloginin");
+            Restart();
+            Assert.Contains("[LoginPage]", Phone.Screen());
+        }
+
+        [Fact]
         public void J2_registration_checks_the_client_code()
         {
             Assert.Contains("Provide Client Code", Do("tap btnAdd"));
@@ -47,11 +58,12 @@ namespace Tests
         {
             Do("type txtClientcode DEMO", "tap btnAdd", "tap DriverLogin", "type txtdriverMobile 9999999999");
             Assert.Contains("Mobile No is not registered", Do("tap btnloginin"));
-            Do("answer Okay", "type txtdriverMobile 9876500001");
+            Do("answer Okay", "type txtdriverMobile 9876500001", "tap Switch#1");
             Assert.Contains("[HomePage]", Do("tap btnloginin"));
             var menu = Do("tap Menu");
             Assert.Contains("Delivery Entries", menu);
             Assert.DoesNotContain("WebTrans", menu);
+            Assert.Contains("txtdriverMobile: \"9876500001\"", Do("menu Logout", "tap DriverLogin"));
         }
 
         [Fact]

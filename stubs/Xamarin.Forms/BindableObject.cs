@@ -144,9 +144,9 @@ namespace Xamarin.Forms
         {
             var now = GetValue(p);
             if (Equals(old, now)) return;
+            if (!fromBinding) s.Binding?.TargetChanged();
             p.Changed?.Invoke(this, old, now);
             OnPropertyChanged(p.PropertyName);
-            if (!fromBinding) s.Binding?.TargetChanged();
         }
 
         internal void SetFromBinding(BindableProperty p, object value) => SetAt(p, value, LLocal, true);

@@ -90,6 +90,8 @@ namespace Booking_Delivery_App.View
             Preferences.Set("FinYears", JsonConvert.SerializeObject(FinYearPicker.ItemsSource));
             Preferences.Set("SelectedFinYearName", finYear.Name);
             Preferences.Set("SelectedFinYearId", finYear.Id);
+            Preferences.Set("PartyNameRowId", App.Login.PartyNameRowId);
+            Preferences.Set("PartyBranch", App.Login.PartyBranch);
             Application.Current.MainPage = new MainPage();
         }
     }

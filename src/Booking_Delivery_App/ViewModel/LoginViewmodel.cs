@@ -83,8 +83,6 @@ namespace Booking_Delivery_App.ViewModel
             Preferences.Set("Password", RememberMe ? Password : "");
             Preferences.Set("LoginType", login.UserType);
             Preferences.Set("UserId", login.Id);
-            Preferences.Set("PartyNameRowId", login.PartyNameRowId);
-            Preferences.Set("PartyBranch", login.PartyBranch);
             await new RestService().GetUserRole(login);
             DependencyService.Get<IHud>().Dismiss();
             Application.Current.MainPage = new NavigationPage(new WebTransPage());
@@ -107,6 +105,7 @@ namespace Booking_Delivery_App.ViewModel
             }
             login.Password = "DriverLogin";
             Preferences.Set("UserId", login.Id);
+            Preferences.Set("Username", "");
             await new RestService().GetUserRole(login);
             DependencyService.Get<IHud>().Dismiss();
             Application.Current.MainPage = new MainPage();

@@ -114,13 +114,14 @@ namespace Tests
 
             // edit: the item's qty, one more item, a dearer freight
             var edit = Do(new[] { "item LRList 1", "tab Lr Detail", "item GCList 1", "type Qty 7", "tap AddItem", "answer Okay" }
-                .Concat(Item(3, 30, "INV-9002", 5000).Skip(1)).Concat(new[] { "tab Charges", "type lblcharge:1 3000", "tap Update LR Entry" }).ToArray());
+                .Concat(Item(3, 30, "INV-9002", 5000).Skip(1)).Concat(new[] { "tab GC Detail", "type BillingPartyGst 27AAAPM1234C1Z5", "tab Charges", "type lblcharge:1 3000", "tap Update LR Entry" }).ToArray());
             Assert.Contains("GC No-DM000108 Updated Sucessfully!", edit);
             var lr = Stored("DM000108");
             h = (JObject)lr["lrHead"];
             Assert.Equal(new object[] { 10.0, 150.0, 20000.0, 3100.0, "INV-9001,INV-9002", "Mehta Electronics" },
                 new object[] { (double)h["TotalQty"], (double)h["TotalWeight"], (double)h["InvoiceValue"], (double)h["GrandTotal"], (string)h["InvoiceNumber"], (string)h["BillingParty"]["Text"] });
             Assert.Equal(new[] { 7.0, 3.0 }, lr["lrDetails"].Select(d => (double)d["ItemQty"]));
+            Assert.Equal("27AAAPM1234C1Z5", (string)h["BillingPartyGstNo"]);
             Assert.Equal(2, lr["lrCharges"].Count());
             var reopened = Do("answer Ok", "item LRList 1");
             Assert.Contains("toolbar [Update LR Entry]", reopened);
@@ -134,7 +135,7 @@ namespace Tests
             Assert.Contains("Please Select Consignor!!", Do("tap BookingEntry", "tap BtnNewLrEntry", "tap Save Lr Entry"));
             Assert.Contains("Please Select Consignee!!", Do("answer Ok", "type Consignor Sha", "suggest Consignor 1", "tap Save Lr Entry"));
             Assert.Contains("Please Select GC Payable by!!", Do("answer Ok", "type Consignee Pat", "suggest Consignee 1", "tap Save Lr Entry"));
-            Assert.Contains("Please Add Items", Do("answer Ok", "pick GCPayableBy Consignee", "tap Save Lr Entry"));
+            Assert.Contains("Please Add Items", Do("answer Ok", "pick GCPayableBy Consignee", "type BillingPartyGst 27AADCP5566R1Z2", "tap Save Lr Entry"));
             Assert.Contains("Picker PayType: To Pay", Do("answer Okay"));
             Do(Item(2, 50, "A-1", 700).Concat(Item(3, 60, "A-2", 800)).ToArray());
             Assert.Contains("Saved Sucessfully!", Do("tap Save Lr Entry"));
@@ -143,6 +144,10 @@ namespace Tests
             Assert.Equal(new object[] { 5.0, 110.0, 1500.0, "A-1,A-2", "Patil Agro Industries", 0.0 },
                 new object[] { (double)h["TotalQty"], (double)h["TotalWeight"], (double)h["InvoiceValue"], (string)h["InvoiceNumber"], (string)h["BillingParty"]["Text"], (double)h["GrandTotal"] });
             Assert.Equal("FREIGHT", (string)lr["lrCharges"].Single()["ChargeHead"]["Text"]);
+            Assert.Equal("27AADCP5566R1Z2", (string)h["BillingPartyGstNo"]);
+            var reopened = Do("answer Ok", "item LRList 1");
+            Assert.DoesNotContain("Picker VehicleType: CONTAINER", reopened);
+            Assert.DoesNotContain("Picker TransportMode: AIR", reopened);
         }
 
         public class ManualNumbers : AppFixture
@@ -180,13 +185,16 @@ namespace Tests
             var added = Do("answer Ok", "type InvoiceAmount 900", "tap AddItem");
             Assert.Contains("Data successfully saved!!", added);
             Assert.Contains("1. Item Type | ANY | Packing Type | Cartons | Item Qty | 5 | InVoice No | INV-1 | Invoice Value | 900", added);
-            var form = Do("answer Okay", "item GCList 1");
+            Do("answer Okay", "tab GC Detail");
+            Assert.Contains("list GCList (2 rows)", Do(Item(3, 30, "INV-2", 400)));
+            var form = Do("item GCList 1");
             Assert.Contains("== Edit Item", form);
             Assert.Contains("ChargedWeight: \"120\"", form);
             var edited = Do("pick Itemtype Medicine", "pick Packingtype Bags", "type Qty 8", "type InvoiceAmount 1200", "tap AddItem");
             Assert.Contains("Data successfully updated!!", edited);
             Assert.Contains("1. Item Type | Medicine | Packing Type | Bags | Item Qty | 8 | InVoice No | INV-1 | Invoice Value | 1200", edited);
-            Assert.Contains("list GCList (1 rows)", edited);
+            Assert.Contains("list GCList (2 rows)", edited);
+            Assert.Contains("InVoice No | INV-9 |", Do("answer Okay", "item GCList 2", "type InvoiceNo INV-9", "tap AddItem"));
         }
 
         [Fact]

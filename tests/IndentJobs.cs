@@ -45,13 +45,19 @@ namespace Tests
             Assert.Contains("Entry Freight: \"2500\"", form);
             Assert.Contains("Picker VehicleType: TATA ACE", form);
             Assert.Contains("toolbar [Update LR Entry]", form);
+            Do("tap btnAdd", "type Qty 2", "type Weight 40", "type ChargedWeight 40", "type InvoiceAmount 600", "tap AddItem", "answer Okay");
+            Assert.Contains("GC No-IN000003 Updated Sucessfully!", Do("tap Update LR Entry"));
+            Assert.Equal(2, Stored(2003)["lrDetails"].Count());
 
-            Assert.Contains("GC No-IN000003 Saved Sucessfully!", Do("tap Accept"));
+            Assert.Contains("GC No-IN000003 Saved Sucessfully!", Do("answer Ok", "item LRList 1", "tap Accept"));
             Assert.Contains("[Approved]", Do("answer Ok"));
             var lr = Do("item LRList 1", "tap Generate");
             Assert.Contains("[LrDetailPage]", lr);
             Assert.Contains("Suggest Consignee: \"Patil Agro Industries\"", lr);
             Assert.Contains("GC No-DM000108 Saved Sucessfully!", Do("tap Save Lr Entry"));
+            var booked = Stored(2004);
+            Assert.Equal(new[] { "Andheri East", "Surface" }, new[] { "CollectionArea", "TransportMode" }.Select(k => (string)booked["lrHead"][k]["Text"]));
+            Assert.Equal(2, booked["lrDetails"].Count());
             Assert.Contains("IN000003 | CreatedDate - ", Do("answer Ok", "back"));
             Assert.Contains("Patil Agro Industries | [Booking]", Phone.Screen());
             Assert.Empty(Phone.Errors);

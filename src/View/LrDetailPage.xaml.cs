@@ -590,6 +590,7 @@ namespace Booking_Delivery_App.View
         private void AddItem_Clicked(object sender, EventArgs e)
         {
             App.LrEntryEntity = lrdetails;
+            App.IndentLrEntryEntity = null;
             Navigation.PushAsync(new GCItemsDetailPage(null));
         }
         private void ItemList_ItemTapped(object sender, ItemTappedEventArgs e)

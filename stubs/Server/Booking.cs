@@ -88,7 +88,8 @@ namespace Server
             return Page(rows, r.N("PageNo"));
         }
 
-        // ---- InvokeApi 11/2, 3/2: the graph as saved; every reference of the head is an object, unset ones {Code:"-1"} ----
+        // ---- InvokeApi 11/2, 3/2: the graph as saved; every reference of the head is an object, unset ones {Code:"-1"},
+        // but for the optional vehicle type and transport mode, which the LR and indent pages take as unset only when null ----
         static readonly string[] Refs = ("FranchiseAgent ChallanId UserCreated CollectionType Consignor Consignee BillingParty FromBranch ToBranch DeliveryArea "
             + "CollectionArea CreatedByBranch ChargeTmpl TaxTmpl VehicleType DeliveryType OperationalStatus LrType CurrentBranch PaymentType CreatedForAccount "
             + "Route BillingStatus CreatedForBusDept CollectionStatus CollectionAddress DeliveryAddress LrState BillingStationBranch ServiceTaxPayableBy InsuranceBy "
@@ -99,6 +100,7 @@ namespace Server
             if (lr == null) return null;
             var h = (JObject)lr["lrHead"].DeepClone();
             foreach (var k in Refs.Where(k => G(h, k) is not JObject)) h[k] = Ref("-1", null);
+            foreach (var k in new[] { "VehicleType", "TransportMode" }.Where(k => !Has(Code(h, k)))) h[k] = null;
             return new JObject
             {
                 ["ReadOnly"] = false, ["LockedByUserId"] = null, ["CargoData"] = null, ["Issaved"] = true,

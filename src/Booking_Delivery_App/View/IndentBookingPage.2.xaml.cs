@@ -820,7 +820,7 @@ namespace Booking_Delivery_App.View
                             sumItemActualWeight += i.ItemActualWeight.Value;
                             sumInvoiceAmount += i.InvoiceAmount.Value;
 
-                            histList.Add(i.InvoiceNo.ToString());
+                            histList.Add(i.InvoiceNo?.ToString());
 
 
                             olrDetaildata.Add(lrDetaildata);

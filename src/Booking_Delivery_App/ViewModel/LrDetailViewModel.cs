@@ -1459,7 +1459,7 @@ namespace Booking_Delivery_App.ViewModel
             }
             else
             {
-                List<LrDetail> _olr = new List<LrDetail>();
+                List<LrDetail> _olr = ItemList?.ToList() ?? new List<LrDetail>();
                 List<IndentDetail> _Indent_olr = new List<IndentDetail>();
                 MessagingCenter.Unsubscribe<LrDetail>((object)this, "LrItem");
                 MessagingCenter.Subscribe<LrDetail>((object)this, "LrItem", (value) =>
@@ -1477,6 +1477,7 @@ namespace Booking_Delivery_App.ViewModel
                 {
                     _olr = JsonConvert.DeserializeObject<List<LrDetail>>(value);
                     _Indent_olr = JsonConvert.DeserializeObject<List<IndentDetail>>(value);
+                    App.Itemlistdata = _olr;
                     ItemList = new ObservableCollection<LrDetail>(_olr);
                     App.IndentItemlistdata = JsonConvert.DeserializeObject<List<IndentDetail>>(JsonConvert.SerializeObject(_Indent_olr));
                     IndentItemList = App.IndentItemlistdata;

@@ -80,6 +80,7 @@ namespace Booking_Delivery_App.View
                     olrHead.CollectionArea = new ObjectReference();
                     olrHead.CollectionArea = lrdetails.lrHead.CollectionArea;
                     BookingLocation.Text = lrdetails.lrHead.CollectionArea.Text;
+                    Selectedbookingloc = lrdetails.lrHead.CollectionArea;
                     olrHead.VehicleNo = new ObjectReference();
                     olrHead.VehicleNo = lrdetails.lrHead.VehicleNo;
                     VehicleNo.Text = lrdetails.lrHead.VehicleNo.Text;

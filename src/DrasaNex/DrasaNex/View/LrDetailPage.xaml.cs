@@ -72,6 +72,7 @@ namespace Booking_Delivery_App.View
                             }
                             olrHead.CreationDate = CreatedDate.Date;
                             olrHead.FranchiseRefNo = RefNo.Text;
+                            olrHead.BillingPartyGstNo = BillingPartyGst.Text;
                             if (Selectedbookingloc == null)
                             {
                                 olrHead.CollectionArea = new ObjectReference();
@@ -348,6 +349,7 @@ namespace Booking_Delivery_App.View
                             olrHead.LrId = GCNo.Text;
                             olrHead.CreationDate = CreatedDate.Date;
                             olrHead.FranchiseRefNo = RefNo.Text;
+                            olrHead.BillingPartyGstNo = BillingPartyGst.Text;
                             olrHead.EwayBillNumber = vm.EwayBillNumber;
                             if (vm.ChargeList != null)
                             {

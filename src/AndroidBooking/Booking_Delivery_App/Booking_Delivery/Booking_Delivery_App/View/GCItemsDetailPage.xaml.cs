@@ -264,7 +264,9 @@ namespace Booking_Delivery_App.View
                     var GCItemsPage = BindingContext as LrDetailViewModel;
                     itemDetail.DataState = new DataState();
                     itemDetail.DataState.DBAction = 2;
-                    if (App.LrEntryEntity != null)
+                    if (App.IndentLrEntryEntity != null)
+                        App.IndentItemlistdata.Add(JsonConvert.DeserializeObject<Model.IndentEntity.IndentDetail>(JsonConvert.SerializeObject(itemDetail)));
+                    else if (App.LrEntryEntity != null)
                         App.LrEntryEntity.lrDetails.Add(itemDetail);
                     else
                     {

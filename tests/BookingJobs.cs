@@ -230,7 +230,7 @@ namespace Tests
             var edit = Do("item LRList 2");
             Assert.Contains("Button btnSave [Update]", edit);
             Assert.Contains("Qty: \"12\"", edit);
-            Assert.Contains("Qty -15", Do("type Qty 15", "tap btnSave", "answer Ok"));
+            Assert.Contains("Qty -15", Do("tap StartQty", "answer 15", "tap btnSave", "answer Ok"));   // a later page's mic
             var lr = Stored("DM000108");
             Assert.Equal(new object[] { 15.0, "NASHIK", "InitialBooking" }, new object[] { (double)lr["lrHead"]["TotalQty"], (string)lr["lrHead"]["ToBranch"]["Text"], (string)lr["lrHead"]["OperationalStatus"]["Text"] });
             Assert.Equal("REGION_TO_BRANCHES", (string)lr["lrCharges"].Single()["ChargeHead"]["Text"]);

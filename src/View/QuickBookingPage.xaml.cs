@@ -123,6 +123,7 @@ namespace Booking_Delivery_App.View
 
         private void SpeechToTextFinalResultRecieved(string args)
         {
+            if (name == null) return;
             if (name.Equals(StartLrNo))
             {
                 LrNo.Text = args;

@@ -162,7 +162,8 @@ namespace Tests
             Assert.Contains("list TrackListView (5 rows)", track);
             Assert.Contains("| MUMBAI | Booked | admin | DM000102", track);
             Assert.Contains("| PUNE | Delivered to R. Joshi | Ramesh Patil | POD 1", track);
-            Assert.Contains("(0 rows)", Do("tap MyButton#2"));
+            Assert.Contains("No record found!", Do("type SearchText DM000555", "tap Track", "answer Okay"));
+            Assert.Contains("(0 rows)", Do("answer Ok", "tap MyButton#2"));
 
             // a delivery report row opens tracking with the LR filled in
             Do("menu WebTrans", "pick BranchPicker PUNE", "tap BtnContinue", "tap Reports", "tap Deliveryreport");

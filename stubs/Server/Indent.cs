@@ -48,7 +48,7 @@ namespace Server
             a.W("GetLrTrackingData", r =>
             {
                 var lr = s.LrByNo(r["LrId"]);
-                if (lr == null) return new JArray();
+                if (lr == null) return Fail("No LR " + r["LrId"]);
                 return new JArray(s.Rows("Events").Where(e => S(e, "Lr") == S(H(lr), "RowId")).Select(e => new JObject
                 {
                     ["IsTrack"] = true, ["TRANS_DATE"] = D(S(e, "Date"))?.ToString("dd/MM/yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture), ["TRANS_STATUS"] = e["Status"],

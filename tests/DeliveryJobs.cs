@@ -130,6 +130,7 @@ namespace Tests
             var from = DateTime.Today.AddMonths(-1).ToString("dd/MM/yyyy");
             Assert.Contains("opened: " + ServerUrl + "api/Reports/DeliveryPendingReport?FromDate=" + from + "&ToDate=" + DateTime.Today.ToString("dd/MM/yyyy"), after);
             Assert.Contains("PDF downloaded sucessfully!", after);
+            Assert.Contains("&Branch=2", after);
             Assert.Equal(HttpStatusCode.OK, Get(Device.OpenedUris.Last()).StatusCode);
         }
 

@@ -272,7 +272,7 @@ namespace Booking_Delivery_App.View
 				printUrl1 = printUrl1.Replace("[LoginUserName]", App.Login.Id.ToString());
 				if (printUrl1.Contains("[FromBranch]"))
 				{
-					printUrl1 = printUrl1.Replace("[FromBranch]", "1");
+					printUrl1 = printUrl1.Replace("[FromBranch]", App.SelectedBranch.Id.ToString());
 				}
 				Device.OpenUri(new System.Uri(printUrl1));
 				return true;

@@ -129,16 +129,16 @@ namespace Tests
         public void LHS_update_keeps_the_sheet_branch_vehicle_and_earlier_scans()
         {
             SignIn("admin", "admin123");
-            NewSheet("MH3", "NAG");
-            Do("tap btnLRScan", Scan("DM000104", 1, 8, 4), Scan("DM000104", 2, 8, 4), "back", "tap SaveLrEntry", "answer Ok", "answer Ok");
+            NewSheet("MH3", "PUN");
+            Do("tap btnLRScan", Scan("DM000104", 1, 8, 2), Scan("DM000104", 2, 8, 2), "back", "tap SaveLrEntry", "answer Ok", "answer Ok");
             var page = Do("item LRList 1");
             Assert.Contains("toolbar [Update]", page);
-            Assert.Contains("ToBranch: \"NAGPUR\"", page);
-            Do("tap btnLRScan", Scan("DM000104", 3, 8, 4));
+            Assert.Contains("ToBranch: \"PUNE\"", page);
+            Do("tap btnLRScan", Scan("DM000104", 3, 8, 2));
             Assert.Contains("Qty -8 | Scanned Qty -3 | Loading Status -Partial", Do("back"));
             Assert.Contains("LHS No-GD000003 saved with 1 LR(s)", Do("tap SaveLrEntry", "answer Ok"));
             var list = Do("answer Ok");
-            Assert.Contains("GDM No. GD000003 | Vehicle No. MH31GH3456 | To Branch -NAGPUR", list);
+            Assert.Contains("GDM No. GD000003 | Vehicle No. MH31GH3456 | To Branch -PUNE", list);
             Assert.Contains("toolbar [Count :3]", list);
             Assert.Contains("Scanned Qty -3", Do("item LRList 1"));
         }

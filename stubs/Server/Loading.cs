@@ -65,7 +65,6 @@ namespace Server
                 var row = (JObject)head.DeepClone();
                 row["GDMBranch_Code"] = head["To_Branch_Code"];
                 row["GDMBranch_Text"] = head["To_Branch_Text"];
-                if (Has(Code(h, "ToBranch"))) { row["To_Branch_Code"] = Code(h, "ToBranch"); row["To_Branch_Text"] = Text(h, "ToBranch"); }
                 row["Lr_RowIds"] = S(line, "LrRowid");
                 row["Lr_Id"] = line["Lrid"];
                 row["Qty"] = line["Qty"];

@@ -121,6 +121,7 @@ namespace Tests
             var list = Do("tap PettyCashApprover", "date txtFromDate " + Iso(-3), "tap LRSearch");
             Assert.Contains("list CashApproverList (1 rows)\n    1. Docket No. PC/MUM/0002", list);
             Assert.Contains("toolbar [Count :1]", list);
+            Assert.Contains("list CashApproverList (1 rows)", Do("scroll CashApproverList"));
             Assert.Contains("list PettyChargeList (3 rows)", Do("item CashApproverList 1"));
             Assert.Contains("Please enter Reject Reason...!!", Do("tap Reject"));
             Assert.Contains("PC/MUM/0002 is updated sucessfully!!", Do("answer Okay", "type RejectReason No bills", "tap Reject"));

@@ -43,7 +43,7 @@ namespace Booking_Delivery_App.View
         private void LRSearch_Clicked(object sender, EventArgs e)
         {
             
-            viewModel.PettyCashApproverList = new InfiniteScrollCollection<CashApprover>
+            bookingDataList = new InfiniteScrollCollection<CashApprover>
             {
                 OnLoadMore = async () =>
                 {

@@ -120,6 +120,15 @@ namespace Tests
         }
 
         [Fact]
+        public void J15_an_indent_after_an_LR_item_page_keeps_its_own_items()
+        {
+            SignIn("admin", "admin123");
+            Do("tap BookingEntry", "item LRList 1", "tab Lr Detail", "tap Add Item", "back", "back", "back", "tap IndentBookingEntry");
+            Assert.Contains("GC No-IN000003 Saved Sucessfully!", Do(NewIndent("Sharma", "Patil", "Hadap", "2500", true)));
+            Assert.Single(Stored(2003)["lrDetails"]);
+        }
+
+        [Fact]
         public void J16_pickup_request_saved_and_listed_open_then_closed()
         {
             SignIn("customer", "cust123");

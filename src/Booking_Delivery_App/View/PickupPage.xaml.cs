@@ -149,6 +149,7 @@ namespace Booking_Delivery_App.View
         private void btnAdd_Clicked(object sender, EventArgs e)
         {
             App.IndentLrEntryEntity = lrdetails;
+            App.LrEntryEntity = null;
             Navigation.PushAsync(new GCItemsDetailPage(null));
         }
     }

@@ -32,6 +32,7 @@ namespace Host
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.GetFullPath(dataDir));
             }
             UiLoop.Install();
+            Platform.Hud.Shown = null;
             Forms.Init(typeof(Platform.Hud).Assembly);
             var phone = new Phone { ui = SynchronizationContext.Current };
             // a started phone is a new process: App's statics (session, selections, the open database) as before any App ran
@@ -261,6 +262,7 @@ namespace Host
                 if (line != null) sb.AppendLine("  " + line);
             }
             foreach (var u in Device.OpenedUris.Skip(urisShown).ToList()) sb.AppendLine("  opened: " + u); urisShown = Device.OpenedUris.Count;
+            if (Platform.Hud.Shown != null) sb.AppendLine("  (overlay: " + Platform.Hud.Shown + ")");
             foreach (var p in Prompt.Open)
                 sb.AppendLine("  ! " + p.Kind + ": " + p.Title + (p.Message != null ? " - " + p.Message : "") + " [" + string.Join(" / ", p.Buttons) + "]");
             foreach (var err in Errors) sb.AppendLine("  !! " + err);

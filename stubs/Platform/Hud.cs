@@ -1,4 +1,5 @@
-// Stand-in for the phone's platform project: the loading overlay (IHud), shown as a line on the console.
+// Stand-in for the phone's platform project: the loading overlay (IHud), shown as a line on the console and kept in
+// Shown until it is dismissed (the host prints it with the page).
 using Booking_Delivery_App.Interfaces;
 using System;
 
@@ -8,10 +9,15 @@ namespace Platform
 {
     public class Hud : IHud
     {
-        public void Show(string message) => Console.WriteLine("  (" + message + ")");
+        // the overlay's message while it covers the page, null once dismissed
+        public static string Shown { get; set; }
 
-        public void Dismiss()
+        public void Show(string message)
         {
+            Shown = message;
+            Console.WriteLine("  (" + message + ")");
         }
+
+        public void Dismiss() => Shown = null;
     }
 }

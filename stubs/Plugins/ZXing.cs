@@ -17,10 +17,16 @@ namespace ZXing.Net.Mobile.Forms
 
     public class ZXingScannerPage : ContentPage
     {
+        // the camera reads codes from the page's start until the app sets this false
+        public bool IsScanning { get; set; } = true;
+
         public event ScanResultDelegate OnScanResult;
 
-        // Stand-in user action: the camera reads a code holding this text.
-        public void SendScanResult(string text) => OnScanResult?.Invoke(new Result(text, null, null, BarcodeFormat.QR_CODE));
+        // Stand-in user action: the camera reads a code holding this text (a stopped camera reads nothing).
+        public void SendScanResult(string text)
+        {
+            if (IsScanning) OnScanResult?.Invoke(new Result(text, null, null, BarcodeFormat.QR_CODE));
+        }
     }
 
     public class ZXingScannerView : View

@@ -181,6 +181,14 @@ namespace Host
         {
             var items = Items(picker.ItemsSource ?? (IEnumerable)picker.Items);
             int index = items.FindIndex(i => Display(picker, i) == text);
+            // a list the app fills from a background task (printer discovery) may not hold the item yet: the user waits
+            for (var until = DateTime.UtcNow.AddSeconds(10); index < 0 && !int.TryParse(text, out _) && DateTime.UtcNow < until; )
+            {
+                Thread.Sleep(10);
+                UiLoop.RunUntilIdle();
+                items = Items(picker.ItemsSource ?? (IEnumerable)picker.Items);
+                index = items.FindIndex(i => Display(picker, i) == text);
+            }
             picker.SelectedIndex = index >= 0 ? index : int.Parse(text) - 1;
         }
 

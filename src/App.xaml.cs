@@ -62,7 +62,7 @@ namespace Booking_Delivery_App
             Device.SetFlags(new string[] { "Shapes_Experimental", "Brush_Experimental", "Expander_Experimental", "SwipeView_Experimental", "RadioButton_Experimental" });
             var login = new Login();
             login.Username = Preferences.Get("Username", "");
-            login.Password = Preferences.Get("Password", "");
+            login.Password = SecureStorage.GetAsync("Password").Result;
             login.MobileNo = Preferences.Get("MobileNo", "");
             login.UserType = Preferences.Get("LoginType", "");
             login.Id = Preferences.Get("UserId", (long)0);
@@ -80,7 +80,7 @@ namespace Booking_Delivery_App
             var sites = Preferences.Get("Sites", "default_value");
             if (sites != "default_value")
             {
-                var companyLists = new CompanyLists();
+                var companyLists = Sites = new CompanyLists();
                 SelectedCompany = new Site();
                 companyLists.CompanyList = JsonConvert.DeserializeObject<List<Site>>(sites);
                 SelectedCompany.Name = Preferences.Get("selectedCompanyName", "");
@@ -90,7 +90,7 @@ namespace Booking_Delivery_App
             var Departmants = Preferences.Get("Departmants", "default_value");
             if (Departmants != "default_value")
             {
-                var departmentLists = new DepartmentLists();
+                var departmentLists = Departments = new DepartmentLists();
                 SelectedDepartment = new Department();
                 departmentLists.DepartmentList = JsonConvert.DeserializeObject<List<Department>>(Departmants);
                 SelectedDepartment.Name = Preferences.Get("selectedDepartmantName", "");
@@ -100,7 +100,7 @@ namespace Booking_Delivery_App
             var branch = Preferences.Get("Branch", "default_value");
             if (branch != "default_value")
             {
-                var branchLists = new BranchLists();
+                var branchLists = Branchs = new BranchLists();
                 SelectedBranch = new Branch();
                 branchLists.BranchList = JsonConvert.DeserializeObject<List<Branch>>(branch);
                 SelectedBranch.Name = Preferences.Get("selectedBranchName", "");
@@ -110,7 +110,7 @@ namespace Booking_Delivery_App
             var finYears = Preferences.Get("FinYears", "default_value");
             if (finYears != "default_value")
             {
-                var finYearLists = new FinYearLists();
+                var finYearLists = FinYears = new FinYearLists();
                 SelectedFinYear = new FinYear();
                 finYearLists.FinYearList = JsonConvert.DeserializeObject<List<FinYear>>(finYears);
                 SelectedFinYear.Name = Preferences.Get("SelectedFinYearName", "");
@@ -143,7 +143,7 @@ namespace Booking_Delivery_App
                     Company = company;
                     MainPage = new NavigationPage(new WebTransPage()); // WebTransPage
                 }
-                else if (!string.IsNullOrEmpty(company.URL))
+                else if (!string.IsNullOrEmpty(company.URL) && (string.IsNullOrEmpty(login.MobileNo) || Preferences.Get("UserId", (long)0) <= 0))
                 {
                     Company = new Company();
                     Company = company;
@@ -151,6 +151,8 @@ namespace Booking_Delivery_App
                 }
                 else if (!string.IsNullOrEmpty(login.MobileNo) && Preferences.Get("UserId", (long)0) > 0 && !string.IsNullOrEmpty(company.URL))
                 {
+                    login.Password = "DriverLogin";
+                    Mob_Feature_User = JsonConvert.DeserializeObject<List<Mob_Feature_User>>(Preferences.Get("Mob_page_config", "[]"));
                     Login = new Login();
                     Login = login;
                     Company = new Company();

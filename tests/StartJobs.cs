@@ -33,6 +33,22 @@ namespace Tests
         }
 
         [Fact]
+        public void J1_a_remembered_driver_restarts_signed_in_as_the_driver()
+        {
+            Do("type txtClientcode DEMO", "tap btnAdd", "type txtUsername customer", "type txtPassword cust123", "tap btnsignin", "tap BtnContinue",
+                "menu Logout", "tap DriverLogin", "type txtdriverMobile 9876500001", "tap Switch#1", "tap btnloginin");
+            Restart();
+            Assert.Contains("[HomePage]", Phone.Screen());
+            Assert.DoesNotContain("CustomerTrackLr", Phone.Screen());
+            var menu = Do("tap Menu");
+            Assert.Contains("Delivery Entries", menu);
+            Assert.DoesNotContain("WebTrans", menu);
+            Do("menu Logout", "tap DriverLogin", "tap Switch#1", "tap btnloginin");
+            Restart();
+            Assert.Contains("[LoginPage]", Phone.Screen());
+        }
+
+        [Fact]
         public void J2_registration_checks_the_client_code()
         {
             Assert.Contains("Provide Client Code", Do("tap btnAdd"));
@@ -51,6 +67,19 @@ namespace Tests
             var login = Do("tap BtnContinue", "menu Logout");
             Assert.Contains("txtUsername: \"admin\"", login);
             Assert.Contains("txtPassword: \"admin123\"", login);
+        }
+
+        [Fact]
+        public void J3_remembered_passwords_stay_out_of_the_preferences()
+        {
+            var prefs = System.IO.Path.Combine(DataDir, "preferences.json");
+            Do("type txtClientcode DEMO", "tap btnAdd", "type txtUsername admin", "type txtPassword admin123", "tap Switch#1", "tap btnsignin",
+                "tap BtnContinue", "menu Logout");
+            Assert.DoesNotContain("admin123", System.IO.File.ReadAllText(prefs));
+            Restart();
+            Assert.Contains("txtPassword: \"admin123\"", Do("menu Logout"));
+            Do("tap DriverLogin", "type txtdriverMobile 9876500001", "tap Switch#1", "tap btnloginin");
+            Assert.DoesNotContain("admin123", System.IO.File.ReadAllText(prefs));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials: Preferences (kept as a JSON object in <LocalApplicationData>/preferences.json),
-// VersionTracking and DeviceDisplay (plain values of this build and a general-size phone), Permissions (all granted).
+// SecureStorage (the keystore, in its own securestorage.json), VersionTracking and DeviceDisplay (plain values of this
+// build and a general-size phone), Permissions (all granted).
 using System;
 using System.Threading.Tasks;
 using System.IO;
@@ -51,6 +52,35 @@ namespace Xamarin.Essentials
         public static void Clear()
         {
             lock (gate) File.WriteAllText(FilePath, "{}");
+        }
+    }
+
+    // Stand-in for SecureStorage: the phone's keystore, kept as a JSON object in <LocalApplicationData>/securestorage.json,
+    // apart from the preferences. As the real one, it answers null for a key never set and refuses a null value.
+    public static class SecureStorage
+    {
+        static readonly object gate = new object();
+
+        static string FilePath => Path.Combine(LocalData.Folder(""), "securestorage.json");
+
+        static JObject Load(string path) => File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+
+        public static Task<string> GetAsync(string key)
+        {
+            lock (gate) return Task.FromResult((string)Load(FilePath)[key]);
+        }
+
+        public static Task SetAsync(string key, string value)
+        {
+            if (value == null) throw new ArgumentNullException(nameof(value));
+            lock (gate)
+            {
+                var path = FilePath;
+                var all = Load(path);
+                all[key] = value;
+                File.WriteAllText(path, all.ToString());
+            }
+            return Task.CompletedTask;
         }
     }
 

@@ -35,7 +35,7 @@ namespace Server
             a.B("GetUserPassword", r =>
             {
                 var u = s.Find("Users", "Username", r["Username"]?.Trim());
-                return u == null ? new JObject { ["isSaved"] = false, ["Username"] = r["Username"] } : Login(s, u, r.Client);
+                return u == null || S(u, "Password") != r["Password"] ? new JObject { ["isSaved"] = false, ["Username"] = r["Username"] } : Login(s, u, r.Client);
             });
             a.B("ValidateDriverLogin", r =>
             {
@@ -107,7 +107,7 @@ namespace Server
 
         static JObject Login(Store s, JObject u, string client) => new JObject
         {
-            ["isSaved"] = true, ["Id"] = u["Id"], ["Username"] = u["Username"], ["Password"] = u["Password"], ["MobileNo"] = u["MobileNo"],
+            ["isSaved"] = true, ["Id"] = u["Id"], ["Username"] = u["Username"], ["MobileNo"] = u["MobileNo"],
             ["UserType"] = u["UserType"], ["PartyNameRowId"] = u["PartyNameRowId"] ?? 0, ["PartyBranch"] = u["PartyBranch"] ?? 0,
             ["ClientCode"] = client, ["ApkVersion"] = s.Db["ApkVersion"]
         };

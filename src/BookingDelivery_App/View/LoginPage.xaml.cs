@@ -77,17 +77,18 @@ namespace Booking_Delivery_App.View
                 {
                     oCompany.ClientCode = Preferences.Get("ClientCode", "");
                     oCompany.ClientName = Preferences.Get("ClientName", "");
-                    oCompany.URL = Preferences.Get("UserId", "");
+                    oCompany.URL = Preferences.Get("URL", "");
                     oCompany.LogoImage = Preferences.Get("LogoImage", "");
                     oCompany.IsDiverLogin =Preferences.Get("DriverLogin",false);
                     DriverLoginFrame.IsVisible = false;
                     WebtransLoginFrame.IsVisible = true;
                     oLogin.Username = Preferences.Get("Username", "");
-                    oLogin.Password = Preferences.Get("Password", "");
+                    oLogin.Password = SecureStorage.GetAsync("Password").Result;
                     oLogin.UserType = Preferences.Get("LoginType", "");
                     oLogin.PartyNameRowId = Preferences.Get("PartyNameRowId", 0);
                 }
                 logoimage.Source = oCompany.LogoImage;
+                App.Company = oCompany;
             }
             BindingContext = new LoginViewmodel(Navigation);
         }
@@ -176,13 +177,13 @@ namespace Booking_Delivery_App.View
                 App.Login.Password = viewModel.Password;
                 Preferences.Set("WebTransUserLogin",WebTransUserLogin.IsChecked);
                 Preferences.Set("Username", App.Login.Username);
-                Preferences.Set("Password", App.Login.Password);
+                SecureStorage.SetAsync("Password", App.Login.Password);
             }
             else
             {
                 Preferences.Set("WebTransUserLogin", WebTransUserLogin.IsChecked);
                 Preferences.Set("Username","");
-                Preferences.Set("Password", "");
+                SecureStorage.SetAsync("Password", "");
             }
 
         }
@@ -196,8 +197,12 @@ namespace Booking_Delivery_App.View
                 App.Login.Password = viewModel.Password;
                 Preferences.Set("DriverLogin", DriverLogin.IsChecked);
                 Preferences.Set("MobileNo", App.Login.MobileNo);
-                Preferences.Set("Password", App.Login.Password);
+                SecureStorage.SetAsync("Password", App.Login.Password);
                 viewModel.MobileNo = Preferences.Get("MobileNo", "");
+            }
+            else
+            {
+                Preferences.Set("MobileNo", "");
             }
            
         }
@@ -214,7 +219,7 @@ namespace Booking_Delivery_App.View
             {
                 
                 case "WebTransUserLogin":
-                    App.Company.IsDiverLogin = false;
+                    if (App.Company != null) App.Company.IsDiverLogin = false;
                     Preferences.Set("WebTransUserLogin", true);
                     Preferences.Set("DriverLogin", false);
                     WebtransLoginFrame.IsVisible = true;
@@ -244,7 +249,7 @@ namespace Booking_Delivery_App.View
                 
 
                 case "WebTransUserLogin":
-                    App.Company.IsDiverLogin = false;
+                    if (App.Company != null) App.Company.IsDiverLogin = false;
                     Preferences.Set("WebTransUserLogin", true);
                     Preferences.Set("DriverLogin", false);
                     WebtransLoginFrame.IsVisible = true;

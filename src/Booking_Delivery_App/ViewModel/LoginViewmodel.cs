@@ -19,7 +19,7 @@ namespace Booking_Delivery_App.ViewModel
             Navigation = navigation;
             logoimg = App.Company?.LogoImage;
             username = Preferences.Get("Username", "");
-            password = Preferences.Get("Password", "");
+            password = SecureStorage.GetAsync("Password").Result ?? "";
             rememberMe = password.Length > 0;
             mobileNo = Preferences.Get("MobileNo", "");
             driverRememberMe = mobileNo.Length > 0;
@@ -72,15 +72,15 @@ namespace Booking_Delivery_App.ViewModel
                 return;
             }
             DependencyService.Get<IHud>().Show("Loading...");
-            var login = await new RestService().GetUserPassword(new Login { Username = Username, ApkVersion = VersionTracking.CurrentVersion, ClientCode = App.Company.ClientCode });
-            if (login == null || !login.isSaved || login.Password != Password)
+            var login = await new RestService().GetUserPassword(new Login { Username = Username, Password = Password, ApkVersion = VersionTracking.CurrentVersion, ClientCode = App.Company.ClientCode });
+            if (login == null || !login.isSaved)
             {
                 DependencyService.Get<IHud>().Dismiss();
                 await Application.Current.MainPage.DisplayAlert("Alert!", "Invalid Username or Password", "Okay");
                 return;
             }
             Preferences.Set("Username", login.Username);
-            Preferences.Set("Password", RememberMe ? Password : "");
+            await SecureStorage.SetAsync("Password", RememberMe ? Password : "");
             Preferences.Set("LoginType", login.UserType);
             Preferences.Set("UserId", login.Id);
             await new RestService().GetUserRole(login);
@@ -105,6 +105,7 @@ namespace Booking_Delivery_App.ViewModel
             }
             login.Password = "DriverLogin";
             Preferences.Set("UserId", login.Id);
+            Preferences.Set("LoginType", login.UserType);
             Preferences.Set("Username", "");
             await new RestService().GetUserRole(login);
             DependencyService.Get<IHud>().Dismiss();

@@ -136,6 +136,7 @@ namespace Booking_Delivery_App.Services
                     var username = loginuser.Username;
                     var ClientCode = loginuser.ClientCode;
                     values.Add("Username", username);
+                    values.Add("Password", loginuser.Password);
                     values.Add("ApkVersion", loginuser.ApkVersion);
                     values.Add("ClientCode", ClientCode);
 

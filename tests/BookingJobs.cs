@@ -150,6 +150,42 @@ namespace Tests
             Assert.DoesNotContain("Picker TransportMode: AIR", reopened);
         }
 
+        [Fact]
+        public void J9_billing_party_found_after_payable_by_and_a_save_without_network_frees_the_page()
+        {
+            SignIn("admin", "admin123");
+            NewLr(new[] { "pick GCPayableBy Billing Party", "type BillingParty Meh", "suggest BillingParty 1" }.Concat(Item(1, 10, "I-1", 100)).ToArray());
+            Assert.Contains("BillingParty: \"Mehta Electronics\"", Do("tab GC Detail"));
+            App.Company.URL = "http://127.0.0.1:9/";   // no network
+            var failed = Do("tap Save Lr Entry", "answer Okay");
+            Assert.Contains("Error -", failed);
+            Assert.DoesNotContain("(overlay:", failed);
+        }
+
+        [Fact]
+        public void J9_LR_with_an_item_without_weight_is_updated()
+        {
+            SignIn("admin", "admin123");
+            NewLr("pick GCPayableBy Consignee", "tab Lr Detail", "tap Add Item", "type Qty 4", "type InvoiceNo X-1", "type InvoiceAmount 50", "tap AddItem", "answer Okay");
+            Assert.Contains("GC No-DM000108 Updated Sucessfully!", Do("tap Save Lr Entry", "answer Ok", "item LRList 1", "type RefNo R-7", "tap Update LR Entry"));
+            Assert.Equal("R-7", (string)Stored("DM000108")["lrHead"]["FranchiseRefNo"]);
+        }
+
+        public class HiddenDate : AppFixture
+        {
+            protected override void EditSeed(JObject seed) =>
+                seed["PageConfig"].First(p => (string)p["Control_Name"] == "CreatedDate")["Visible"] = false;
+
+            [Fact]
+            public void J9_hiding_the_date_keeps_the_GC_no()
+            {
+                SignIn("admin", "admin123");
+                var page = Do("tap BookingEntry", "tap BtnNewLrEntry");
+                Assert.Contains("Entry GCNo:", page);
+                Assert.DoesNotContain("CreatedDate", page);
+            }
+        }
+
         public class ManualNumbers : AppFixture
         {
             protected override void EditSeed(JObject seed) =>
@@ -195,6 +231,17 @@ namespace Tests
             Assert.Contains("1. Item Type | Medicine | Packing Type | Bags | Item Qty | 8 | InVoice No | INV-1 | Invoice Value | 1200", edited);
             Assert.Contains("list GCList (2 rows)", edited);
             Assert.Contains("InVoice No | INV-9 |", Do("answer Okay", "item GCList 2", "type InvoiceNo INV-9", "tap AddItem"));
+        }
+
+        [Fact]
+        public void J10_edit_of_one_of_two_items_on_one_invoice_and_a_cleared_amount()
+        {
+            SignIn("admin", "admin123");
+            Do(new[] { "tap BookingEntry", "tap BtnNewLrEntry" }.Concat(Item(2, 20, "INV-1", 100)).Concat(Item(3, 30, "INV-1", 200)).ToArray());
+            var edited = Do("item GCList 2", "type Qty 9", "tap AddItem", "answer Okay");
+            Assert.Contains("Item Qty | 2 | InVoice No | INV-1 | Invoice Value | 100", edited);
+            Assert.Contains("Item Qty | 9 | InVoice No | INV-1 | Invoice Value | 200", edited);
+            Assert.Contains("Please Enter Invoice Amount!!", Do("item GCList 1", "type InvoiceAmount", "tap AddItem"));
         }
 
         [Fact]

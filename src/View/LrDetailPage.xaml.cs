@@ -49,7 +49,7 @@ namespace Booking_Delivery_App.View
                                 FrmGCNo.IsVisible = o.Visible;
                                 break;
                             case "CreatedDate":
-                                GCNo.IsVisible = o.Visible;
+                                CreatedDate.IsVisible = o.Visible;
                                 lblEntryDate.IsVisible = o.Visible;
                                 lblEntryDate.Text = o.Caption;
                                 FrmCreatedDate.IsVisible = o.Visible;
@@ -521,7 +521,7 @@ namespace Booking_Delivery_App.View
                 if (olrHead.Consignor != null)
                 {
                     BillingParty.Text = olrHead.Consignor.Text;
-                    BillingParty.TextMemberPath = olrHead.Consignor.Text;
+                    BillingParty.TextMemberPath = "Text";
                     olrHead.BillingParty = olrHead.Consignor;
                 }
                 else
@@ -544,7 +544,7 @@ namespace Booking_Delivery_App.View
                 if (olrHead.Consignee != null)
                 {
                     BillingParty.Text = olrHead.Consignee.Text;
-                    BillingParty.TextMemberPath = olrHead.Consignee.Text;
+                    BillingParty.TextMemberPath = "Text";
                     olrHead.BillingParty = olrHead.Consignee;
                 }
                 else
@@ -567,7 +567,7 @@ namespace Booking_Delivery_App.View
                 if (olrHead.Consignor != null)
                 {
                     BillingParty.Text = olrHead.Consignor.Text;
-                    BillingParty.TextMemberPath = olrHead.Consignor.Text;
+                    BillingParty.TextMemberPath = "Text";
                     olrHead.BillingParty = olrHead.Consignor;
                 }
                 else

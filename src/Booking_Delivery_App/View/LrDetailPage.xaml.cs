@@ -103,6 +103,7 @@ namespace Booking_Delivery_App.View
                 {
                     var pad = GetGcIdAsPaddedCounter(olrHead.LrId);
                     GCNo.Text = App.seedData.GcId.AlfaCode + pad;
+                    olrHead.LrId = GCNo.Text;
                 }
             }
         }

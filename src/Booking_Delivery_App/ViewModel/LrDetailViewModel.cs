@@ -86,6 +86,7 @@ namespace Booking_Delivery_App.ViewModel
             await Navigation.PushAsync(scan);
             scan.OnScanResult += (result) =>
             {
+                scan.IsScanning = false;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await Navigation.PopAsync();
@@ -1217,7 +1218,7 @@ namespace Booking_Delivery_App.ViewModel
             get { return _selectedbillingparty; }
             set
             {
-                if (_selectedbillingparty != null)
+                if (_selectedbillingparty != value)
                 {
                     _selectedbillingparty = value;
                 }
@@ -1230,11 +1231,11 @@ namespace Booking_Delivery_App.ViewModel
             get { return _selectedconsignor; }
             set
             {
-                if (_selectedconsignor != null)
+                if (_selectedconsignor != value)
                 {
                     _selectedconsignor = value;
                     EnableGCPayableBy = true;
-                    SelectedBillingParty.Text = SelectedConsigee.Text;
+                    SelectedBillingParty = SelectedConsigee;
                 }
                 OnPropertyChanged("SelectedConsignor");
             }
@@ -1245,11 +1246,11 @@ namespace Booking_Delivery_App.ViewModel
             get { return _selectedconsignee; }
             set
             {
-                if (_selectedconsignee != null)
+                if (_selectedconsignee != value)
                 {
                     _selectedconsignee = value;
                     EnableGCPayableBy = true;
-                    SelectedBillingParty.Text = SelectedConsigee.Text;
+                    SelectedBillingParty = SelectedConsigee;
                 }
                 OnPropertyChanged("SelectedConsigee");
             }
@@ -1260,7 +1261,7 @@ namespace Booking_Delivery_App.ViewModel
             get { return _selectedpaymenttype; }
             set
             {
-                if (_selectedpaymenttype != null)
+                if (_selectedpaymenttype != value)
                 {
                     _selectedpaymenttype = value;
                 }

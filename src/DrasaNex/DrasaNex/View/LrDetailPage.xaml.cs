@@ -331,6 +331,7 @@ namespace Booking_Delivery_App.View
                         }
                         catch (Exception ex)
                         {
+                        DependencyService.Get<Interfaces.IHud>().Dismiss();
                         await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
                         Debug.WriteLine("\\tERROR {0}", ex.Message);
                         }
@@ -483,9 +484,9 @@ namespace Booking_Delivery_App.View
                                     lrDetaildata.DataState.DBAction = 1;
                                 }
                                 sumItemQty += (double)i.ItemQty;
-                                sumItemActualWeight += (double)i.ItemActualWeight;
+                                sumItemActualWeight += i.ItemActualWeight ?? 0;
                                 sumInvoiceAmount += (double)i.InvoiceAmount;
-                                histList.Add(i.InvoiceNo.ToString());
+                                histList.Add(i.InvoiceNo?.ToString());
                                 olrDetaildata.Add(lrDetaildata);
                             }
                             olrHead.InvoiceNumber = string.Join(",", histList.ToArray());
@@ -564,6 +565,7 @@ namespace Booking_Delivery_App.View
                             }
                             catch (Exception ex)
                             {
+                                DependencyService.Get<Interfaces.IHud>().Dismiss();
                                 await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
                                 Debug.WriteLine("\\tERROR {0}", ex.Message);
                             }

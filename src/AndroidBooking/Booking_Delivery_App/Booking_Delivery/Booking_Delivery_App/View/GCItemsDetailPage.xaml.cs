@@ -307,6 +307,7 @@ namespace Booking_Delivery_App.View
                         _ItemDetail.ItemActualWeight = ActualWgt;
                         _ItemDetail.ItemChargedWeight = ChargedWgt;
 
+                        string oldInvoiceNo = _ItemDetail.InvoiceNo;
                         _ItemDetail.InvoiceNo = InvoiceNo.Text;
                         _ItemDetail.InvoiceAmount = float.Parse(InvoiceAmount.Text);
 
@@ -316,7 +317,7 @@ namespace Booking_Delivery_App.View
                         }
 
                         var data = App.Itemlistdata;
-                        var index = data.FindIndex(el => el.InvoiceNo == _ItemDetail.InvoiceNo);
+                        var index = data.Contains(_ItemDetail) ? data.IndexOf(_ItemDetail) : data.FindIndex(el => el.InvoiceNo == oldInvoiceNo);
                         if (index >= 0) data[index] = _ItemDetail;
                         var decodedJsonData1 = JsonConvert.SerializeObject(data);
                         MessagingCenter.Send(decodedJsonData1, "LrItemdetail");
@@ -354,7 +355,7 @@ namespace Booking_Delivery_App.View
                     return false;
                 }
             }
-            if (InvoiceAmount.Text == null)
+            if (string.IsNullOrEmpty(InvoiceAmount.Text))
             {
                 Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Enter Invoice Amount!!", "Ok");
                 return false;

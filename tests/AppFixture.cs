@@ -40,6 +40,9 @@ namespace Tests
         // the phone restarts: a new App on the same saved data
         protected void Restart() => Phone = Phone.Start(ServerUrl, DataDir);
 
+        // the company's server can no longer be reached (the phone's requests fail)
+        protected void ServerDown() => System.Threading.Tasks.Task.Run(() => server.StopAsync()).GetAwaiter().GetResult();
+
         // signs in on a fresh phone as a WebTrans user and chooses the user's default site, department, branch and year
         protected string SignIn(string user, string password) =>
             Do("type txtClientcode DEMO", "tap btnAdd", "type txtUsername " + user, "type txtPassword " + password, "tap btnsignin", "tap BtnContinue");

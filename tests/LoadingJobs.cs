@@ -163,5 +163,67 @@ namespace Tests
             Assert.Contains("Arrived at NASHIK (LAR LA000002), direct delivery", Track("DM000103"));
             Assert.DoesNotContain("Arrived", Track("DM000108"));
         }
+
+        [Fact]
+        public void LAR_refuses_an_over_scanned_LR_and_pads_a_typed_LAR_no()
+        {
+            SignIn("admin", "admin123");
+            AtNashik();
+            Do("tap LAR", "item LARList 1", "type LARNo 0005", "tap btnUnload");
+            Do(Scans("DM000103", 1, 6, 6, 3));
+            Do(Scans("DM000108", 1, 3, 2, 3));
+            Assert.Contains("Exceeds the scan DM000108 Qty!", Do("back", "tap SaveLarEntry"));
+            Assert.DoesNotContain("Saved", Do("answer Ok"));
+            Do("tap LARItem 2", "tap btnUnload");
+            Do(Scans("DM000108", 1, 2, 2, 3));
+            Assert.Contains("LARNo: \"DM000005\"", Do("back"));
+            Assert.Contains("DM000005 Saved Sucessfully!", Do("tap SaveLarEntry"));
+        }
+
+        [Fact]
+        public void LHS_list_search_and_open_without_a_server_leave_no_overlay()
+        {
+            SignIn("admin", "admin123");
+            Do("tap LHS");
+            ServerDown();
+            Assert.Contains("Error!", Do("type SearchText 0001", "tap MyButton#1"));
+            Assert.DoesNotContain("(overlay:", Do("answer Okay"));
+            Assert.Contains("Error!", Do("item LRList 1"));
+            var page = Do("answer Okay");
+            Assert.DoesNotContain("(overlay:", page);
+            Assert.Contains("LHSLoadingListPage", page);
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void LAR_open_without_a_server_leaves_no_overlay()
+        {
+            SignIn("admin", "admin123");
+            AtNashik();
+            Do("tap LAR");
+            ServerDown();
+            Assert.Contains("Error!", Do("item LARList 1"));
+            var page = Do("answer Okay");
+            Assert.DoesNotContain("(overlay:", page);
+            Assert.Contains("LARUnlodingListPage", page);
+            Assert.Empty(Phone.Errors);
+        }
+
+        // the server fails to give a new LAR no. (its LAR table is broken: GetLARNo answers 500)
+        public class LarNoFails : AppFixture
+        {
+            protected override void EditSeed(JObject seed) => seed["Lars"] = new JObject();
+
+            [Fact]
+            public void LAR_page_says_the_LAR_no_request_failed_and_leaves_no_overlay()
+            {
+                SignIn("admin", "admin123");
+                Do("tap Menu", "menu WebTrans", "pick BranchPicker NASHIK", "tap BtnContinue");
+                Assert.Contains("Error!", Do("tap LAR", "item LARList 1"));
+                var page = Do("answer Okay");
+                Assert.DoesNotContain("(overlay:", page);
+                Assert.Contains("LHSNo: \"GD000002\"", page);
+            }
+        }
     }
 }

@@ -36,6 +36,8 @@ namespace Booking_Delivery_App.View
                     LHSNo.Text = lardetails.Select(x => x.LHSNo).FirstOrDefault();
                     VehicleNo.Text = lardetails.Select(x => x.VehicleNo_Text).FirstOrDefault();
                     ToBranch.Text = lardetails.Select(x => x.To_Branch_Text).FirstOrDefault();
+                    lHS_Head.To_Branch_Code = lardetails.Select(x => x.To_Branch_Code).FirstOrDefault(); lHS_Head.To_Branch_Text = ToBranch.Text;
+                    lHS_Head.Vehicle_NO_Code = lardetails.Select(x => x.VehicleNo_Code).FirstOrDefault(); lHS_Head.Vehicle_NO_Text = VehicleNo.Text;
                     if (!string.IsNullOrEmpty(lardetails.Select(x => x.Branchlist).FirstOrDefault()))
                     {
                         var values = lardetails.Select(x => x.Branchlist).FirstOrDefault().Split(',').ToList();
@@ -112,7 +114,7 @@ namespace Booking_Delivery_App.View
                       foreach(var item in vm.LHSList){
                         testList.Add(item.LrRowid.ToString());
                       }
-                      lHS_Head.Lr_RowIds = string.Join(",", testList);
+                      lHS_Head.Lr_RowIds = string.Join(",", testList.Distinct());
                  
                 }
                
@@ -152,7 +154,7 @@ namespace Booking_Delivery_App.View
                 Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Select To Branch!!", "Ok");
                 return false;
             }
-            else if (vm.LRList.Where(c => (c.Qty != c.ScannedQty)).Any())
+            else if (vm.LRList?.Where(c => (c.Qty != c.ScannedQty)).Any() == true)
             {
                 Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Message", "Please Scan All QRCode!!", "Ok");
                 return false;
@@ -259,7 +261,7 @@ namespace Booking_Delivery_App.View
         string GetGcIdAsPaddedCounter(string lrId)
         {
             var counter = lrId.TrimStart(new Char[] { '0' });
-            var numOfZerosOnes = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode.Length + (lrId.Length)));
+            var numOfZerosOnes = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode.Length + (counter.Length)));
             var zeros = numOfZerosOnes > 0 ? string.Concat(Enumerable.Repeat("0", numOfZerosOnes)) : "";
             return zeros + counter;
         }
@@ -286,7 +288,7 @@ namespace Booking_Delivery_App.View
             if (e.SelectedItem != null)
             {
                 var tobranch = e.SelectedItem as ObjectReference;
-                var alreadyexists = branchListdata.Any(s => s.Code.Contains(tobranch.Code));
+                var alreadyexists = branchListdata.Any(s => s.Code == tobranch.Code);
                 if (!alreadyexists)
                 {
                     //if not present then add

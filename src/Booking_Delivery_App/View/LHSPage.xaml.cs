@@ -95,7 +95,7 @@ namespace Booking_Delivery_App.View
                     lHS_Head.LHSList = new List<LHS>(vm.LRList);
 
                     List<string> testList = new List<string>();
-                    foreach (var item in vm.LHSList)
+                    foreach (var item in vm.LRList)
                     {
                         testList.Add(item.LrRowid.ToString());
                     }
@@ -240,6 +240,7 @@ namespace Booking_Delivery_App.View
                                              Qty = g.Key.Qty,
                                              LrToBranch = g.Key.LrToBranch,
                                              GDMToBranch = g.Key.GDMToBranch,
+                                             GDMToBranchCode = g.First().GDMToBranchCode, LrToBranchCode = g.First().LrToBranchCode,
                                              ScannedQty = g.Count(),
                                              LoadingStatus = g.Key.Qty == g.Count() ? "Complete" : "Partial"
                                          })

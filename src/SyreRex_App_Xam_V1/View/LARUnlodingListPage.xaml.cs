@@ -120,6 +120,7 @@ namespace Booking_Delivery_App.View
             DependencyService.Get<IHud>().Show("Loading...");
             RestService restservice = new RestService();
             var res = await restservice.GetLARDetailData(values);
+            if (res.Result <= 0) { DependencyService.Get<IHud>().Dismiss(); return; }
             olarEntity = JsonConvert.DeserializeObject<List<LAREntity>>(res.dataOutPacket[0]);
             DependencyService.Get<IHud>().Dismiss();
             await Navigation.PushAsync(new LARUnlodingPage(olarEntity));

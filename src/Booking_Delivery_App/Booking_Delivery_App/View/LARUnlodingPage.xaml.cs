@@ -43,13 +43,15 @@ namespace Booking_Delivery_App.View
 
             _lAR = olarEntity;
 
-            var generatedRecord = GenerateLARNo();
+            Device.BeginInvokeOnMainThread(async () => {
+            var generatedRecord = await GenerateLARNo();
             if (generatedRecord != null)
             {
                 LARNo.Text = generatedRecord.LARNo;
 
 
             }
+            });
            
 
             if (_lAR != null)
@@ -60,6 +62,7 @@ namespace Booking_Delivery_App.View
                     BindingContext = vm = new LrDetailViewModel(this.Navigation, null);
                     LHSNo.Text = _lAR.Select(x => x.LHSNo).FirstOrDefault();
                     VehicleNo.Text = _lAR.Select(x => x.VehicleNo_Text).FirstOrDefault();
+                    _lAREntity.VehicleNo_Code = _lAR.Select(x => x.VehicleNo_Code).FirstOrDefault(); _lAREntity.VehicleNo_Text = VehicleNo.Text;
                     vm.LARList = new System.Collections.ObjectModel.ObservableCollection<LHS>();
                     foreach (var item in _lAR)
                     {
@@ -105,7 +108,7 @@ namespace Booking_Delivery_App.View
           
         }
 
-        public LAREntity GenerateLARNo()
+        public async System.Threading.Tasks.Task<LAREntity> GenerateLARNo()
         {
 
             Dictionary<string, string> data = new Dictionary<string, string>();
@@ -130,14 +133,14 @@ namespace Booking_Delivery_App.View
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.ContentLength = dataPacket.Length;
-                using (Stream stream = request.GetRequestStream())
+                using (Stream stream = await request.GetRequestStreamAsync())
                 {
-                    stream.Write(dataPacket, 0, dataPacket.Length);
+                    await stream.WriteAsync(dataPacket, 0, dataPacket.Length);
                 }
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync();
 
                 //Get the response and cast/access it as we need
-                var responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                var responseString = await new StreamReader(response.GetResponseStream()).ReadToEndAsync();
 
                 //Put the value into our entity
 
@@ -149,7 +152,8 @@ namespace Booking_Delivery_App.View
             }
             catch (Exception ex)
             {
-
+                DependencyService.Get<IHud>().Dismiss();
+                await Application.Current.MainPage.DisplayAlert("Error!", ex.Message, "Okay");
                 return null;
             }
 
@@ -191,6 +195,7 @@ namespace Booking_Delivery_App.View
                     if (cnt > items.Qty)
                     {
                         await Application.Current.MainPage.DisplayAlert("Message", "Exceeds the scan "+items.Lrid+" Qty!", "Ok");
+                        return;
 
                     }
                     else if (cnt < items.Qty)
@@ -368,7 +373,7 @@ namespace Booking_Delivery_App.View
         string GetGcIdAsPaddedCounter(string lrId)
         {
             var i = lrId.TrimStart('0');
-            int padNumber = App.seedData.GcId.GcIdLength - (App.seedData.GcId.AlfaCode.Length + lrId.Length);
+            int padNumber = App.seedData.GcId.GcIdLength - (App.seedData.GcId.AlfaCode.Length + i.Length);
             var s = padNumber > 0 ? string.Concat(Enumerable.Repeat("0", padNumber)) : "";
             return s + i;
         }

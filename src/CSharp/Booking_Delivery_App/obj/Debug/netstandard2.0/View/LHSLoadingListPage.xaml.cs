@@ -50,6 +50,10 @@ public partial class LHSLoadingListPage : global::Xamarin.Forms.ContentPage {
                         status.IsVisible = false;
                     }
                 }
+                else
+                {
+                    DependencyService.Get<Interfaces.IHud>().Dismiss();
+                }
             
         }
             else
@@ -86,6 +90,7 @@ public partial class LHSLoadingListPage : global::Xamarin.Forms.ContentPage {
         DependencyService.Get<Interfaces.IHud>().Show("Loading...");
         Services.RestService restservice = new Booking_Delivery_App.Services.RestService();
         Model.apiDataOutWrap res = await restservice.GetLHSDetailData(values);
+        if (res.Result <= 0) { DependencyService.Get<Interfaces.IHud>().Dismiss(); return; }
         olarEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Model.LAREntity>>(res.dataOutPacket[0]);
         DependencyService.Get<Interfaces.IHud>().Dismiss();
         await Navigation.PushAsync(new LHSPage(olarEntity));

@@ -42,6 +42,21 @@ namespace Tests
         }
 
         [Fact]
+        public void J18_scanner_reading_the_LR_twice_closes_only_itself()
+        {
+            SignIn("agent", "agent123");
+            Do("tap DeliveryEntry", "tap LRScan");
+            var scan = (ZXing.Net.Mobile.Forms.ZXingScannerPage)Phone.CurrentPage;
+            scan.SendScanResult("DM000101");
+            scan.SendScanResult("DM000101");
+            Xamarin.Forms.Internals.UiLoop.RunUntilIdle();
+            var page = Phone.Screen();
+            Assert.Contains("[DeliveryPage]", page);
+            Assert.Contains("SearchText: \"DM000101\"", page);
+            Assert.Contains("list LRList (1 rows)\n    1.  GC No. DM000101", Do("tap LRSearch"));
+        }
+
+        [Fact]
         public void J18_search_finds_only_the_branch_s_LRs_and_a_driver_sees_his_own()
         {
             SignIn("agent", "agent123");
@@ -110,6 +125,21 @@ namespace Tests
             var track = Do("back", "tap TrackLr", "type SearchText DM000101", "tap Track");
             Assert.Contains("Returned: Refused by consignee", track);
             Assert.DoesNotContain("Delivered", track);
+        }
+
+        [Fact]
+        public void J19_POD_the_server_refuses_is_not_shown_as_saved()
+        {
+            SignIn("agent", "agent123");
+            Do("tap DeliveryEntry", "item LRList 2", "tap RadioButton#1", "tap Photo", "answer Take Photo", Photo("a.jpg", "front"));
+            // meanwhile DM000101 is returned from another phone
+            var pod = new JObject { ["Lrid"] = "DM000101", ["Status"] = "Returned", ["IsPODCreated"] = "0", ["Return_Reson"] = "Refused by consignee", ["ClientCode"] = "DEMO" };
+            new HttpClient().PostAsync(ServerUrl + "api/App/SaveDeliveryData", new StringContent(pod.ToString(), System.Text.Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
+            Assert.Contains("Failed to save!", Do("tap Save"));
+            var page = Do("answer Okay");
+            Assert.DoesNotContain("Data Saved Successfully", page);
+            Assert.Contains("! alert: Message - Failed to Save", page);
+            Assert.Contains("[DeliveryDetailPage]", Do("answer Ok"));
         }
 
         [Fact]

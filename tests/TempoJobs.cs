@@ -109,6 +109,71 @@ namespace Tests
         }
 
         [Fact]
+        public void J31_scanner_reads_a_sticker_once_refuses_a_non_sticker_and_a_removed_LR_stays_out()
+        {
+            SignIn("agent", "agent123");
+            Do("tap Temposheet", "tap BtnNewTemposheetEntry", "tap btnTsScan");
+            // the camera reads the same sticker twice before the scanner closes
+            var scan = (ZXing.Net.Mobile.Forms.ZXingScannerPage)Phone.CurrentPage;
+            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
+            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
+            Xamarin.Forms.Internals.UiLoop.RunUntilIdle();
+            var page = Phone.Screen();
+            Assert.Contains("[TemposheetDetailPage]", page);
+            Assert.Contains("Lr No. DM000101 | Del At.-  | Qty -10 | Scanned Qty -1 |", page);
+            Assert.DoesNotContain("! alert", page);
+            Assert.Contains("Please scan correct LR!", Do("tap btnTsScan", "scan 8901234567890"));
+            Do("answer OK", "tap btnTsScan", Sticker("DM000106", 1, 3));
+            Assert.Contains("list TSScanListData (1 rows)\n    1. Lr No. DM000106", Do("tap TSItem 1"));
+            page = Do("tap btnTsScan", Sticker("DM000106", 2, 3));
+            Assert.Contains("list TSScanListData (1 rows)\n    1. Lr No. DM000106 | Del At.-  | Qty -3 | Scanned Qty -2 |", page);
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J31_sheet_is_saved_only_fully_scanned_and_an_edit_keeps_its_LRs()
+        {
+            SignIn("agent", "agent123");
+            Do("tap Temposheet", "tap BtnNewTemposheetEntry", "type VehicleNo MH15", "suggest VehicleNo 1");
+            ScanAll("tap btnTsScan", "DM000101", 1, 5, 10);
+            Assert.Contains("Please Scan All QRCode!!", Do("tap SaveTemposheetEntry"));
+            var page = Do("answer Ok");
+            Assert.Contains("[TemposheetDetailPage]", page);
+            Assert.DoesNotContain("! alert", page);
+            Assert.Contains("toolbar [Count :2]", Do("back"));
+
+            // TS000002 (DM000106) gets DM000101 too; a TS no. typed with leading zeros is padded to its full length
+            page = Do("item TemposheetList 1", "type TsNo 0002");
+            Assert.Contains("TsNo: \"DM000002\"", page);
+            Do("type TsNo TS000002");
+            page = ScanAll("tap btnTsScan", "DM000101", 1, 10, 10);
+            Assert.Contains("list TSScanListData (2 rows)\n    1. Lr No. DM000106", page);
+            Assert.Contains("TemposheetNo-TS000002 Saved Sucessfully!", Do("tap SaveTemposheetEntry"));
+            Assert.Contains("1. TS No. TS000002 | VehicleNo - MH15EF9012 | Driver Name -Ramesh Patil | Driver No -9876500001 | Total Qty -13", Do("answer Ok"));
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J31_J32_a_sheet_or_LR_that_fails_to_load_leaves_the_list_as_it_was()
+        {
+            SignIn("agent", "agent123");
+            Do("tap Temposheet");
+            var url = Booking_Delivery_App.App.Company.URL;
+            Booking_Delivery_App.App.Company.URL = ServerUrl + "down/";
+            Assert.Contains("Failed to load response", Do("item TemposheetList 1"));
+            var page = Do("answer Okay");
+            Assert.Contains("[TemposheetListPage]", page);
+            Assert.DoesNotContain("(overlay:", page);
+            Booking_Delivery_App.App.Company.URL = url;
+            Do("back", "tap TSSettlement");
+            Booking_Delivery_App.App.Company.URL = ServerUrl + "down/";
+            page = Do("item TSList 1", "answer Okay");
+            Assert.Contains("[TSSettelementListPage]", page);
+            Assert.DoesNotContain("(overlay:", page);
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
         public void J32_sheet_LR_is_settled_with_cash_and_a_photo()
         {
             SignIn("agent", "agent123");
@@ -168,6 +233,38 @@ namespace Tests
             Assert.Equal("image/jpeg:door", Pictures("DM000106"));
             Do("answer OK");
             Assert.Contains("Returned: shop closed", Track("DM000101"));
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void J32_settlement_counts_only_the_LR_s_own_stickers_and_takes_a_decimal_amount()
+        {
+            SignIn("agent", "agent123");
+            NewSheet();
+            Do("answer Ok", "back", "tap TSSettlement", "tap TSScan");
+            // scanned from the list: the camera reads the sticker twice before the scanner closes
+            var scan = (ZXing.Net.Mobile.Forms.ZXingScannerPage)Phone.CurrentPage;
+            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
+            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
+            Xamarin.Forms.Internals.UiLoop.RunUntilIdle();
+            var page = Phone.Screen();
+            Assert.Contains("[TSSettelemenPage]", page);
+            Assert.Contains("BorderlessEntry#5: \"1\"", page);
+            Assert.DoesNotContain("! alert", page);
+            Do("back", "tap TSScan", Sticker("DM000101", 2, 10));
+            // DM000106 opens with its own one sticker, not DM000101's two
+            page = Do("back", "tap TSScan", Sticker("DM000106", 1, 3));
+            Assert.Contains("BorderlessEntry#2: \"DM000106\"", page);
+            Assert.Contains("BorderlessEntry#5: \"1\"", page);
+            Assert.Contains("Please scan proper LR sticker!", Do("tap ToolbarItem#2", Sticker("DM000101", 3, 10)));
+            Assert.Contains("Please scan proper LR sticker!", Do("answer OK", "scan 8901234567890"));
+            Do("answer OK");
+            for (int i = 1; i <= 3; i++) page = Do(Sticker("DM000106", i, 3));
+            page = Do("back", "pick CustomPicker#1 Cash");
+            Assert.Contains("BorderlessEntry#5: \"3\"", page);
+            Do("type BorderlessEntry#6 Rs 950", "tap ImageButton#1", "answer Take Photo", Photo("p.jpg", "pod"));
+            Assert.Contains("Please Enter Valid Amount!!", Do("tap Update"));
+            Assert.Contains("TS No-TS000002 Saved Sucessfully!", Do("answer Ok", "type BorderlessEntry#6 950.50", "tap Update"));
             Assert.Empty(Phone.Errors);
         }
 

@@ -164,11 +164,14 @@ namespace Booking_Delivery_App.View
 
             await Navigation.PushAsync(scan);
             scan.OnScanResult += (result) =>
+            {
+            scan.IsScanning = false;
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await Navigation.PopAsync();
                 SearchText.Text = result.Text;
             });
+            };
 
         }
        

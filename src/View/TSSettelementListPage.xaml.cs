@@ -144,11 +144,12 @@ namespace Booking_Delivery_App.View
             await Navigation.PushAsync(scan);
              scan.OnScanResult += (result) =>
              {
+                 scan.IsScanning = false;
                  Device.BeginInvokeOnMainThread(async () =>
                  {
                      await Navigation.PopAsync();
-                     LHS _lrdata = JsonConvert.DeserializeObject<LHS>(result.Text.Replace(@"\", ""));
-                     if (_lrdata.Itemid != "0")
+                     LHS _lrdata = null; try { _lrdata = JsonConvert.DeserializeObject<LHS>(result.Text.Replace(@"\", "")); } catch (JsonException) { }
+                     if (_lrdata != null && _lrdata.Itemid != "0")
                      {
                          bool containsItem = ScanListdata.Any(item => item.Itemid == _lrdata.Itemid && item.Lrid==_lrdata.Lrid);
                          if (!containsItem)
@@ -174,10 +175,10 @@ namespace Booking_Delivery_App.View
                         };
                             RestService restservice = new RestService();
                             var res = await restservice.GetTSDetailData(values);
-                            List<TSSettlement> olardata = JsonConvert.DeserializeObject<List<TSSettlement>>(res.dataOutPacket[0]);
+                            List<TSSettlement> olardata = res.Result > 0 ? JsonConvert.DeserializeObject<List<TSSettlement>>(res.dataOutPacket[0]) : new List<TSSettlement>();
                             if (olardata.Any())
                             {
-                                String delqty = LHSLists.Select(x => x.ScannedQty).FirstOrDefault().ToString();
+                                String delqty = LHSLists.Where(x => x.Lrid == _lrdata.Lrid).Select(x => x.ScannedQty).FirstOrDefault().ToString();
                                 olardata.Where(c => c.LrNo == _lrdata.Lrid).ToList().ForEach(cc => cc.DelQty = delqty);
                                 await Navigation.PushAsync(new Booking_Delivery_App.View.TSSettelemenPage(olardata));
                             }
@@ -209,6 +210,11 @@ namespace Booking_Delivery_App.View
             DependencyService.Get<IHud>().Show("Loading...");
             RestService restservice = new RestService();
             var res = await restservice.GetTSDetailData(values);
+            if (res.Result <= 0)
+            {
+                DependencyService.Get<IHud>().Dismiss();
+                return;
+            }
             tsEntities = JsonConvert.DeserializeObject<List<TSSettlement>>(res.dataOutPacket[0]);
             DependencyService.Get<IHud>().Dismiss();
             await Navigation.PushAsync(new Booking_Delivery_App.View.TSSettelemenPage(tsEntities));

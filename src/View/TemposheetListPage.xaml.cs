@@ -124,6 +124,11 @@ namespace Booking_Delivery_App.View
                 DependencyService.Get<IHud>().Show("Loading...");
                 Services.RestService restservice = new Services.RestService();
                 apiDataOutWrap res = await restservice.GetTemposheetDetailData(value);
+                if (res.Result <= 0)
+                {
+                    DependencyService.Get<IHud>().Dismiss();
+                    return;
+                }
                 temposheetEntities = JsonConvert.DeserializeObject<List<TemposheetEntity>>(res.dataOutPacket[0]);                
                 DependencyService.Get<IHud>().Dismiss();
                 await Navigation.PushAsync(new TemposheetDetailPage(temposheetEntities));            

@@ -13,7 +13,7 @@ namespace Booking_Delivery_App.Model
         public string DelQty { get; set; }
         public string Status { get; set; }
         public string PayType { get; set; }
-        public int Amount { get; set; }
+        public decimal Amount { get; set; }
         public string From_Branch_Code { get; set; }
         public string From_Branch_Text { get; set; }
         public string Remark { get; set; }

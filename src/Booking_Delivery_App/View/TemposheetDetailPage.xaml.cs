@@ -108,11 +108,12 @@ namespace Booking_Delivery_App.View
             var scan = new ZXingScannerPage();
             await Navigation.PushAsync(scan);
             scan.OnScanResult += (result) => {
+                scan.IsScanning = false;
                 Device.BeginInvokeOnMainThread(async () => {
                     await Navigation.PopAsync();
-                    LHS ScannedData = JsonConvert.DeserializeObject<LHS>(result.Text.Replace(@"\", ""));
+                    LHS ScannedData = null; try { ScannedData = JsonConvert.DeserializeObject<LHS>(result.Text.Replace(@"\", "")); } catch (JsonException) { }
 
-                    if (!string.IsNullOrEmpty(ScannedData.Itemid))
+                    if (!string.IsNullOrEmpty(ScannedData?.Itemid))
                     {
                         bool containsItem = ScanList.Any(item => item.Itemid == ScannedData.Itemid && item.Lrid == ScannedData.Lrid);
 
@@ -130,8 +131,8 @@ namespace Booking_Delivery_App.View
                                     ScannedQty = g.Count(),
                                     LoadingStatus = (g.Key.Qty == g.Count()) ? "Complete" : "Partial"
                                 }).ToList();
-                            vm.TSScanList = new System.Collections.ObjectModel.ObservableCollection<LHS>(LARScanList);
-                            TSScanListData.ItemsSource = LARScanList;
+                            vm.TSScanList = new System.Collections.ObjectModel.ObservableCollection<LHS>(vm.TSScanList.Where(x => !LARScanList.Any(s => s.Lrid == x.Lrid)).Concat(LARScanList));
+                            TSScanListData.ItemsSource = vm.TSScanList;
                         }
                         else
                         {
@@ -151,6 +152,7 @@ namespace Booking_Delivery_App.View
             MenuItem mi = ((MenuItem)sender);
             App.ScanLRList.Remove((LHS)mi.CommandParameter);
             vm.TSScanList.Remove((LHS)mi.CommandParameter);
+            ScanList.RemoveAll(x => x.Lrid == ((LHS)mi.CommandParameter).Lrid);
         }
 
         async void SaveTemposheetEntry_Clicked(object sender, System.EventArgs e)
@@ -223,7 +225,7 @@ namespace Booking_Delivery_App.View
             else if (vm.TSScanList.Where(c => c.Qty != c.ScannedQty).Any())
             {
                 Application.Current.MainPage.DisplayAlert("Message", "Please Scan All QRCode!!", "Ok");
-                return true;
+                return false;
             }            
             else
                 return true;
@@ -249,7 +251,7 @@ namespace Booking_Delivery_App.View
         private string GetGcIdAsPaddedCounter(string TemposheetId)
         {
             string TemposheetIdWithoutLeadingZero = TemposheetId.TrimStart('0');
-            var padded = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode).Length + TemposheetId.Length);
+            var padded = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode).Length + TemposheetIdWithoutLeadingZero.Length);
             var zeroslength = padded > 0 ? new string('0', padded) : "";
             var TemposheetByZeroLength = zeroslength + TemposheetIdWithoutLeadingZero;
             return TemposheetByZeroLength;

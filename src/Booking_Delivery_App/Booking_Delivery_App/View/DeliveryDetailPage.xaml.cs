@@ -104,8 +104,12 @@ namespace Booking_Delivery_App.View
                         if (response.IsValid) {
                             var resp = await restservice.SaveDeliveryData(podDetails);
                             DependencyService.Get<IHud>().Dismiss();
+                            if (resp.PODRowid > 0) {
                              await Application.Current.MainPage.DisplayAlert("Message", $" POD Id: {resp.PODRowid} Data Saved Successfully!!", "Ok");
                              await Navigation.PopAsync();
+                            }
+                            else
+                                await Application.Current.MainPage.DisplayAlert("Message", "Failed to Save", "Ok");
                         }
                         else
                         {

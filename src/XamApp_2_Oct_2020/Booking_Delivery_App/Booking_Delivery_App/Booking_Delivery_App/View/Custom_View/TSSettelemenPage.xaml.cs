@@ -127,7 +127,7 @@ namespace Booking_Delivery_App.View
 
                 if (!String.IsNullOrEmpty(Amount.Text))
                 {
-                    _tsEntity.Amount = int.Parse(Amount.Text);
+                    _tsEntity.Amount = decimal.Parse(Amount.Text);
                 }
                 _tsEntity.From_Branch_Code = App.SelectedBranch?.Id.ToString();
                 _tsEntity.From_Branch_Text = App.SelectedBranch?.Name;
@@ -210,6 +210,11 @@ namespace Booking_Delivery_App.View
                             Application.Current.MainPage.DisplayAlert("Message", "Please Upload Image!!", "Ok");
                             return false;
                         }
+                        else if (!String.IsNullOrEmpty(Amount.Text) && !decimal.TryParse(Amount.Text, out _))
+                        {
+                            Application.Current.MainPage.DisplayAlert("Message", "Please Enter Valid Amount!!", "Ok");
+                            return false;
+                        }
                         else
                         {
                             return true;
@@ -240,8 +245,8 @@ namespace Booking_Delivery_App.View
             scan.OnScanResult += (result) =>
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var LHSDetail = JsonConvert.DeserializeObject<LHS>(result.Text.Replace(@"\", String.Empty));
-                    if (!String.IsNullOrEmpty(LHSDetail.Itemid))
+                    LHS LHSDetail = null; try { LHSDetail = JsonConvert.DeserializeObject<LHS>(result.Text.Replace(@"\", String.Empty)); } catch (JsonException) { }
+                    if (!String.IsNullOrEmpty(LHSDetail?.Itemid) && LHSDetail.Lrid == LrNo.Text)
                     {
                         bool containsItem = ScanListdata.Any(item => item.Itemid == LHSDetail.Itemid && LrNo.Text == LHSDetail.Lrid);
                         if (!containsItem)

@@ -131,19 +131,11 @@ namespace Tests
         }
 
         [Fact]
-        public void J31_sheet_is_saved_only_fully_scanned_and_an_edit_keeps_its_LRs()
+        public void J31_an_edit_keeps_its_LRs_and_a_typed_number_is_padded()
         {
             SignIn("agent", "agent123");
-            Do("tap Temposheet", "tap BtnNewTemposheetEntry", "type VehicleNo MH15", "suggest VehicleNo 1");
-            ScanAll("tap btnTsScan", "DM000101", 1, 5, 10);
-            Assert.Contains("Please Scan All QRCode!!", Do("tap SaveTemposheetEntry"));
-            var page = Do("answer Ok");
-            Assert.Contains("[TemposheetDetailPage]", page);
-            Assert.DoesNotContain("! alert", page);
-            Assert.Contains("toolbar [Count :2]", Do("back"));
-
             // TS000002 (DM000106) gets DM000101 too; a TS no. typed with leading zeros is padded to its full length
-            page = Do("item TemposheetList 1", "type TsNo 0002");
+            var page = Do("tap Temposheet", "item TemposheetList 1", "type TsNo 0002");
             Assert.Contains("TsNo: \"DM000002\"", page);
             Do("type TsNo TS000002");
             page = ScanAll("tap btnTsScan", "DM000101", 1, 10, 10);

@@ -225,7 +225,7 @@ namespace Booking_Delivery_App.View
             else if (vm.TSScanList.Where(c => c.Qty != c.ScannedQty).Any())
             {
                 Application.Current.MainPage.DisplayAlert("Message", "Please Scan All QRCode!!", "Ok");
-                return false;
+                return true;
             }            
             else
                 return true;

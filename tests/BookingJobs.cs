@@ -291,5 +291,29 @@ namespace Tests
             Assert.Contains("PDF downloaded sucessfully!", pdf);
             Assert.Contains("opened: " + ServerUrl + "api/Reports/BookingReport?FromDate=" + from.ToString("dd/MM/yyyy") + "&ToDate=" + DateTime.Today.AddDays(-2).ToString("dd/MM/yyyy") + "&User=1&Branch=1", pdf);
         }
+
+        [Fact]
+        public void J14_filter_and_refresh_after_a_search_show_their_own_rows()
+        {
+            SignIn("admin", "admin123");
+            Do("tap Frame#2", "tap Bookingreport", "type LoginEntry#1 103", "tap MyButton#4");
+            Assert.Contains("list ListView#1 (6 rows)", Do("refresh ListView#1"));
+            var filtered = Do("tap MyButton#5", "date DatePicker#1 " + DateTime.Today.AddDays(-5).ToString("yyyy-MM-dd"), "date DatePicker#2 " + DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd"), "tap MyButton#1");
+            Assert.Contains("list ListView#1 (1 rows)\n    1.  Doc No. DM000104", filtered);
+        }
+
+        [Fact]
+        public void J14_booking_report_empties_on_an_empty_reload_and_a_failed_search_lifts_the_overlay()
+        {
+            SignIn("admin", "admin123");
+            Do("tap Frame#2", "tap Bookingreport");
+            var report = Do("date DatePicker#1 " + DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd"), "date DatePicker#2 " + DateTime.Today.AddDays(-3).ToString("yyyy-MM-dd"), "refresh ListView#1");
+            Assert.Contains("No Data Found!!", report);
+            report = Do("answer OK");
+            Assert.Contains("list ListView#1 (0 rows)", report);
+            Assert.Contains("toolbar [Count :0]", report);
+            FinanceJobs.ServerGone();
+            Assert.DoesNotContain("(overlay:", Do("type LoginEntry#1 103", "tap MyButton#4", "answer Ok"));
+        }
     }
 }

@@ -153,6 +153,20 @@ namespace Tests
         }
 
         [Fact]
+        public void J20_report_empties_on_an_empty_reload_and_a_failed_search_lifts_the_overlay()
+        {
+            SignIn("agent", "agent123");
+            Do("tap Reports", "tap Deliverypendingreport");
+            var r = Do("date txtFromDate " + DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd"), "date txtToDate " + DateTime.Today.AddDays(-3).ToString("yyyy-MM-dd"), "refresh DeliveryReportList");
+            Assert.Contains("No Data Found!!", r);
+            r = Do("answer OK");
+            Assert.Contains("list DeliveryReportList (0 rows)", r);
+            Assert.Contains("toolbar [Count :0]", r);
+            FinanceJobs.ServerGone();
+            Assert.DoesNotContain("(overlay:", Do("type SearchText 106", "tap lrSearch", "answer Ok"));
+        }
+
+        [Fact]
         public void J21_dispatch_looks_up_vehicle_and_branch_and_keeps_a_removed_scan_out()
         {
             SignIn("agent", "agent123");
@@ -216,6 +230,17 @@ namespace Tests
             Assert.Contains("14.  GC No. DM000101", list);
             Assert.Contains("list LRList (14 rows)", Do("scroll LRList"));
             Assert.Contains("list LRList (10 rows)", Do("refresh LRList"));
+        }
+
+        [Fact]
+        public void J20_next_report_page_stops_quietly_when_the_server_is_gone()
+        {
+            SignIn("agent", "agent123");
+            Assert.Contains("list DeliveryReportList (10 rows)", Do("tap Reports", "tap Deliverypendingreport"));
+            FinanceJobs.ServerGone();
+            var list = Do("scroll DeliveryReportList", "answer Ok");
+            Assert.Contains("list DeliveryReportList (10 rows)", list);
+            Assert.DoesNotContain("  !! ", list);
         }
     }
 }

@@ -1,8 +1,11 @@
 // J26-J30: transactions, petty cash, pending payments, reports, chart; then the rules they rest on (who sees which
 // entries, validation, status changes, filters and paging, report branch and dates, chart figures by date).
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using Xunit;
 
 namespace Tests
@@ -11,6 +14,9 @@ namespace Tests
     {
         static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yy");
         static string Iso(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
+
+        // the phone loses the company server: requests fail as on a network error
+        internal static void ServerGone() => Booking_Delivery_App.App.Company.URL = "http://127.0.0.1:1/";
 
         string SwitchUser(string user, string password) =>
             Do("menu Logout", "type txtUsername " + user, "type txtPassword " + password, "tap btnsignin", "tap BtnContinue");
@@ -90,6 +96,21 @@ namespace Tests
             list = Do("menu Transaction Entry");
             Assert.Contains("Doc No. 1 ", list);                                  // approved: now with accounts
             Assert.DoesNotContain("Doc No. 3 ", list);                            // rejected: with nobody
+        }
+
+        [Fact]
+        public void J26_a_failed_search_lifts_the_overlay_and_shows_no_data()
+        {
+            SignIn("clerk", "clerk123");
+            Do("menu Transaction Entry");
+            ServerGone();
+            var list = Do("type SearchText MH12", "tap DateCheckbox", "tap Search", "answer Ok");
+            Assert.DoesNotContain("(overlay:", list);
+            Assert.Contains("Label status: No data found!!", list);
+            Assert.Contains("list TransactionList (0 rows)", list);
+            list = Do("tap DateCheckbox", "tap Search", "answer Ok");
+            Assert.DoesNotContain("(overlay:", list);
+            Assert.Contains("Label status: No data found!!", list);
         }
 
         [Fact]
@@ -189,6 +210,16 @@ namespace Tests
         }
 
         [Fact]
+        public void J29_outstanding_report_empties_when_a_reload_finds_nothing()
+        {
+            SignIn("admin", "admin123");
+            Assert.Contains("list OutstandingReportList (3 rows)", Do("tap Reports", "tap Outstandingreport"));
+            var report = Do("date txtFromDate " + Iso(-2), "refresh OutstandingReportList");
+            Assert.Contains("No Data Found!!", report);
+            Assert.Contains("list OutstandingReportList (0 rows)", Do("answer OK"));
+        }
+
+        [Fact]
         public void J30_chart_shows_the_lrs_per_stage()
         {
             SignIn("admin", "admin123");
@@ -231,6 +262,17 @@ namespace Tests
         }
 
         [Fact]
+        public void J26_next_page_stops_quietly_when_the_server_is_gone()
+        {
+            SignIn("approver", "appr123");
+            Assert.Contains("list TransactionList (10 rows)", Do("menu Transaction Entry"));
+            FinanceJobs.ServerGone();
+            var list = Do("scroll TransactionList", "answer Ok");
+            Assert.Contains("list TransactionList (10 rows)", list);
+            Assert.DoesNotContain("  !! ", list);
+        }
+
+        [Fact]
         public void J26_transaction_list_pages_by_ten()
         {
             SignIn("approver", "appr123");
@@ -240,6 +282,26 @@ namespace Tests
             list = Do("scroll TransactionList");
             Assert.Contains("list TransactionList (14 rows)", list);
             Assert.Equal(14, list.Split('\n').Count(l => l.Contains("Doc No.")));
+        }
+    }
+
+    public class FinanceNoLrs : AppFixture
+    {
+        // no LRs yet: the chart's first load is empty
+        protected override void EditSeed(JObject seed) => seed["Lrs"] = new JArray(seed["Lrs"].Where(l => (string)l["Kind"] != "LR"));
+
+        [Theory]
+        [InlineData("tap Filter")]
+        [InlineData("tap cancel")]
+        public void J30_status_list_hidden_while_empty_comes_back_with_rows(string reload)
+        {
+            SignIn("admin", "admin123");
+            Assert.DoesNotContain("Datalist", Do("tap Frame#1"));
+            // meanwhile an LR is booked
+            var lr = JsonConvert.SerializeObject(new { ClientCode = "DEMO", lrHead = new { FromBranch = new { Code = "1", Text = "MUMBAI" }, ToBranch = new { Code = "2", Text = "PUNE" } } });
+            var body = JsonConvert.SerializeObject(new { component = 11, context = 16, dataInPacket = new[] { lr } });
+            using (var http = new HttpClient()) http.PostAsync(ServerUrl + "api/App/InvokeApi", new StringContent(body, Encoding.UTF8, "application/json")).Wait();
+            Assert.Contains("list Datalist (1 rows)\n    1. Total Count. 1 | 1 | -Booked", Do(reload));
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Booking_Delivery_App.View
             SearchText.Text = null;
             status.Text = null;
             viewModel.LoadPendingList();
-            BookingReportList.ItemsSource = viewModel.BookingReportDataList;
+            BookingReportList.SetBinding(ListView.ItemsSourceProperty, "BookingReportDataList");
         }
 
         private async void LrSearch_Clicked(object sender, EventArgs e)
@@ -72,7 +72,7 @@ namespace Booking_Delivery_App.View
                 {
                     oPending = JsonConvert.DeserializeObject<List<ReportData>>(res.dataOutPacket[0]);
 
-                    BookingReportList.ItemsSource = oPending;
+                    viewModel.BookingReportDataList.Clear(); viewModel.BookingReportDataList.AddRange(oPending);
                     DependencyService.Get<IHud>().Dismiss();
                     if (oPending.Count == 0)
                     {
@@ -85,6 +85,8 @@ namespace Booking_Delivery_App.View
                     }
 
                 }
+                else
+                    DependencyService.Get<IHud>().Dismiss();
             }
 
             else
@@ -114,7 +116,7 @@ namespace Booking_Delivery_App.View
                     };
                     RestService restservice = new RestService();
                     apiDataOutWrap result = await restservice.GetReportData(reportData);
-                    pendinglists.LrLists = JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString());
+                    pendinglists.LrLists = result.Result > 0 ? JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString()) : new List<ReportData>();
                     
                    int count = 0;
                     foreach (var l in pendinglists.LrLists)

@@ -55,6 +55,7 @@ namespace Booking_Delivery_App.View
                 {
                     Datalist.HeightRequest = oListdata.Count * 50;
                     Datalist.ItemsSource = oListdata;
+                    Datalist.IsVisible = true;
                 }
                 else
                 {
@@ -104,6 +105,8 @@ namespace Booking_Delivery_App.View
                 ChartViewModel vm = this.BindingContext as ChartViewModel;
                 vm.Dashboarddata = Listdata;
                 Datalist.ItemsSource = Listdata;
+                Datalist.HeightRequest = Listdata.Count * 50;
+                Datalist.IsVisible = true;
             }
             foreach (var chartData in Listdata)
             {

@@ -47,7 +47,7 @@ namespace Booking_Delivery_App.ViewModel
                     reportData.PageNo = OutstandingReportDataList.Count / PageSize;
                     var restservice = new RestService();
                     var result = await restservice.GetReportData(reportData);
-                    pendinglists.LrLists = JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString());
+                    pendinglists.LrLists = result.Result > 0 ? JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString()) : new List<ReportData>();
                     int count = 0;
                     foreach (ReportData l in pendinglists.LrLists)
                     {
@@ -98,6 +98,8 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    OutstandingReportDataList.Clear();
+                    count = "Count :0";
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
             }

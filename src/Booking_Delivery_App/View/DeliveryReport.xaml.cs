@@ -74,6 +74,8 @@ namespace Booking_Delivery_App.View
 						status.IsVisible = false;
 					}
 				}
+				else
+					DependencyService.Get<IHud>().Dismiss();
 
 
 
@@ -121,7 +123,7 @@ namespace Booking_Delivery_App.View
 
 					RestService restservice = new RestService();
 					var result = await restservice.GetReportData(reportData);
-					pendinglists.LrLists = JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString());
+					pendinglists.LrLists = result.Result > 0 ? JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString()) : new List<ReportData>();
 					var count = 0;
 
 					foreach (var l in pendinglists.LrLists)

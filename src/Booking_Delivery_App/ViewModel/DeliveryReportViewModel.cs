@@ -175,7 +175,7 @@ namespace Booking_Delivery_App.ViewModel
                     rep_data.PageNo = DeliveryReportDataList.Count / PageSize;
                     var restservice = new RestService();
                     var result = await restservice.GetReportData(rep_data);
-                    pendinglists.LrLists = JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString());
+                    pendinglists.LrLists = result.Result > 0 ? JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString()) : new List<ReportData>();
                     int count = 0;
                     foreach (var l in pendinglists.LrLists)
                     {
@@ -228,6 +228,8 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    DeliveryReportDataList.Clear();
+                    count = "Count :0";
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
             }

@@ -50,7 +50,7 @@ namespace Booking_Delivery_App.ViewModel
                     pendingData.PageNo = BookingReportDataList.Count / PageSize;
                     var restservice = new RestService();
                     var result = await restservice.GetReportData(pendingData);
-                    pendinglists.LrLists = JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString());
+                    pendinglists.LrLists = result.Result > 0 ? JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString()) : new List<ReportData>();
                     int count = 0;
                     foreach (var l in pendinglists.LrLists)
                     {
@@ -118,6 +118,8 @@ namespace Booking_Delivery_App.ViewModel
                 }
                 else
                 {
+                    BookingReportDataList.Clear();
+                    count = "Count :0";
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
                 

@@ -93,6 +93,12 @@ namespace Booking_Delivery_App.View
                             status.IsVisible = false;
                         }                      
                     }                   
+                    else
+                    {
+                        TransactionList.ItemsSource = oLrList;
+                        DependencyService.Get<Interfaces.IHud>().Dismiss();
+                        status.IsVisible = true;
+                    }
                 }
                 else
                 {
@@ -129,6 +135,12 @@ namespace Booking_Delivery_App.View
                             status.IsVisible = false;
                         }                       
                     }          
+                    else
+                    {
+                        TransactionList.ItemsSource = oLrList;
+                        DependencyService.Get<Interfaces.IHud>().Dismiss();
+                        status.IsVisible = true;
+                    }
                 }
                 else
                 {

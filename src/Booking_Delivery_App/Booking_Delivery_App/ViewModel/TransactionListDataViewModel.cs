@@ -32,9 +32,10 @@ namespace Booking_Delivery_App.ViewModel
                     IsBusy = true;
                     MasterAccount AccData = new MasterAccount();
                     AccData.ClientCode = App.Company.ClientCode;
-                    AccData.Created_by = App.Login.Id.ToString();
+                    AccData.User = App.Login.Id.ToString();
                     if (App.Login.UserType == "Data Entry")
                     {
+                        AccData.Created_by = App.Login.Id.ToString();
                         AccData.Status = new ObjectReference() { Code = "268436118", Text = "NewEntry" };
                         IsApproveVisible = false;
                     }
@@ -52,7 +53,7 @@ namespace Booking_Delivery_App.ViewModel
                     AccData.PageNo = TransactionList.Count / PageSize;
                     RestService restservice = new RestService();
                     apiDataOutWrap result = await restservice.TransactionListData(AccData);
-                    pendinglists.LrLists = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(result.dataOutPacket[0].ToString());
+                    pendinglists.LrLists = result.Result > 0 ? JsonConvert.DeserializeObject<List<MasterAccountResponse>>(result.dataOutPacket[0].ToString()) : new List<MasterAccountResponse>();
 
                     var count = 0;
                     foreach (var l in pendinglists.LrLists)

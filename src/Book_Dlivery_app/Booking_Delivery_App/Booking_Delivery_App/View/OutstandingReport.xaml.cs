@@ -46,7 +46,7 @@ namespace Booking_Delivery_App.View
                     reportData.ToDate = viewModel.ToDate;
                     Services.RestService restservice = new Services.RestService();
                     var result = await restservice.GetReportData(reportData);
-                    pendinglists.LrLists = (JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString()));
+                    pendinglists.LrLists = result.Result > 0 ? JsonConvert.DeserializeObject<List<ReportData>>(result.dataOutPacket[0].ToString()) : new List<ReportData>();
                     int count = 0;
                     foreach (var l in pendinglists.LrLists)
                     {

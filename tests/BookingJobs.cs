@@ -245,6 +245,46 @@ namespace Tests
             Assert.Equal(15.0, (double)lr["lrDetails"].Single()["ItemQty"]);
         }
 
+        // the network drops: the phone's server address leads nowhere
+        void Offline() => App.Company.URL = "http://127.0.0.1:1/";
+
+        [Fact]
+        public void J12_quick_booking_lets_go_of_the_overlay_when_the_network_drops()
+        {
+            SignIn("admin", "admin123");
+            string url = App.Company.URL;
+            Do("tap QuickBook");
+            foreach (var form in new[] { "tap BtnNewLrEntry", "item LRList 1" })   // a new quick LR, then the listed one
+            {
+                Do(form, "type Qty 3", "type Weight 45");
+                Offline();
+                foreach (var save in new[] { "tap btnSave", "tap btnSave_print" })
+                {
+                    Assert.Contains("Connection refused", Do(save));
+                    Assert.DoesNotContain("(overlay:", Do("answer Okay", "answer Okay"));
+                }
+                App.Company.URL = url;
+                Do("back");
+            }
+            Offline();
+            foreach (var steps in new[] { new[] { "item LRList 1", "answer Okay" }, new[] { "type SearchText 107", "tap MyButton#1", "answer Okay" } })
+            {
+                var list = Do(steps);
+                Assert.Contains("[QuickBookingListPage]", list);
+                Assert.DoesNotContain("(overlay:", list);
+                Assert.DoesNotContain("!!", list);
+            }
+        }
+
+        [Fact]
+        public void J12_a_cleared_quick_booking_search_shows_the_whole_list_again()
+        {
+            SignIn("admin", "admin123");
+            Do("tap QuickBook", "tap BtnNewLrEntry", "type LrNo DM000108", "type Qty 3", "type Weight 45", "type ToBranch PUN", "suggest ToBranch 1", "tap btnSave", "answer Ok");
+            Assert.Contains("list LRList (1 rows)", Do("type SearchText 108", "tap MyButton#1"));
+            Assert.Contains("list LRList (2 rows)", Do("type SearchText  ", "tap MyButton#1"));
+        }
+
         [Fact]
         public void J13_sticker_print_of_a_range_all_and_single()
         {
@@ -266,6 +306,25 @@ namespace Tests
             Assert.Equal(6, usb.Length);
             Assert.Contains("Consignee: Kulkarni Pharma", usb[5]);
             Assert.Contains("Pkgs.: 6/6", usb[5]);
+        }
+
+        [Fact]
+        public void J13_sticker_print_reads_each_LR_anew_and_says_when_it_fails()
+        {
+            SignIn("admin", "admin123");
+            string url = App.Company.URL, printer = Path.Combine(DataDir, "printer");
+            // over Bluetooth, all the stickers of one LR, then of another with fewer packages
+            Do("tap StickerPrint", "pick CustomPicker#2 ZEBRA-ZD220", "tap AllRange", "type GCNo DM000103", "tap PrintDoc", "type GCNo DM000102", "tap PrintDoc");
+            Assert.Equal(new[] { "1/4", "2/4", "3/4", "4/4" }, Labels().Skip(6).Select(l => l.Split("Pkgs.: ")[1].Substring(0, 3)));
+            Offline();
+            Assert.Contains("Connection refused", Do("type GCNo DM000104", "tap PrintDoc"));
+            Assert.Equal(10, Labels().Length);
+
+            // the USB printer cannot take a label
+            App.Company.URL = url;
+            Directory.Delete(printer, true);
+            File.WriteAllText(printer, "");
+            Assert.Contains("printer' already exists", Do("answer Ok", "answer Ok", "pick CustomPicker#1 ZEBRA-ZD220", "tap PrintDoc"));
         }
 
         [Fact]

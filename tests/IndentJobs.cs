@@ -1,4 +1,5 @@
 // J15-J17: indent booking (class PickupPage), customers' pickup requests, LR tracking.
+using Booking_Delivery_App;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Net.Http;
@@ -126,6 +127,44 @@ namespace Tests
             Do("tap BookingEntry", "item LRList 1", "tab Lr Detail", "tap Add Item", "back", "back", "back", "tap IndentBookingEntry");
             Assert.Contains("GC No-IN000003 Saved Sucessfully!", Do(NewIndent("Sharma", "Patil", "Hadap", "2500", true)));
             Assert.Single(Stored(2003)["lrDetails"]);
+        }
+
+        [Fact]
+        public void J15_a_cleared_indent_search_shows_the_whole_list_again()
+        {
+            SignIn("admin", "admin123");
+            Assert.Contains("list LRList (1 rows)", Do("tap IndentBookingEntry", "type SearchText IN000001", "tap MyButton#1"));
+            Assert.Contains("list LRList (2 rows)", Do("type SearchText  ", "tap MyButton#1"));
+        }
+
+        [Fact]
+        public void J15_indent_list_and_form_let_go_of_the_overlay_when_the_network_drops()
+        {
+            SignIn("admin", "admin123");
+            string url = App.Company.URL;
+            void Offline() => App.Company.URL = "http://127.0.0.1:1/";   // the network drops
+            Do(new[] { "tap IndentBookingEntry" }.Concat(NewIndent("Sharma", "Patil", "Hadap", "2500", true).SkipLast(1)).ToArray());
+            Offline();
+            Assert.Contains("Connection refused", Do("tap Pickup Done"));
+            Assert.DoesNotContain("(overlay:", Do("answer Okay", "answer Okay"));
+            App.Company.URL = url;
+            Assert.Contains("toolbar [Update LR Entry]", Do("back", "item LRList 2"));
+            Offline();
+            foreach (var save in new[] { "tap Update LR Entry", "tap Accept", "tap Reject" })
+            {
+                Assert.Contains("Connection refused", Do(save));
+                Assert.DoesNotContain("(overlay:", Do("answer Okay", "answer Okay"));
+            }
+            App.Company.URL = url;
+            Do("back");
+            Offline();
+            foreach (var steps in new[] { new[] { "item LRList 1", "answer Okay" }, new[] { "type SearchText IN000001", "tap MyButton#1", "answer Okay" } })
+            {
+                var list = Do(steps);
+                Assert.Contains("[IndentBookingList]", list);
+                Assert.DoesNotContain("(overlay:", list);
+                Assert.DoesNotContain("!!", list);
+            }
         }
 
         [Fact]

@@ -121,6 +121,14 @@ namespace Booking_Delivery_App.View
 
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<ISpeechToText, string>(this, "STT");
+            MessagingCenter.Unsubscribe<ISpeechToText>(this, "Final");
+            MessagingCenter.Unsubscribe<IMessageSender, string>(this, "STT");
+        }
+
         private void SpeechToTextFinalResultRecieved(string args)
         {
             if (name == null) return;

@@ -48,7 +48,7 @@ namespace Booking_Delivery_App.View
 
                 apiDataOutWrap res = await restservice.LrSerchBrowse(values);
 
-                if (res.Result > 0)
+                if (res?.Result > 0)
                 {
                   
 
@@ -75,6 +75,7 @@ namespace Booking_Delivery_App.View
             else
             {
                 vm.GetLrData();
+                LRList.ItemsSource = vm.LrHeadList;
                 status.IsVisible = false;
             }
         }
@@ -91,7 +92,7 @@ namespace Booking_Delivery_App.View
             SearchText.Text = null;
             status.Text = null;
             vm.GetLrData();
-            
+            LRList.ItemsSource = vm.LrHeadList;
         }
 
         private async void LRList_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -112,6 +113,11 @@ namespace Booking_Delivery_App.View
             Services.RestService restservice = new Services.RestService();
 
             apiDataOutWrap res = await restservice.GetLrEntityGraph(values);
+            if (res == null || res.Result <= 0)
+            {
+                DependencyService.Get<Interfaces.IHud>().Dismiss();
+                return;
+            }
             olrEntryEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<IndentEntryEntity>(res.dataOutPacket[0]);
 
             DependencyService.Get<Interfaces.IHud>().Dismiss();
@@ -140,6 +146,11 @@ namespace Booking_Delivery_App.View
             Services.RestService restservice = new Services.RestService();
 
             apiDataOutWrap res = await restservice.GetLrEntityGraph(values);
+            if (res == null || res.Result <= 0)
+            {
+                DependencyService.Get<Interfaces.IHud>().Dismiss();
+                return;
+            }
             olrEntryEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<IndentEntryEntity>(res.dataOutPacket[0]);
             DependencyService.Get<Interfaces.IHud>().Dismiss();
 

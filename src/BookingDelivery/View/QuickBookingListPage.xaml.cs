@@ -69,7 +69,7 @@ namespace Booking_Delivery_App.View
                 DependencyService.Get<IHud>().Show("Loading...");
                 var restservice = new RestService();
                 apiDataOutWrap res = await restservice.LrSerchBrowse(values);
-                if (res.Result > 0)
+                if (res?.Result > 0)
                 {
                     oLrList = JsonConvert.DeserializeObject<List<LrEntity>>(res.dataOutPacket[0]);
                     LRList.ItemsSource = oLrList;
@@ -93,6 +93,7 @@ namespace Booking_Delivery_App.View
             {
                 
                 vm.GetLrData();
+                LRList.ItemsSource = vm.LrHeadList;
                 status.IsVisible = false;
             }
 
@@ -111,6 +112,7 @@ namespace Booking_Delivery_App.View
             SearchText.Text = null;
             status.Text = null;
             vm.GetLrData();
+            LRList.ItemsSource = vm.LrHeadList;
         }
 
         private async void LRList_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -128,6 +130,11 @@ namespace Booking_Delivery_App.View
             DependencyService.Get<IHud>().Show("Loading...");
             var restservice = new RestService();
             apiDataOutWrap res = await restservice.GetLrEntityGraph(values);
+            if (res == null || res.Result <= 0)
+            {
+                DependencyService.Get<IHud>().Dismiss();
+                return;
+            }
             olrEntryEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<LrEntryEntity>(res.dataOutPacket[0]);
             DependencyService.Get<IHud>().Dismiss();
 

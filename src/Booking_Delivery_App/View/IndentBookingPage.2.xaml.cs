@@ -175,8 +175,7 @@ namespace Booking_Delivery_App.View
                                 olrHead.VehicleType.Text = vm.selectedVehicleType.Text;
                                 olrHead.VehicleType.Code = vm.selectedVehicleType.Code;
                             }
-                            olrHead.PayableBy = new ObjectReference();
-                            if (vm.selectedGCPayableBy != null)
+                            if (vm.selectedGCPayableBy?.Text != null)
                             {
                                 olrHead.PayableBy.Text = vm.selectedGCPayableBy.Text;
                                 olrHead.PayableBy.Code = vm.selectedGCPayableBy.Code;
@@ -252,6 +251,7 @@ namespace Booking_Delivery_App.View
                 }
                 catch (Exception ex)
                 {
+                    DependencyService.Get<Interfaces.IHud>().Dismiss();
                     await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
 
                     System.Diagnostics.Debug.WriteLine(@"\tERROR {0}", ex.Message);
@@ -410,8 +410,7 @@ namespace Booking_Delivery_App.View
                                 olrHead.VehicleType.Text = vm.selectedVehicleType.Text;
                                 olrHead.VehicleType.Code = vm.selectedVehicleType.Code;
                             }
-                            olrHead.PayableBy = new ObjectReference();
-                            if (vm.selectedGCPayableBy != null)
+                            if (vm.selectedGCPayableBy?.Text != null)
                             {
                                 olrHead.PayableBy.Text = vm.selectedGCPayableBy.Text;
                                 olrHead.PayableBy.Code = vm.selectedGCPayableBy.Code;
@@ -491,6 +490,7 @@ namespace Booking_Delivery_App.View
                 }
                 catch (Exception ex)
                 {
+                    DependencyService.Get<Interfaces.IHud>().Dismiss();
                     await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
 
                     System.Diagnostics.Debug.WriteLine(@"\tERROR {0}", ex.Message);
@@ -648,8 +648,7 @@ namespace Booking_Delivery_App.View
                                 olrHead.VehicleType.Text = vm.selectedVehicleType.Text;
                                 olrHead.VehicleType.Code = vm.selectedVehicleType.Code;
                             }
-                            olrHead.PayableBy = new ObjectReference();
-                            if (vm.selectedGCPayableBy != null)
+                            if (vm.selectedGCPayableBy?.Text != null)
                             {
                                 olrHead.PayableBy.Text = vm.selectedGCPayableBy.Text;
                                 olrHead.PayableBy.Code = vm.selectedGCPayableBy.Code;
@@ -729,6 +728,7 @@ namespace Booking_Delivery_App.View
                 }
                 catch (Exception ex)
                 {
+                    DependencyService.Get<Interfaces.IHud>().Dismiss();
                     await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
 
                     System.Diagnostics.Debug.WriteLine(@"\tERROR {0}", ex.Message);
@@ -932,6 +932,7 @@ namespace Booking_Delivery_App.View
                     }
                     catch (Exception ex)
                     {
+                        DependencyService.Get<Interfaces.IHud>().Dismiss();
                         await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
 
                         System.Diagnostics.Debug.WriteLine(@"\tERROR {0}", ex.Message);

@@ -182,8 +182,7 @@ namespace Booking_Delivery_App.View
                     olrHead.SubDivision = lrdetails.lrHead.SubDivision;
                     olrHead.BillingStatus = new ObjectReference();
                     olrHead.BillingStatus = lrdetails.lrHead.BillingStatus;
-                    olrHead.FromBranch = new ObjectReference();
-                    olrHead.FromBranch = lrdetails.lrHead.FromBranch;
+                    olrHead.FromBranch = lrdetails.lrHead.FromBranch ?? olrHead.FromBranch;
                     olrHead.FromBranchStateRowId = App.seedData.GcId.FromBranchStateRowId;
                     olrHead.ToBranch = new ObjectReference();
                     olrHead.ToBranch = lrdetails.lrHead.ToBranch;
@@ -194,6 +193,7 @@ namespace Booking_Delivery_App.View
                     olrHead.ChargeTmpl = new ObjectReference();
                     olrHead.ChargeTmpl = lrdetails.lrHead.ChargeTmpl;
                     olrHead.TaxTmpl = new ObjectReference();
+                    olrHead.TaxTmpl = lrdetails.lrHead.TaxTmpl;
                     olrHead.ConsignorState = new ObjectReference();
                     olrHead.ConsignorState = lrdetails.lrHead.ConsignorState;
                     olrHead.ConsigneeState = new ObjectReference();

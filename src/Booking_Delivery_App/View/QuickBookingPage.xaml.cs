@@ -157,8 +157,7 @@ namespace Booking_Delivery_App.View
                         olrHead.BillingParty = new ObjectReference();
                         olrHead.BillingParty = lrdetails.lrHead.BillingParty;
 
-                        olrHead.FromBranch = new ObjectReference();
-                        olrHead.FromBranch = lrdetails.lrHead.FromBranch;
+                        olrHead.FromBranch = lrdetails.lrHead.FromBranch ?? olrHead.FromBranch;
                         olrHead.DeliveryArea = new ObjectReference();
                         olrHead.DeliveryArea = lrdetails.lrHead.DeliveryArea;
                         olrHead.CollectionArea = new ObjectReference();
@@ -175,8 +174,7 @@ namespace Booking_Delivery_App.View
                         olrHead.DeliveryType = lrdetails.lrHead.DeliveryType;
                         olrHead.OperationalStatus = new ObjectReference();
                         olrHead.OperationalStatus = lrdetails.lrHead.OperationalStatus;
-                        olrHead.CurrentBranch = new ObjectReference();
-                        olrHead.CurrentBranch = lrdetails.lrHead.CurrentBranch;
+                        olrHead.CurrentBranch = lrdetails.lrHead.CurrentBranch ?? olrHead.CurrentBranch;
 
                         olrHead.CreatedForAccount = new ObjectReference();
 
@@ -325,6 +323,7 @@ namespace Booking_Delivery_App.View
                 }
                 catch (Exception ex)
                 {
+                    DependencyService.Get<IHud>().Dismiss();
                     await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + (ExceptionHelper.GetErrorMessage(ex)), "Okay");
                     System.Diagnostics.Debug.WriteLine("\\tERROR {0}", ex.Message);
                 }
@@ -602,6 +601,7 @@ namespace Booking_Delivery_App.View
                 }
                 catch (Exception ex)
                 {
+                    DependencyService.Get<IHud>().Dismiss();
                     await Application.Current.MainPage.DisplayAlert("Error!", "Error -" + (ExceptionHelper.GetErrorMessage(ex)), "Okay");
                     System.Diagnostics.Debug.WriteLine("\\tERROR {0}", ex.Message);
                 }

@@ -109,7 +109,7 @@ namespace Booking_Delivery_App.ViewModel
             pd.Lrid = PrintMessage;
             if (SelectedDevice != null && !string.IsNullOrEmpty(PrintMessage))
             {
-                _PrintData = GetPrintData();
+                _PrintData = await GetPrintData();
                 if (_PrintData.Qty > 0)
                 {
                     PrintLineMode(_PrintData);
@@ -121,7 +121,7 @@ namespace Booking_Delivery_App.ViewModel
             }
             else if (SelectedDevices != null && !string.IsNullOrEmpty(PrintMessage))
             {
-                _PrintData = GetPrintData();
+                _PrintData = await GetPrintData();
                 if (_PrintData.Qty > 0)
                 {
                     var myData = new
@@ -146,9 +146,7 @@ namespace Booking_Delivery_App.ViewModel
                     {
                         bool Isinvoice = false;
                         bool IsToken = false;
-                        FromNo = 1;
-                        ToNo = _PrintData.Qty;
-                        _blueToothService.PrintViaBluetooth(SelectedDevices, _PrintData, Isinvoice, IsToken, FromNo, ToNo);
+                        _blueToothService.PrintViaBluetooth(SelectedDevices, _PrintData, Isinvoice, IsToken, 1, _PrintData.Qty);
                     }
 
                 }
@@ -164,7 +162,7 @@ namespace Booking_Delivery_App.ViewModel
             }
         });
 
-        public PrintData GetPrintData()
+        public async Task<PrintData> GetPrintData()
         {
             PrintData pd = new PrintData();
             pd.ClientCode = App.Company.ClientCode;
@@ -179,21 +177,22 @@ namespace Booking_Delivery_App.ViewModel
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.ContentLength = data.Length;
 
-                using (Stream stream = httpWebRequest.GetRequestStream())
+                using (Stream stream = await httpWebRequest.GetRequestStreamAsync())
                 {
                     stream.Write(data, 0, data.Length);
                 }
 
-                HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
+                HttpWebResponse response = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                 var json = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 _PrintData = JsonConvert.DeserializeObject<PrintData>(json);
                 DependencyService.Get<IHud>().Dismiss();
                 return _PrintData;
             }
-            catch(Exception)
+            catch(Exception ex)
             {
                 DependencyService.Get<IHud>().Dismiss();
-                return _PrintData;
+                await Application.Current.MainPage.DisplayAlert("Error", ExceptionHelper.GetErrorMessage(ex), "Ok");
+                return pd;
 
             }
         }
@@ -217,8 +216,9 @@ namespace Booking_Delivery_App.ViewModel
                     
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ShowErrorAlert(ExceptionHelper.GetErrorMessage(ex));
             }
             finally
             {

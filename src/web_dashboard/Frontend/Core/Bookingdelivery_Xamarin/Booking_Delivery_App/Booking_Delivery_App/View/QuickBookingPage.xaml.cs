@@ -131,8 +131,7 @@ namespace Booking_Delivery_App.View
 							olrHead.Consignee = lrdetails.lrHead.Consignee;
 							olrHead.BillingParty = new ObjectReference();
 							olrHead.BillingParty = lrdetails.lrHead.BillingParty;
-							olrHead.FromBranch = new ObjectReference();
-							olrHead.FromBranch = lrdetails.lrHead.FromBranch;
+							olrHead.FromBranch = lrdetails.lrHead.FromBranch ?? olrHead.FromBranch;
 							olrHead.DeliveryArea = new ObjectReference();
 							olrHead.DeliveryArea = lrdetails.lrHead.DeliveryArea;
 							olrHead.CollectionArea = new ObjectReference();
@@ -149,8 +148,7 @@ namespace Booking_Delivery_App.View
 							olrHead.DeliveryType = lrdetails.lrHead.DeliveryType;
 							olrHead.OperationalStatus = new ObjectReference();
 							olrHead.OperationalStatus = lrdetails.lrHead.OperationalStatus;
-							olrHead.CurrentBranch = new ObjectReference();
-							olrHead.CurrentBranch = lrdetails.lrHead.CurrentBranch;
+							olrHead.CurrentBranch = lrdetails.lrHead.CurrentBranch ?? olrHead.CurrentBranch;
 							olrHead.CreatedForAccount = new ObjectReference();
 							olrHead.CreatedForAccount = lrdetails.lrHead.CreatedForAccount;
 							olrHead.Route = new ObjectReference();
@@ -255,6 +253,7 @@ namespace Booking_Delivery_App.View
 					}
 					catch (Exception ex)
 					{
+						DependencyService.Get<IHud>().Dismiss();
 						await App.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
 						System.Diagnostics.Debug.WriteLine("	ERROR {0}", ex.Message);
 					}
@@ -462,6 +461,7 @@ namespace Booking_Delivery_App.View
 					}
 					catch (Exception ex)
 					{
+						DependencyService.Get<IHud>().Dismiss();
 						await App.Current.MainPage.DisplayAlert("Error!", "Error -" + ExceptionHelper.GetErrorMessage(ex), "Okay");
 						System.Diagnostics.Debug.WriteLine("	ERROR {0}", ex.Message);
 					}

@@ -46,6 +46,11 @@ namespace Booking_Delivery_App.View
 
             RestService restservice = new RestService();
             var res = await restservice.GetLrEntityGraph(values);
+            if (res == null || res.Result <= 0)
+            {
+                DependencyService.Get<IHud>().Dismiss();
+                return;
+            }
             olrEntryEntity = JsonConvert.DeserializeObject<IndentEntryEntity>(res.dataOutPacket[0]);
             DependencyService.Get<IHud>().Dismiss();
             await Navigation.PushAsync(new PickupPage(olrEntryEntity));
@@ -65,7 +70,7 @@ namespace Booking_Delivery_App.View
 
                 RestService restservice = new RestService();
                 var res = await restservice.LrSerchBrowse(values);
-                if (res.Result > 0)
+                if (res?.Result > 0)
                 {
                     oLrList = JsonConvert.DeserializeObject<List<LrEntity>>(res.dataOutPacket[0]);
 

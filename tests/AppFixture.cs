@@ -40,8 +40,8 @@ namespace Tests
         // the phone restarts: a new App on the same saved data
         protected void Restart() => Phone = Phone.Start(ServerUrl, DataDir);
 
-        // the company's server can no longer be reached (the phone's requests fail)
-        protected void ServerDown() => System.Threading.Tasks.Task.Run(() => server.StopAsync()).GetAwaiter().GetResult();
+        // the network drops: the phone's company server address leads nowhere, so its requests fail
+        protected static void Offline() => Booking_Delivery_App.App.Company.URL = "http://127.0.0.1:1/";
 
         // signs in on a fresh phone as a WebTrans user and chooses the user's default site, department, branch and year
         protected string SignIn(string user, string password) =>

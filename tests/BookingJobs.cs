@@ -156,7 +156,7 @@ namespace Tests
             SignIn("admin", "admin123");
             NewLr(new[] { "pick GCPayableBy Billing Party", "type BillingParty Meh", "suggest BillingParty 1" }.Concat(Item(1, 10, "I-1", 100)).ToArray());
             Assert.Contains("BillingParty: \"Mehta Electronics\"", Do("tab GC Detail"));
-            App.Company.URL = "http://127.0.0.1:9/";   // no network
+            Offline();
             var failed = Do("tap Save Lr Entry", "answer Okay");
             Assert.Contains("Error -", failed);
             Assert.DoesNotContain("(overlay:", failed);
@@ -292,9 +292,6 @@ namespace Tests
             Assert.Equal(15.0, (double)lr["lrDetails"].Single()["ItemQty"]);
         }
 
-        // the network drops: the phone's server address leads nowhere
-        void Offline() => App.Company.URL = "http://127.0.0.1:1/";
-
         [Fact]
         public void J12_quick_booking_lets_go_of_the_overlay_when_the_network_drops()
         {
@@ -418,7 +415,7 @@ namespace Tests
             report = Do("answer OK");
             Assert.Contains("list ListView#1 (0 rows)", report);
             Assert.Contains("toolbar [Count :0]", report);
-            FinanceJobs.ServerGone();
+            Offline();
             Assert.DoesNotContain("(overlay:", Do("type LoginEntry#1 103", "tap MyButton#4", "answer Ok"));
         }
     }

@@ -192,7 +192,7 @@ namespace Tests
             r = Do("answer OK");
             Assert.Contains("list DeliveryReportList (0 rows)", r);
             Assert.Contains("toolbar [Count :0]", r);
-            FinanceJobs.ServerGone();
+            Offline();
             Assert.DoesNotContain("(overlay:", Do("type SearchText 106", "tap lrSearch", "answer Ok"));
         }
 
@@ -267,7 +267,7 @@ namespace Tests
         {
             SignIn("agent", "agent123");
             Assert.Contains("list DeliveryReportList (10 rows)", Do("tap Reports", "tap Deliverypendingreport"));
-            FinanceJobs.ServerGone();
+            Offline();
             var list = Do("scroll DeliveryReportList", "answer Ok");
             Assert.Contains("list DeliveryReportList (10 rows)", list);
             Assert.DoesNotContain("  !! ", list);

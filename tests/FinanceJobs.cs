@@ -15,9 +15,6 @@ namespace Tests
         static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yy");
         static string Iso(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
 
-        // the phone loses the company server: requests fail as on a network error
-        internal static void ServerGone() => Booking_Delivery_App.App.Company.URL = "http://127.0.0.1:1/";
-
         string SwitchUser(string user, string password) =>
             Do("menu Logout", "type txtUsername " + user, "type txtPassword " + password, "tap btnsignin", "tap BtnContinue");
 
@@ -103,7 +100,7 @@ namespace Tests
         {
             SignIn("clerk", "clerk123");
             Do("menu Transaction Entry");
-            ServerGone();
+            Offline();
             var list = Do("type SearchText MH12", "tap DateCheckbox", "tap Search", "answer Ok");
             Assert.DoesNotContain("(overlay:", list);
             Assert.Contains("Label status: No data found!!", list);
@@ -266,7 +263,7 @@ namespace Tests
         {
             SignIn("approver", "appr123");
             Assert.Contains("list TransactionList (10 rows)", Do("menu Transaction Entry"));
-            FinanceJobs.ServerGone();
+            Offline();
             var list = Do("scroll TransactionList", "answer Ok");
             Assert.Contains("list TransactionList (10 rows)", list);
             Assert.DoesNotContain("  !! ", list);

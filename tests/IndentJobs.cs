@@ -142,7 +142,6 @@ namespace Tests
         {
             SignIn("admin", "admin123");
             string url = App.Company.URL;
-            void Offline() => App.Company.URL = "http://127.0.0.1:1/";   // the network drops
             Do(new[] { "tap IndentBookingEntry" }.Concat(NewIndent("Sharma", "Patil", "Hadap", "2500", true).SkipLast(1)).ToArray());
             Offline();
             Assert.Contains("Connection refused", Do("tap Pickup Done"));

@@ -185,7 +185,7 @@ namespace Tests
         {
             SignIn("admin", "admin123");
             Do("tap LHS");
-            ServerDown();
+            Offline();
             Assert.Contains("Error!", Do("type SearchText 0001", "tap MyButton#1"));
             Assert.DoesNotContain("(overlay:", Do("answer Okay"));
             Assert.Contains("Error!", Do("item LRList 1"));
@@ -201,7 +201,7 @@ namespace Tests
             SignIn("admin", "admin123");
             AtNashik();
             Do("tap LAR");
-            ServerDown();
+            Offline();
             Assert.Contains("Error!", Do("item LARList 1"));
             var page = Do("answer Okay");
             Assert.DoesNotContain("(overlay:", page);

@@ -40,6 +40,16 @@ namespace Tests
         // the phone restarts: a new App on the same saved data
         protected void Restart() => Phone = Phone.Start(ServerUrl, DataDir);
 
+        // the camera reads the same code twice before the app's scanner closes; what the phone shows then
+        protected string ScanTwice(string text)
+        {
+            var scan = (ZXing.Net.Mobile.Forms.ZXingScannerPage)Phone.CurrentPage;
+            scan.SendScanResult(text);
+            scan.SendScanResult(text);
+            Xamarin.Forms.Internals.UiLoop.RunUntilIdle();
+            return Phone.Screen();
+        }
+
         // the network drops: the phone's company server address leads nowhere, so its requests fail
         protected static void Offline() => Booking_Delivery_App.App.Company.URL = "http://127.0.0.1:1/";
 

@@ -46,11 +46,7 @@ namespace Tests
         {
             SignIn("agent", "agent123");
             Do("tap DeliveryEntry", "tap LRScan");
-            var scan = (ZXing.Net.Mobile.Forms.ZXingScannerPage)Phone.CurrentPage;
-            scan.SendScanResult("DM000101");
-            scan.SendScanResult("DM000101");
-            Xamarin.Forms.Internals.UiLoop.RunUntilIdle();
-            var page = Phone.Screen();
+            var page = ScanTwice("DM000101");
             Assert.Contains("[DeliveryPage]", page);
             Assert.Contains("SearchText: \"DM000101\"", page);
             Assert.Contains("list LRList (1 rows)\n    1.  GC No. DM000101", Do("tap LRSearch"));

@@ -114,11 +114,7 @@ namespace Tests
             SignIn("agent", "agent123");
             Do("tap Temposheet", "tap BtnNewTemposheetEntry", "tap btnTsScan");
             // the camera reads the same sticker twice before the scanner closes
-            var scan = (ZXing.Net.Mobile.Forms.ZXingScannerPage)Phone.CurrentPage;
-            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
-            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
-            Xamarin.Forms.Internals.UiLoop.RunUntilIdle();
-            var page = Phone.Screen();
+            var page = ScanTwice(Sticker("DM000101", 1, 10).Substring(5));
             Assert.Contains("[TemposheetDetailPage]", page);
             Assert.Contains("Lr No. DM000101 | Del At.-  | Qty -10 | Scanned Qty -1 |", page);
             Assert.DoesNotContain("! alert", page);
@@ -235,11 +231,7 @@ namespace Tests
             NewSheet();
             Do("answer Ok", "back", "tap TSSettlement", "tap TSScan");
             // scanned from the list: the camera reads the sticker twice before the scanner closes
-            var scan = (ZXing.Net.Mobile.Forms.ZXingScannerPage)Phone.CurrentPage;
-            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
-            scan.SendScanResult(Sticker("DM000101", 1, 10).Substring(5));
-            Xamarin.Forms.Internals.UiLoop.RunUntilIdle();
-            var page = Phone.Screen();
+            var page = ScanTwice(Sticker("DM000101", 1, 10).Substring(5));
             Assert.Contains("[TSSettelemenPage]", page);
             Assert.Contains("BorderlessEntry#5: \"1\"", page);
             Assert.DoesNotContain("! alert", page);

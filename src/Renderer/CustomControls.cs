@@ -50,7 +50,7 @@ namespace Booking_Delivery_App.Renderer
 
     public class CustomPicker : Picker
     {
-        public static readonly BindableProperty ImageProperty = BindableProperty.Create(
+        public static readonly BindableProperty IconProperty = BindableProperty.Create(
           "Icon",
             typeof(string),
             typeof(CustomPicker),
@@ -61,11 +61,11 @@ namespace Booking_Delivery_App.Renderer
         {
             get
             {
-                return (string)GetValue(ImageProperty);
+                return (string)GetValue(IconProperty);
             }
             set
             {
-                SetValue(ImageProperty, value);
+                SetValue(IconProperty, value);
             }
         }
 

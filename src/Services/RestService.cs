@@ -1561,7 +1561,7 @@ namespace Booking_Delivery_App.Services
 
             return res;
         }
-        public async Task<apiDataOutWrap> GetLHSData(LAREntity LARdataParam)
+        public async Task<apiDataOutWrap> GetLARData(LAREntity LARdataParam)
         {
             string url = App.Company.URL;
             apiDataInWrap oInput = new apiDataInWrap();

@@ -852,12 +852,12 @@ namespace Booking_Delivery_App.Services
             }
         }
 
-        public async Task<apiDataOutWrap> GetBookingPageConfig(Dictionary<string, string> Type)
+        public async Task<apiDataOutWrap> GetBookingPageConfig(Dictionary<string, string> configParam)
         {
             string url = App.Company.URL;
             apiDataInWrap oInput = new apiDataInWrap();
             oInput.dataInPacket = new List<string>();
-            oInput.dataInPacket.Add(JsonConvert.SerializeObject(Type));
+            oInput.dataInPacket.Add(JsonConvert.SerializeObject(configParam));
             apiDataOutWrap _oresp = new apiDataOutWrap();
 
             using (var httpClient = new HttpClient())

@@ -133,12 +133,10 @@ namespace Booking_Delivery_App.Services
                 try
                 {
                     var values = new Dictionary<string, string>();
-                    var username = loginuser.Username;
-                    var ClientCode = loginuser.ClientCode;
-                    values.Add("Username", username);
+                    values.Add("Username", loginuser.Username);
                     values.Add("Password", loginuser.Password);
                     values.Add("ApkVersion", loginuser.ApkVersion);
-                    values.Add("ClientCode", ClientCode);
+                    values.Add("ClientCode", loginuser.ClientCode);
 
                     var data = new FormUrlEncodedContent(values);
                     _client.DefaultRequestHeaders.Accept.Clear();
@@ -185,11 +183,9 @@ namespace Booking_Delivery_App.Services
                 try
                 {
                     var values = new Dictionary<string, string>();
-                    var mobileno = loginuser.MobileNo;
-                    var ClientCode = loginuser.ClientCode;
-                    values.Add("MobileNo", mobileno);
+                    values.Add("MobileNo", loginuser.MobileNo);
                     values.Add("ApkVersion",loginuser.ApkVersion);
-                    values.Add("ClientCode", ClientCode);
+                    values.Add("ClientCode", loginuser.ClientCode);
 
                     var data = new FormUrlEncodedContent(values);
                     _client.DefaultRequestHeaders.Accept.Clear();
@@ -835,9 +831,7 @@ namespace Booking_Delivery_App.Services
                     var response = await client.PostAsync(Url, multiContent);
 
                     var content = await response.Content.ReadAsStringAsync();
-                    string res = content;
-                    var data = JsonConvert.DeserializeObject<PODEntryresponse>(res);
-                    return data;
+                    return JsonConvert.DeserializeObject<PODEntryresponse>(content);
                 }
                 catch (Exception ex)
                 {

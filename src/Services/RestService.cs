@@ -824,8 +824,8 @@ namespace Booking_Delivery_App.Services
 
                     foreach (var item in podDetails.CaptureImage)
                     {
-                        var path_parent = item.Path;
-                        var fileName = path_parent.Substring(path_parent.LastIndexOf("/") + 1);
+                        var path = item.Path;
+                        var fileName = path.Substring(path.LastIndexOf("/") + 1);
                         multiContent.Add(new StreamContent(item.GetStream()), "\"" + item.Path + "\"", "\"" + fileName + "\"");
                     }
                     var response = await client.PostAsync(Url, multiContent);

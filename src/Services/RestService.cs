@@ -133,12 +133,10 @@ namespace Booking_Delivery_App.Services
                 try
                 {
                     var values = new Dictionary<string, string>();
-                    var username = loginuser.Username;
-                    var ClientCode = loginuser.ClientCode;
-                    values.Add("Username", username);
+                    values.Add("Username", loginuser.Username);
                     values.Add("Password", loginuser.Password);
                     values.Add("ApkVersion", loginuser.ApkVersion);
-                    values.Add("ClientCode", ClientCode);
+                    values.Add("ClientCode", loginuser.ClientCode);
 
                     var data = new FormUrlEncodedContent(values);
                     _client.DefaultRequestHeaders.Accept.Clear();
@@ -185,11 +183,9 @@ namespace Booking_Delivery_App.Services
                 try
                 {
                     var values = new Dictionary<string, string>();
-                    var mobileno = loginuser.MobileNo;
-                    var ClientCode = loginuser.ClientCode;
-                    values.Add("MobileNo", mobileno);
+                    values.Add("MobileNo", loginuser.MobileNo);
                     values.Add("ApkVersion",loginuser.ApkVersion);
-                    values.Add("ClientCode", ClientCode);
+                    values.Add("ClientCode", loginuser.ClientCode);
 
                     var data = new FormUrlEncodedContent(values);
                     _client.DefaultRequestHeaders.Accept.Clear();
@@ -828,16 +824,14 @@ namespace Booking_Delivery_App.Services
 
                     foreach (var item in podDetails.CaptureImage)
                     {
-                        var path_parent = item.Path;
-                        var fileName = path_parent.Substring(path_parent.LastIndexOf("/") + 1);
+                        var path = item.Path;
+                        var fileName = path.Substring(path.LastIndexOf("/") + 1);
                         multiContent.Add(new StreamContent(item.GetStream()), "\"" + item.Path + "\"", "\"" + fileName + "\"");
                     }
                     var response = await client.PostAsync(Url, multiContent);
 
                     var content = await response.Content.ReadAsStringAsync();
-                    string res = content;
-                    var data = JsonConvert.DeserializeObject<PODEntryresponse>(res);
-                    return data;
+                    return JsonConvert.DeserializeObject<PODEntryresponse>(content);
                 }
                 catch (Exception ex)
                 {
@@ -852,12 +846,12 @@ namespace Booking_Delivery_App.Services
             }
         }
 
-        public async Task<apiDataOutWrap> GetBookingPageConfig(Dictionary<string, string> Type)
+        public async Task<apiDataOutWrap> GetBookingPageConfig(Dictionary<string, string> configParam)
         {
             string url = App.Company.URL;
             apiDataInWrap oInput = new apiDataInWrap();
             oInput.dataInPacket = new List<string>();
-            oInput.dataInPacket.Add(JsonConvert.SerializeObject(Type));
+            oInput.dataInPacket.Add(JsonConvert.SerializeObject(configParam));
             apiDataOutWrap _oresp = new apiDataOutWrap();
 
             using (var httpClient = new HttpClient())
@@ -1561,7 +1555,7 @@ namespace Booking_Delivery_App.Services
 
             return res;
         }
-        public async Task<apiDataOutWrap> GetLHSData(LAREntity LARdataParam)
+        public async Task<apiDataOutWrap> GetLARData(LAREntity LARdataParam)
         {
             string url = App.Company.URL;
             apiDataInWrap oInput = new apiDataInWrap();

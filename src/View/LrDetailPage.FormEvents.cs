@@ -129,7 +129,7 @@ namespace Booking_Delivery_App.View
 
             if (e.Value)
             {
-                App.seedData.GcId.GcIdScheme = 3;
+                App.seedData.GcId.GcIdScheme = (int)GcIdScheme.QRScan;
                 App.seedData.GcId.PrintType = 3;
                 GCNo.IsVisible = true;
                 lblGcNo.IsVisible = true;

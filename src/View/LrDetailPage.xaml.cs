@@ -254,7 +254,7 @@ namespace Booking_Delivery_App.View
                     {
                         GCType.SelectedItem = ViewModel.GCType.Where(x => x.Text == "P-PARTLOAD").FirstOrDefault();
                     }
-                    else if (App.seedData.GcId.GcIdScheme == 3 || App.Company.ClientCode == "BATCOTEST" || App.Company.ClientCode == "EVTARO@21")
+                    else if (App.seedData.GcId.GcIdScheme == (int)GcIdScheme.QRScan || App.Company.ClientCode == "BATCOTEST" || App.Company.ClientCode == "EVTARO@21")
                     {
                         GCType.SelectedItem = ViewModel.GCType.Where(x => x.Text == "P- Part Load").FirstOrDefault();
                     }

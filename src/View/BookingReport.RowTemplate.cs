@@ -15,11 +15,11 @@ namespace Booking_Delivery_App.View
 
             public object LoadDataTemplate()
             {
-                ColumnDefinition column1 = new ColumnDefinition();
-                ColumnDefinition column2 = new ColumnDefinition();
+                ColumnDefinition docNoColumn = new ColumnDefinition();
+                ColumnDefinition dateColumn = new ColumnDefinition();
 
-                column1.Width = new GridLength(3, GridUnitType.Star);
-                column2.Width = new GridLength(3, GridUnitType.Star);
+                docNoColumn.Width = new GridLength(3, GridUnitType.Star);
+                dateColumn.Width = new GridLength(3, GridUnitType.Star);
 
                 Label Lr_id = new Label
                 {
@@ -34,20 +34,20 @@ namespace Booking_Delivery_App.View
                 Grid topgrid = new Grid
                 {
                     RowSpacing = 5,
-                    ColumnDefinitions = { column1, column2 },
+                    ColumnDefinitions = { docNoColumn, dateColumn },
                 };
 
                 topgrid.Children.Add(Lr_id, 0, 0);
 
-                Label Lrcno = new Label
+                Label creationDate = new Label
                 {
                     FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     VerticalOptions = LayoutOptions.Center,
                 };
-                Lrcno.SetBinding(Label.TextProperty, new Binding("CreationDate", stringFormat: "Date - {0:dd/MM/yy}"));
+                creationDate.SetBinding(Label.TextProperty, new Binding("CreationDate", stringFormat: "Date - {0:dd/MM/yy}"));
 
-                topgrid.Children.Add(Lrcno, 1, 0);
+                topgrid.Children.Add(creationDate, 1, 0);
 
                 StackLayout topstack = new StackLayout
                 {
@@ -60,75 +60,75 @@ namespace Booking_Delivery_App.View
                 };
 
                 topstack.Children.Add(topgrid);
-                BoxView bv = new BoxView()
+                BoxView headerLine = new BoxView()
                 {
                     BackgroundColor = Color.LightGray,
                     HeightRequest = 1,
                 };
-                topstack.Children.Add(bv);
+                topstack.Children.Add(headerLine);
 
-                ColumnDefinition column11 = new ColumnDefinition();
-                ColumnDefinition column12 = new ColumnDefinition();
+                ColumnDefinition fromBranchColumn = new ColumnDefinition();
+                ColumnDefinition toBranchColumn = new ColumnDefinition();
 
-                StackLayout Fbranch = new StackLayout()
+                StackLayout branchStack = new StackLayout()
                 {
                     Orientation = StackOrientation.Horizontal,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                 };
 
-                column11.Width = new GridLength(5, GridUnitType.Star);
-                column12.Width = new GridLength(5, GridUnitType.Star);
+                fromBranchColumn.Width = new GridLength(5, GridUnitType.Star);
+                toBranchColumn.Width = new GridLength(5, GridUnitType.Star);
 
-                Grid fbgrid = new Grid()
+                Grid branchGrid = new Grid()
                 {
-                    ColumnDefinitions = { column11, column12 },
+                    ColumnDefinitions = { fromBranchColumn, toBranchColumn },
                 };
 
 
-                Label Fb = new Label
+                Label fromBranch = new Label
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                     FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 };
-                Fb.SetBinding(Label.TextProperty, new Binding("FromBranch", stringFormat: "FromBranch -{0}"));
-                fbgrid.Children.Add(Fb, 0, 0);
+                fromBranch.SetBinding(Label.TextProperty, new Binding("FromBranch", stringFormat: "FromBranch -{0}"));
+                branchGrid.Children.Add(fromBranch, 0, 0);
 
-                Label Tb = new Label
+                Label toBranch = new Label
                 {
                     FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                 };
 
-                Tb.SetBinding(Label.TextProperty, new Binding("ToBranch", stringFormat: "ToBranch -{0}"));
+                toBranch.SetBinding(Label.TextProperty, new Binding("ToBranch", stringFormat: "ToBranch -{0}"));
 
-                fbgrid.Children.Add(Tb, 1, 0);
+                branchGrid.Children.Add(toBranch, 1, 0);
 
-                Fbranch.Children.Add(fbgrid);
+                branchStack.Children.Add(branchGrid);
 
-                topstack.Children.Add(Fbranch);
+                topstack.Children.Add(branchStack);
 
-                BoxView hr = new BoxView()
+                BoxView branchLine = new BoxView()
                 {
                     BackgroundColor = Color.LightGray,
                     HeightRequest = 1,
                 };
-                topstack.Children.Add(hr);
+                topstack.Children.Add(branchLine);
 
-                ColumnDefinition column31 = new ColumnDefinition();
-                ColumnDefinition column32 = new ColumnDefinition();
+                ColumnDefinition consignorColumn = new ColumnDefinition();
+                ColumnDefinition consigneeColumn = new ColumnDefinition();
 
-                StackLayout FC = new StackLayout()
+                StackLayout partyStack = new StackLayout()
                 {
                     Orientation = StackOrientation.Horizontal,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                 };
 
-                column31.Width = new GridLength(5, GridUnitType.Star);
-                column32.Width = new GridLength(5, GridUnitType.Star);
+                consignorColumn.Width = new GridLength(5, GridUnitType.Star);
+                consigneeColumn.Width = new GridLength(5, GridUnitType.Star);
 
-                Grid Fcgrid = new Grid()
+                Grid partyGrid = new Grid()
                 {
-                    ColumnDefinitions = { column31, column32 },
+                    ColumnDefinitions = { consignorColumn, consigneeColumn },
                 };
 
 
@@ -138,7 +138,7 @@ namespace Booking_Delivery_App.View
                     FontSize = Device.Idiom == TargetIdiom.Tablet ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 };
                 Consignor.SetBinding(Label.TextProperty, new Binding("Consignor", stringFormat: "Consignor -{0}"));
-                Fcgrid.Children.Add(Consignor, 0, 0);
+                partyGrid.Children.Add(Consignor, 0, 0);
 
                 Label Consignee = new Label
                 {
@@ -149,33 +149,33 @@ namespace Booking_Delivery_App.View
 
                 Consignee.SetBinding(Label.TextProperty, new Binding("Consignee", stringFormat: "Consignee -{0}"));
 
-                Fcgrid.Children.Add(Consignee, 1, 0);
+                partyGrid.Children.Add(Consignee, 1, 0);
 
-                FC.Children.Add(Fcgrid);
+                partyStack.Children.Add(partyGrid);
 
-                topstack.Children.Add(FC);
+                topstack.Children.Add(partyStack);
 
-                BoxView hrd = new BoxView()
+                BoxView partyLine = new BoxView()
                 {
                     BackgroundColor = Color.LightGray,
                     HeightRequest = 1,
                 };
-                topstack.Children.Add(hrd);
-                ColumnDefinition column41 = new ColumnDefinition();
-                ColumnDefinition column42 = new ColumnDefinition();
-                ColumnDefinition column43 = new ColumnDefinition();
+                topstack.Children.Add(partyLine);
+                ColumnDefinition qtyColumn = new ColumnDefinition();
+                ColumnDefinition weightColumn = new ColumnDefinition();
+                ColumnDefinition amountColumn = new ColumnDefinition();
 
-                StackLayout QWA = new StackLayout()
+                StackLayout totalsStack = new StackLayout()
                 {
                     Orientation = StackOrientation.Vertical,
                 };
 
-                column41.Width = new GridLength(2, GridUnitType.Star);
-                column42.Width = new GridLength(4, GridUnitType.Star);
-                column43.Width = new GridLength(4, GridUnitType.Star);
-                Grid Qwagrid = new Grid()
+                qtyColumn.Width = new GridLength(2, GridUnitType.Star);
+                weightColumn.Width = new GridLength(4, GridUnitType.Star);
+                amountColumn.Width = new GridLength(4, GridUnitType.Star);
+                Grid totalsGrid = new Grid()
                 {
-                    ColumnDefinitions = { column41, column42, column43 },
+                    ColumnDefinitions = { qtyColumn, weightColumn, amountColumn },
                 };
 
                 Label Quantity = new Label
@@ -189,7 +189,7 @@ namespace Booking_Delivery_App.View
 
                 Quantity.SetBinding(Label.TextProperty, new Binding("Quantity", stringFormat: "Qty :{0}"));
 
-                Qwagrid.Children.Add(Quantity, 0, 0);
+                totalsGrid.Children.Add(Quantity, 0, 0);
 
                 Label Weight = new Label
                 {
@@ -200,7 +200,7 @@ namespace Booking_Delivery_App.View
                 };
                 Weight.SetDynamicResource(VisualElement.StyleProperty, "NormalTitleStyle");
                 Weight.SetBinding(Label.TextProperty, new Binding("Weight", stringFormat: "Wgt.:{0}"));
-                Qwagrid.Children.Add(Weight, 1, 0);
+                totalsGrid.Children.Add(Weight, 1, 0);
 
                 Label Amount = new Label
                 {
@@ -213,24 +213,24 @@ namespace Booking_Delivery_App.View
 
                 Amount.SetBinding(Label.TextProperty, new Binding("Amount", stringFormat: "Amt.:{0}"));
 
-                Qwagrid.Children.Add(Amount, 2, 0);
+                totalsGrid.Children.Add(Amount, 2, 0);
 
-                QWA.Children.Add(Qwagrid);
+                totalsStack.Children.Add(totalsGrid);
 
-                topstack.Children.Add(QWA);
+                topstack.Children.Add(totalsStack);
 
-                BoxView hrq = new BoxView()
+                BoxView totalsLine = new BoxView()
                 {
                     BackgroundColor = Color.LightGray,
                     HeightRequest = 1,
                 };
-                topstack.Children.Add(hrq);
+                topstack.Children.Add(totalsLine);
 
-                ColumnDefinition column51 = new ColumnDefinition();
-                ColumnDefinition column52 = new ColumnDefinition();
+                ColumnDefinition statusColumn = new ColumnDefinition();
+                ColumnDefinition payTypeColumn = new ColumnDefinition();
 
-                column51.Width = new GridLength(1, GridUnitType.Star);
-                column52.Width = new GridLength(1, GridUnitType.Star);
+                statusColumn.Width = new GridLength(1, GridUnitType.Star);
+                payTypeColumn.Width = new GridLength(1, GridUnitType.Star);
 
                 StackLayout statusstack = new StackLayout()
                 {
@@ -239,7 +239,7 @@ namespace Booking_Delivery_App.View
 
                 Grid statusgrid = new Grid()
                 {
-                    ColumnDefinitions = { column51, column52 },
+                    ColumnDefinitions = { statusColumn, payTypeColumn },
                 };
 
                 Button status = new Button

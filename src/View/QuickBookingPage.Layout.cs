@@ -21,7 +21,7 @@ namespace Booking_Delivery_App.View
         private BorderlessAutoSuggestBox ToBranch;
         private Frame FrmToBranch;
         private MyButton btnSave, btnSave_print;
-        private BoxView rectangle_263;
+        private BoxView bottomBand;
 
         private static double IdiomFontSize(Type elementType)
         {
@@ -252,15 +252,15 @@ namespace Booking_Delivery_App.View
             cardGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
             cardGrid.Children.Add(card);
 
-            rectangle_263 = new BoxView
+            bottomBand = new BoxView
             {
                 Color = Color.FromHex("#011947")
             };
-            AbsoluteLayout.SetLayoutBounds(rectangle_263, new Rectangle(0, 370, 514, 560));
+            AbsoluteLayout.SetLayoutBounds(bottomBand, new Rectangle(0, 370, 514, 560));
 
             var absoluteLayout = new AbsoluteLayout();
             absoluteLayout.Children.Add(cardGrid);
-            absoluteLayout.Children.Add(rectangle_263);
+            absoluteLayout.Children.Add(bottomBand);
 
             Content = new ScrollView
             {

@@ -23,9 +23,9 @@ namespace Booking_Delivery_App.View
     {
         private void StartLrNo_Clicked(Object sender, EventArgs e)
         {
-            button1 = sender as ImageButton;
-            name = button1.FindByName("StartLrNo");
-            if (name.Equals(StartLrNo))
+            micButton = sender as ImageButton;
+            activeMic = micButton.FindByName("StartLrNo");
+            if (activeMic.Equals(StartLrNo))
             {
                 try
                 {
@@ -42,8 +42,8 @@ namespace Booking_Delivery_App.View
         private void StartQty_Clicked(Object sender, EventArgs e)
         {
             ImageButton b = sender as ImageButton;
-            name = b.FindByName("StartQty");
-            if (name.Equals(StartQty))
+            activeMic = b.FindByName("StartQty");
+            if (activeMic.Equals(StartQty))
             {
                 try
                 {
@@ -60,8 +60,8 @@ namespace Booking_Delivery_App.View
         private void StartWeight_Clicked(Object sender, EventArgs e)
         {
             ImageButton b = sender as ImageButton;
-            name = b.FindByName("StartWeight");
-            if (name.Equals(StartWeight))
+            activeMic = b.FindByName("StartWeight");
+            if (activeMic.Equals(StartWeight))
             {
                 try
                 {
@@ -78,8 +78,8 @@ namespace Booking_Delivery_App.View
         private void StartInvoice_Clicked(Object sender, EventArgs e)
         {
             ImageButton b = sender as ImageButton;
-            name = b.FindByName("StartInvoice");
-            if (name.Equals(StartInvoice))
+            activeMic = b.FindByName("StartInvoice");
+            if (activeMic.Equals(StartInvoice))
             {
                 try
                 {

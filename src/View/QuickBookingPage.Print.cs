@@ -43,11 +43,11 @@ namespace Booking_Delivery_App.View
 
                 if (Qty.Text != null)
                 {
-                     bool effect = true;
+                     bool IsInvoice = true;
                     bool IsSticker = true;
 
                     _blueToothService.PrintViaBluetooth(App.seedData.AppVariables.Sticker_PrinterName, 
-                        _PrintData, effect,IsSticker, 1, _PrintData.Qty);
+                        _PrintData, IsInvoice,IsSticker, 1, _PrintData.Qty);
                 }
                 else
                 {

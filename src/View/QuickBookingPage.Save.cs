@@ -33,8 +33,7 @@ namespace Booking_Delivery_App.View
                     List<LrDetail> olrDetail = new List<LrDetail>();
                     List<LrCharge> olrCharges = new List<LrCharge>();
 
-                    bool IsSelected = ValidateInput();
-                    if (IsSelected == true)
+                    if (ValidateInput())
                     {
                         olrHead.CollectionArea = new ObjectReference();
                         olrHead.CollectionAddress = new ObjectReference();
@@ -336,8 +335,7 @@ namespace Booking_Delivery_App.View
                     List<LrDetail> olrDetail = new List<LrDetail>();
                     List<LrCharge> olrCharges = new List<LrCharge>();
 
-                    bool IsSelected = ValidateInput();
-                    if (IsSelected == true)
+                    if (ValidateInput())
                     {
                         olrHead.CollectionArea = new ObjectReference();
                         olrHead.CollectionAddress = new ObjectReference();

@@ -19,8 +19,8 @@ namespace Booking_Delivery_App.View
 
         LrDetailViewModel vm;
         SaveLREntry saveLREntry = new SaveLREntry();
-        ImageButton button1;
-        object name;
+        ImageButton micButton;
+        object activeMic;
         ISpeechToText _speechRecongnitionInstance;
         LrHead olrHead = new LrHead();
         LrEntryEntity lrdetails;
@@ -62,8 +62,7 @@ namespace Booking_Delivery_App.View
                 {
                     btnSave.Text = "Update";
                     lrdetails = _olrentry;
-                    LrDetailViewModel viewModel;
-                    BindingContext = vm = viewModel = new LrDetailViewModel(Navigation, _olrentry);
+                    BindingContext = vm = new LrDetailViewModel(Navigation, _olrentry);
                     LrNo.Text = lrdetails.lrHead.LrId;
                     olrHead.RowId = lrdetails.lrHead.RowId;
                     olrHead.ToBranch = new ObjectReference();
@@ -113,8 +112,7 @@ namespace Booking_Delivery_App.View
                 LrNo.Text = App.seedData.GcId.NextGcIdHint;
             }
 
-            LrDetailViewModel viewModel1;
-            BindingContext = vm = viewModel1 = new LrDetailViewModel(Navigation, lrdetails);
+            BindingContext = vm = new LrDetailViewModel(Navigation, lrdetails);
             vm.BranchList = App.BranchList;
 
             
@@ -131,20 +129,20 @@ namespace Booking_Delivery_App.View
 
         private void SpeechToTextFinalResultRecieved(string args)
         {
-            if (name == null) return;
-            if (name.Equals(StartLrNo))
+            if (activeMic == null) return;
+            if (activeMic.Equals(StartLrNo))
             {
                 LrNo.Text = args;
             }
-            else if (name.Equals(StartQty))
+            else if (activeMic.Equals(StartQty))
             {
                 Qty.Text = args;
             }
-            else if (name.Equals(StartWeight))
+            else if (activeMic.Equals(StartWeight))
             {
                 Weight.Text = args;
             }
-            else if (name.Equals(StartInvoice))
+            else if (activeMic.Equals(StartInvoice))
             {
                 InvoiceNo.Text = args;
             }
@@ -188,9 +186,9 @@ namespace Booking_Delivery_App.View
         {
             if ((e.SelectedItem) != null)
             {
-                ObjectReference olrHead1 = (e.SelectedItem as ObjectReference);
-                olrHead.ToBranch = olrHead1;
-                _PrintData.ToBranch = olrHead1.Text;
+                ObjectReference branch = (e.SelectedItem as ObjectReference);
+                olrHead.ToBranch = branch;
+                _PrintData.ToBranch = branch.Text;
             }
         }
 

@@ -37,23 +37,23 @@ namespace Booking_Delivery_App.View
             }
             else
             {
-                var itemDetailtype = BindingContext as GCItemDetailViewModel;
-                Itemtype.SelectedItem = itemDetailtype.ItemType.Where(x => x.Text == "ANY").FirstOrDefault();
-                if (itemDetailtype.selectedItem != null)
+                var vm = BindingContext as GCItemDetailViewModel;
+                Itemtype.SelectedItem = vm.ItemType.Where(x => x.Text == "ANY").FirstOrDefault();
+                if (vm.selectedItem != null)
                 {
-                    Itemtype.SelectedIndex = GetSelectedIdex(itemDetailtype.ItemType, itemDetailtype.selectedItem);
+                    Itemtype.SelectedIndex = GetSelectedIdex(vm.ItemType, vm.selectedItem);
                 }
 
-                Packingtype.SelectedItem = itemDetailtype.PackingType.Where(x => x.Text == "Cartons").FirstOrDefault();
-                if (itemDetailtype.selectedPacking != null)
+                Packingtype.SelectedItem = vm.PackingType.Where(x => x.Text == "Cartons").FirstOrDefault();
+                if (vm.selectedPacking != null)
                 {
-                    Packingtype.SelectedIndex = GetSelectedIdex(itemDetailtype.PackingType, itemDetailtype.selectedPacking);
+                    Packingtype.SelectedIndex = GetSelectedIdex(vm.PackingType, vm.selectedPacking);
                 }
 
-                units.SelectedItem = itemDetailtype.GeneralUnits.Where(x => x.Text == "Kg").FirstOrDefault();
-                if (itemDetailtype.selectedUnit != null)
+                units.SelectedItem = vm.GeneralUnits.Where(x => x.Text == "Kg").FirstOrDefault();
+                if (vm.selectedUnit != null)
                 {
-                    units.SelectedIndex = GetSelectedIdex(itemDetailtype.GeneralUnits, itemDetailtype.selectedUnit);
+                    units.SelectedIndex = GetSelectedIdex(vm.GeneralUnits, vm.selectedUnit);
                 }
             }
         }
@@ -163,22 +163,22 @@ namespace Booking_Delivery_App.View
         void AddItem_Clicked(System.Object sender, System.EventArgs e)
         {
             LrDetail itemDetail = new LrDetail();
-            var list = BindingContext as GCItemDetailViewModel;
+            var vm = BindingContext as GCItemDetailViewModel;
             float.TryParse(Weight.Text, out ActualWgt);
             float.TryParse(ChargedWeight.Text, out ChargedWgt);
             if (ValidateInput())
             {
-                if (list.selectedItem != null)
+                if (vm.selectedItem != null)
                 {
                     itemDetail.ItemType = new ObjectReference()
                     {
-                        Text = list.selectedItem.Text,
-                        Code = list.selectedItem.Code
+                        Text = vm.selectedItem.Text,
+                        Code = vm.selectedItem.Code
                     };
                 }
                 else
                 {
-                    foreach (var ct in list.ItemType)
+                    foreach (var ct in vm.ItemType)
                     {
                         if (ct.Text == "Medicine")
                         {
@@ -191,17 +191,17 @@ namespace Booking_Delivery_App.View
                     }
                 }
 
-                if (list.selectedPacking != null)
+                if (vm.selectedPacking != null)
                 {
                     itemDetail.PackingType = new ObjectReference()
                     {
-                        Text = list.selectedPacking.Text,
-                        Code = list.selectedPacking.Code
+                        Text = vm.selectedPacking.Text,
+                        Code = vm.selectedPacking.Code
                     };
                 }
                 else
                 {
-                    var pac = list.PackingType.Where(ct => ct.Text == "Cartons");
+                    var pac = vm.PackingType.Where(ct => ct.Text == "Cartons");
                     foreach (var ct in pac)
                     {
                         itemDetail.PackingType = new ObjectReference()
@@ -212,18 +212,18 @@ namespace Booking_Delivery_App.View
                     }
                 }
 
-                if (list.selectedUnit != null)
+                if (vm.selectedUnit != null)
                 {
                     itemDetail.GeneralUnits = new ObjectReference()
                     {
-                        Text = list.selectedUnit.Text,
-                        Code = list.selectedUnit.Code
+                        Text = vm.selectedUnit.Text,
+                        Code = vm.selectedUnit.Code
                     };
                 }
                 else
                 {
-                    var gune = list.GeneralUnits.Where(ct => ct.Text == "Kg");
-                    foreach (var ct in gune)
+                    var kgUnits = vm.GeneralUnits.Where(ct => ct.Text == "Kg");
+                    foreach (var ct in kgUnits)
                     {
                         itemDetail.GeneralUnits = new ObjectReference()
                         {
@@ -291,14 +291,14 @@ namespace Booking_Delivery_App.View
                     }
                     if (ValidateInput() && ChargedWgt >= ActualWgt)
                     {
-                        _ItemDetail.ItemType.Text = list.selectedItem.Text;
-                        _ItemDetail.ItemType.Code = list.selectedItem.Code;
+                        _ItemDetail.ItemType.Text = vm.selectedItem.Text;
+                        _ItemDetail.ItemType.Code = vm.selectedItem.Code;
 
-                        _ItemDetail.PackingType.Text = list.selectedPacking.Text;
-                        _ItemDetail.PackingType.Code = list.selectedPacking.Code;
+                        _ItemDetail.PackingType.Text = vm.selectedPacking.Text;
+                        _ItemDetail.PackingType.Code = vm.selectedPacking.Code;
 
-                        _ItemDetail.GeneralUnits.Text = list.selectedUnit.Text;
-                        _ItemDetail.GeneralUnits.Code = list.selectedUnit.Code;
+                        _ItemDetail.GeneralUnits.Text = vm.selectedUnit.Text;
+                        _ItemDetail.GeneralUnits.Code = vm.selectedUnit.Code;
 
                         if (!string.IsNullOrEmpty(Qty.Text))
                         {
@@ -319,8 +319,8 @@ namespace Booking_Delivery_App.View
                         var data = App.Itemlistdata;
                         var index = data.Contains(_ItemDetail) ? data.IndexOf(_ItemDetail) : data.FindIndex(el => el.InvoiceNo == oldInvoiceNo);
                         if (index >= 0) data[index] = _ItemDetail;
-                        var decodedJsonData1 = JsonConvert.SerializeObject(data);
-                        MessagingCenter.Send(decodedJsonData1, "LrItemdetail");
+                        var itemsJson = JsonConvert.SerializeObject(data);
+                        MessagingCenter.Send(itemsJson, "LrItemdetail");
 
                         DisplayAlert("Alert!", "Data successfully updated!!", "Okay");
 

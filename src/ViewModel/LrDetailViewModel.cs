@@ -215,9 +215,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.Contains(sUserInput))
                     {
@@ -269,9 +269,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -326,9 +326,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -379,9 +379,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -445,9 +445,9 @@ namespace Booking_Delivery_App.ViewModel
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 List<string> dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) };
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -497,9 +497,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -549,9 +549,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -606,9 +606,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -659,9 +659,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectListReference> dummyData = JsonConvert.DeserializeObject<List<ObjectListReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectListReference> lookupData = JsonConvert.DeserializeObject<List<ObjectListReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectListReference suggestion in dummyData)
+                foreach (ObjectListReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -709,9 +709,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -1268,17 +1268,17 @@ namespace Booking_Delivery_App.ViewModel
                 OnPropertyChanged("selectedPaymentType");
             }
         }
-        bool _VisibleStatus;
+        bool _enableBillingParty;
         public bool EnableBillingParty
         {
             set
             {
-                _VisibleStatus = value;
+                _enableBillingParty = value;
                 OnPropertyChanged("EnableBillingParty");
             }
             get
             {
-                return _VisibleStatus;
+                return _enableBillingParty;
             }
         }
         bool _enable;

@@ -57,9 +57,7 @@ namespace Booking_Delivery_App.ViewModel
 
         private void GetChargeList()
         {
-            List<LrCharge> chargelist = new List<LrCharge>();
-            chargelist = App.seedData.NewLrEntities.lrHead.lrCharges;
-            ChargeList = new ObservableCollection<LrCharge>(chargelist);
+            ChargeList = new ObservableCollection<LrCharge>(App.seedData.NewLrEntities.lrHead.lrCharges);
         }
 
         public ObservableCollection<LHS> LHSlist { get; set; }
@@ -1462,8 +1460,8 @@ namespace Booking_Delivery_App.ViewModel
             {
                 List<LrDetail> _olr = ItemList?.ToList() ?? new List<LrDetail>();
                 List<IndentDetail> _Indent_olr = new List<IndentDetail>();
-                MessagingCenter.Unsubscribe<LrDetail>((object)this, "LrItem");
-                MessagingCenter.Subscribe<LrDetail>((object)this, "LrItem", (value) =>
+                MessagingCenter.Unsubscribe<LrDetail>(this, "LrItem");
+                MessagingCenter.Subscribe<LrDetail>(this, "LrItem", (value) =>
                 {
                     _olr.Add(value);
                     _Indent_olr.AddRange(JsonConvert.DeserializeObject<List<IndentDetail>>(JsonConvert.SerializeObject(_olr)));
@@ -1473,8 +1471,8 @@ namespace Booking_Delivery_App.ViewModel
                     IndentItemList = App.IndentItemlistdata;
                 });
 
-                MessagingCenter.Unsubscribe<string>((object)this, "LrItemdetail");
-                MessagingCenter.Subscribe<string>((object)this, "LrItemdetail", (value) =>
+                MessagingCenter.Unsubscribe<string>(this, "LrItemdetail");
+                MessagingCenter.Subscribe<string>(this, "LrItemdetail", (value) =>
                 {
                     _olr = JsonConvert.DeserializeObject<List<LrDetail>>(value);
                     _Indent_olr = JsonConvert.DeserializeObject<List<IndentDetail>>(value);

@@ -26,8 +26,7 @@ namespace Booking_Delivery_App.View
             InitializeComponent();
             status.IsVisible = false;
 
-            var _navigation = "Booking";
-            this.BindingContext = new BookingViewModel(Navigation, _navigation);
+            this.BindingContext = new BookingViewModel(Navigation, "Booking");
         }
 
         private void ImageButton_Clicked(object sender, EventArgs e)
@@ -169,7 +168,7 @@ namespace Booking_Delivery_App.View
         private async void GC_Tapped(object sender, EventArgs e)
         {
             LrEntryEntity olrEntryEntity = new LrEntryEntity();
-            var eargs = (object)e as TappedEventArgs;
+            var eargs = e as TappedEventArgs;
             var _lrdata = eargs.Parameter as LrEntity;
 
             var values = new Dictionary<string, string>

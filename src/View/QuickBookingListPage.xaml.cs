@@ -19,9 +19,8 @@ namespace Booking_Delivery_App.View
         {
             InitializeComponent();
             status.IsVisible = false;
-            string startdate = "InitialBooking";
            
-            BindingContext = new BookingViewModel(Navigation, startdate);
+            BindingContext = new BookingViewModel(Navigation, "InitialBooking");
 
             LoadBranches();
         }

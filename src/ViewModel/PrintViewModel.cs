@@ -294,31 +294,29 @@ namespace Booking_Delivery_App.ViewModel
 
         private byte[] GetBytes(string str)
         {
-            var bytes = new byte[str.Length];
-            bytes = System.Text.Encoding.UTF8.GetBytes(str);
-            return bytes;
+            return System.Text.Encoding.UTF8.GetBytes(str);
         }
         private class DiscoveryHandlerImplementation : IDiscoveryHandler
         {
-            PrintViewModel selectPrinterPage;
+            PrintViewModel printViewModel;
             string connectionType;
-            public DiscoveryHandlerImplementation(PrintViewModel selectPrinterPage, string connectionType)
+            public DiscoveryHandlerImplementation(PrintViewModel printViewModel, string connectionType)
             {
-                this.selectPrinterPage = selectPrinterPage;
+                this.printViewModel = printViewModel;
                 this.connectionType = connectionType;
             }
 
             public void DiscoveryError(string message)
             {
                 System.Diagnostics.Debug.WriteLine("Error discovering printers: " + message);
-                selectPrinterPage.ShowErrorAlert(message);
+                printViewModel.ShowErrorAlert(message);
                 
                 if (connectionType == "USB")
                 {
-                    selectPrinterPage.StartDiscovery("USB");
+                    printViewModel.StartDiscovery("USB");
                 }
                 else
-                    selectPrinterPage.UpdateStatus("Discovery finished");
+                    printViewModel.UpdateStatus("Discovery finished");
             }
 
             public void DiscoveryFinished()
@@ -327,7 +325,7 @@ namespace Booking_Delivery_App.ViewModel
                 System.Diagnostics.Debug.WriteLine("Finished discovering USB printers");
                 if (connectionType == "USB")
                 {
-                    selectPrinterPage.UpdateStatus("Discovery finished");
+                    printViewModel.UpdateStatus("Discovery finished");
                 }
             }
 
@@ -336,9 +334,9 @@ namespace Booking_Delivery_App.ViewModel
                 System.Diagnostics.Debug.WriteLine("Found printer: " + discoveredPrinter.ToString());
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (!selectPrinterPage.DeviceList.Contains(discoveredPrinter))
+                    if (!printViewModel.DeviceList.Contains(discoveredPrinter))
                     {
-                        selectPrinterPage.DeviceList.Add(discoveredPrinter);
+                        printViewModel.DeviceList.Add(discoveredPrinter);
                     }
                 });
             }

@@ -107,11 +107,10 @@ namespace Booking_Delivery_App.View
             }
         }
 
-        int GetSelectedType(List<Model.ObjectReference> gCType, Model.ObjectReference selectedType)
+        int GetSelectedType(List<Model.ObjectReference> options, Model.ObjectReference selectedType)
         {
-            var lstGCType = gCType;
             int iIndex = 0;
-            foreach (var type in lstGCType)
+            foreach (var type in options)
             {
                 if (type.Code.ToString() == selectedType.Code.ToString())
                     return iIndex;

@@ -22,7 +22,7 @@ namespace Booking_Delivery_App.View {
             Grid.SetColumn (lblChargeHead, 0);
             Grid.SetColumnSpan (lblChargeHead, 1);
 
-            var lblCharge = new BorderlessEntry {
+            var amountEntry = new BorderlessEntry {
                 StyleId = "lblcharge",
                 Placeholder = "Enter Amount",
                 HorizontalTextAlignment = TextAlignment.End,
@@ -32,17 +32,17 @@ namespace Booking_Delivery_App.View {
                 Style = FindStyle ("MainEntryStyle"),
                 FontSize = IdiomFontSize (typeof (Entry))
             };
-            lblCharge.SetBinding (Entry.TextProperty, "Amount");
-            Grid.SetRow (lblCharge, 3);
-            Grid.SetColumn (lblCharge, 2);
-            Grid.SetColumnSpan (lblCharge, 2);
+            amountEntry.SetBinding (Entry.TextProperty, "Amount");
+            Grid.SetRow (amountEntry, 3);
+            Grid.SetColumn (amountEntry, 2);
+            Grid.SetColumnSpan (amountEntry, 2);
 
             var amountFrame = new Frame {
                 BorderColor = Color.ForestGreen,
                 Padding = new Thickness (0),
                 Margin = new Thickness (0),
                 CornerRadius = 10,
-                Content = lblCharge
+                Content = amountEntry
             };
             Grid.SetRow (amountFrame, 0);
             Grid.SetColumn (amountFrame, 1);

@@ -9,7 +9,7 @@ namespace Booking_Delivery_App.ViewModel
     {
         public INavigation Navigation { get; set; }
 
-        private List<ObjectReference> _list;
+        private List<ObjectReference> _itemType;
         private List<ObjectReference> _packingtype;
         private List<ObjectReference> _units;
 
@@ -46,13 +46,13 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _list;
+                return _itemType;
             }
             set
             {
                 if (value != null)
                 {
-                    _list = value; OnPropertyChanged("ItemType");
+                    _itemType = value; OnPropertyChanged("ItemType");
                 }
             }
         }

@@ -165,7 +165,7 @@ namespace Booking_Delivery_App.View
                 BorderColor = Color.Transparent
             };
 
-            var MyGrid = new Grid
+            var searchBar = new Grid
             {
                 RowDefinitions =
                 {
@@ -198,7 +198,7 @@ namespace Booking_Delivery_App.View
             {
                 SearchText.FontSize = Device.GetNamedSize(NamedSize.Medium, SearchText);
             }
-            MyGrid.Children.Add(SearchText);
+            searchBar.Children.Add(SearchText);
 
             LrSearch = new MyButton()
             {
@@ -214,7 +214,7 @@ namespace Booking_Delivery_App.View
             Grid.SetRow(LrSearch, 0);
             Grid.SetColumn(LrSearch, 2);
             LrSearch.Clicked += LrSearch_Clicked;
-            MyGrid.Children.Add(LrSearch);
+            searchBar.Children.Add(LrSearch);
 
             cancel = new MyButton()
             {
@@ -228,9 +228,9 @@ namespace Booking_Delivery_App.View
             Grid.SetRow(cancel, 0);
             Grid.SetColumn(cancel, 3);
             cancel.Clicked += cancel_Clicked;
-            MyGrid.Children.Add(cancel);
+            searchBar.Children.Add(cancel);
 
-            searchCard.Content = MyGrid;
+            searchCard.Content = searchBar;
             searchGrid.Children.Add(searchCard);
             grid.Children.Add(searchGrid);
 

@@ -430,15 +430,15 @@ namespace Booking_Delivery_App.View
             LrDetailViewModel vm = BindingContext as LrDetailViewModel;
             if (e.SelectedItem != null)
             {
-                var ox = e.SelectedItem as ObjectReference;
-                if (ox != null)
+                var city = e.SelectedItem as ObjectReference;
+                if (city != null)
                 {
                     olrHead.ToCity = new ObjectReference();
-                    olrHead.ToCity = ox;
-                    App.sectedTocity = ox;
+                    olrHead.ToCity = city;
+                    App.sectedTocity = city;
 
                     olrHead.DeliveryAddress = new ObjectReference();
-                    olrHead.DeliveryAddress = ox;
+                    olrHead.DeliveryAddress = city;
                     vm.ConsigneeEnable = true;
                 }
             }
@@ -463,12 +463,12 @@ namespace Booking_Delivery_App.View
             LrDetailViewModel vm = BindingContext as LrDetailViewModel;
             if (e.SelectedItem != null)
             {
-                var ox = e.SelectedItem as ObjectListReference;
-                if (ox != null)
+                var area = e.SelectedItem as ObjectListReference;
+                if (area != null)
                 {
                     olrHead.DeliveryArea = new ObjectReference();
-                    olrHead.DeliveryArea.Code = ox.Code;
-                    olrHead.DeliveryArea.Text = ox.Text;
+                    olrHead.DeliveryArea.Code = area.Code;
+                    olrHead.DeliveryArea.Text = area.Text;
                 }
             }
         }

@@ -1,605 +1,378 @@
+using Booking_Delivery_App.Helper;
 using Booking_Delivery_App.Model;
-using Booking_Delivery_App.Services;
 using Booking_Delivery_App.ViewModel;
-using dotMorten.Xamarin.Forms;
+using LinkOS.Plugin;
+using LinkOS.Plugin.Abstractions;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Services;
+using Plugin.Connectivity;
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using Xamarin.Essentials;
+using System.Net.Sockets;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using System.Net.Http;
+using System.Net.Http.Headers;
 
 namespace Booking_Delivery_App.View
 {
     public partial class LrDetailPage : TabbedPage
     {
-        private async void GetBookingPageConfig()
+        LrHead olrHead = new LrHead();
+        LrEntryEntity lrdetails;
+        ObjectReference Selectedbookingloc;
+        System.Collections.Generic.IEnumerable<ObjectReference> BillingSuggestions;
+        public LrDetailPage(LrEntryEntity _olrentry)
         {
-            Dictionary<string, string> values = new Dictionary<string, string>
-                {
-                 { "Type", "GetConfig"},
-                 { "ClientCode", App.Company.ClientCode}
-                };
-
-            DependencyService.Get<Interfaces.IHud>().Show("Loading...");
-
-            RestService restservice = new RestService();
-            apiDataOutWrap res = await restservice.GetBookingPageConfig(values);
-            if (res.Result > 0)
+            InitializeComponent();
+            GCList.ItemTemplate = LoadDataTemplate();
+            ChargeList.ItemTemplate = new DataTemplate(CreateChargeCell);
+            if (App.IsASmallDevice())
             {
-                List<PageConfig> oPageConfigList = JsonConvert.DeserializeObject<List<PageConfig>>(res.dataOutPacket[0]);
-                if (oPageConfigList != null)
-                {
-                    foreach (PageConfig o in oPageConfigList)
-                    {
-                        switch (o.Control_Name)
-                        {
-                            case "GC_Check":
-                                GC_Check.IsVisible = o.Visible;
-                                lblGcNoCheck.IsVisible = o.Visible;
-                                lblGcNoCheck.Text = o.Caption;
-                                break;
-                            case "GCNo":
-                                GCNo.IsVisible = o.Visible;
-                                lblGcNo.IsVisible = o.Visible;
-                                lblGcNo.Text = o.Caption;
-                                SGcNo.IsVisible = o.Visible;
-                                FrmGCNo.IsVisible = o.Visible;
-                                break;
-                            case "CreatedDate":
-                                CreatedDate.IsVisible = o.Visible;
-                                lblEntryDate.IsVisible = o.Visible;
-                                lblEntryDate.Text = o.Caption;
-                                FrmCreatedDate.IsVisible = o.Visible;
-                                break;
-                            case "GCType":
-                                GCType.IsVisible = o.Visible;
-                                lblGCType.IsVisible = o.Visible;
-                                lblGCType.Text = o.Caption;
-                                FrmGCType.IsVisible = o.Visible;
-                                break;
-                            case "RefNo":
-                                RefNo.IsVisible = o.Visible;
-                                lblRefNo.IsVisible = o.Visible;
-                                lblRefNo.Text = o.Caption;
-                                FrmRefNo.IsVisible = o.Visible;
-                                break;
-                            case "BookingLocation":
-                                BookingLocation.IsVisible = o.Visible;
-                                FrmBookingLocation.IsVisible = o.Visible;
-                                lblBookingLocation.IsVisible = o.Visible;
-                                lblBookingLocation.Text = o.Caption;
-                                break;
-                            case "Consignor":
-                                Consignor.IsVisible = o.Visible;
-                                lblConsignor.IsVisible = o.Visible;
-                                lblConsignor.Text = o.Caption;
-                                FrmConsignor.IsVisible = o.Visible;
-                                break;
-                            case "Consignee":
-                                Consignee.IsVisible = o.Visible;
-                                lblConsignee.IsVisible = o.Visible;
-                                lblConsignee.Text = o.Caption;
-                                FrmConsignee.IsVisible = o.Visible;
-                                break;
-                            case "ToCity":
-                                ToCity.IsVisible = o.Visible;
-                                lblDelLocation.IsVisible = o.Visible;
-                                SDelLocation.IsVisible = o.Visible;
-                                lblDelLocation.Text = o.Caption;
-                                FrmToCity.IsVisible = o.Visible;
-                                break;
-                            case "DelAt":
-                                DeliveryArea.IsVisible = o.Visible;
-                                lblDeliveryArea.IsVisible = o.Visible;
-                                lblDeliveryArea.Text = o.Caption;
-                                FrmDeliveryArea.IsVisible = o.Visible;
-                                break;
-                            case "ToBranch":
-                                ToBranch.IsVisible = o.Visible;
-                                lblToBranch.IsVisible = o.Visible;
-                                lblToBranch.Text = o.Caption;
-                                FrmToBranch.IsVisible = o.Visible;
-                                SToBranch.IsVisible = o.Visible;
-                                break;
-                            case "VehicleNo":
-                                VehicleNo.IsVisible = o.Visible;
-                                lblVehicleNo.IsVisible = o.Visible;
-                                lblVehicleNo.Text = o.Caption;
-                                FrmVehicleNo.IsVisible = o.Visible;
-                                break;
-                            case "VehicleType":
-                                VehicleType.IsVisible = o.Visible;
-                                FrmVehicleType.IsVisible = o.Visible;
-                                lblVehicleType.IsVisible = o.Visible;
-                                lblVehicleType.Text = o.Caption;
-                                break;
-                            case "GCPayableBy":
-                                GCPayableBy.IsVisible = o.Visible;
-                                lblGCPayableBy.IsVisible = o.Visible;
-                                lblGCPayableBy.Text = o.Caption;
-                                FrmGCPayableBy.IsVisible = o.Visible;
-                                break;
-                            case "BillingParty":
-                                BillingParty.IsVisible = o.Visible;
-                                lblBillingParty.IsVisible = o.Visible;
-                                lblBillingParty.Text = o.Caption;
-                                FrmBillingParty.IsVisible = o.Visible;
-                                break;
-                            case "BillingPartyGst":
-                                BillingPartyGst.IsVisible = o.Visible;
-                                lblBillingPartyGstNo.IsVisible = o.Visible;
-                                lblBillingPartyGstNo.Text = o.Caption;
-                                FrmBillingPartyGst.IsVisible = o.Visible;
-                                break;
-                            case "PayType":
-                                PayType.IsVisible = o.Visible;
-                                lblPayType.IsVisible = o.Visible;
-                                lblPayType.Text = o.Caption;
-                                FrmPayType.IsVisible = o.Visible;
-                                break;
-
-                            case "PayTypeIsEnabled":
-                                PayType.IsEnabled = o.Visible;
-                                break;
-
-                            case "BillingStation":
-                                BillingStation.IsVisible = o.Visible;
-                                lblBillingStation.IsVisible = o.Visible;
-                                lblBillingStation.Text = o.Caption;
-                                FrmBillingStation.IsVisible = o.Visible;
-                                break;
-                            case "TransportMode":
-                                TransportMode.IsVisible = o.Visible;
-                                lblTransportMode.IsVisible = o.Visible;
-                                lblTransportMode.Text = o.Caption;
-                                FrmTransportMode.IsVisible = o.Visible;
-                                break;
-                            case "EwayBillNo":
-                                EWayBillNo.IsVisible = o.Visible;
-                                FrmEWayBillNo.IsVisible = o.Visible;
-                                lblEWayBillNo.IsVisible = o.Visible;
-                                lblEWayBillNo.Text = o.Caption;
-                                break;
-                            case "SpecialRemarks":
-                                Remark.IsVisible = o.Visible;
-                                FrmRemark.IsVisible = o.Visible;
-                                lblSpecialRemarks.IsVisible = o.Visible;
-                                lblSpecialRemarks.Text = o.Caption;
-                                break;
-                            default:
-                                break;
-                        }
-                    }
-                }
-                DependencyService.Get<Interfaces.IHud>().Dismiss();
+                SGcNo.Padding = new Thickness(-60, 0, 0, 0);
+                SEntryDate.Padding = new Thickness(-30, 0, 0, 0);
+                SGCType.Padding = new Thickness(-50, 0, 0, 0);
+                SConsignor.Padding = new Thickness(-30, 0, 0, 0);
+                SDelLocation.Padding = new Thickness(-10, 0, 0, 0);
+                SConsignee.Padding = new Thickness(-30, 0, 0, 0);
+                SToBranch.Padding = new Thickness(-30, 0, 0, 0);
+                SGCPayableBy.Padding = new Thickness(0, 0, 0, 0);
+                SPayType.Padding = new Thickness(-40, 0, 0, 0);
             }
             else
             {
-                await DisplayAlert("Error!", "Fail to load response, contact admin!!", "Okay");
-                DependencyService.Get<Interfaces.IHud>().Dismiss();
+                SGcNo.Padding = new Thickness(-90, 0, 0, 0);
+                SEntryDate.Padding = new Thickness(-60, 0, 0, 0);
+                SGCType.Padding = new Thickness(-75, 0, 0, 0);
+                SConsignor.Padding = new Thickness(-60, 0, 0, 0);
+                SDelLocation.Padding = new Thickness(-40, 0, 0, 0);
+                SConsignee.Padding = new Thickness(-60, 0, 0, 0);
+                SToBranch.Padding = new Thickness(-60, 0, 0, 0);
+                SGCPayableBy.Padding = new Thickness(-30, 0, 0, 0);
+                SPayType.Padding = new Thickness(-70, 0, 0, 0);
             }
-        }
+            GetBookingPageConfig();
 
-        private int GetSelectedTobranch(List<ObjectReference> Tobranch, ObjectReference selectedtobranch)
-        {
-            int i = 0;
-            foreach (ObjectReference o in Tobranch)
+            if (_olrentry != null)
             {
-                if (o.Text.ToString() == selectedtobranch.Text.ToString())
+                try
                 {
-                    return i;
-                }
-                i++;
-            }
-            return i;
-
-        }
-        private int GetSelectedGCType(List<ObjectReference> gCType, ObjectReference selectedType)
-        {
-            int i = 0;
-            foreach (ObjectReference o in gCType)
-            {
-                if (o.Code.ToString() == selectedType.Code.ToString())
-                {
-                    return i;
-                }
-                i++;
-            }
-            return i;
-
-        }
-        private async void Consignor_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-
-            var consigner = (AutoSuggestBox)sender;
-
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(consigner.Text) || consigner.Text.Length < 3)
-                    consigner.ItemsSource = null;
-                else
-                {
-                    var ConsignorSuggestions = await vm.ConsignorLookupData(consigner.Text);
-                    consigner.ItemsSource = ConsignorSuggestions.ToList();
-                }
-            }
-        }
-
-        private async void VehicleNo_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            var vehicleNo = (AutoSuggestBox)sender;
-
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(vehicleNo.Text) || vehicleNo.Text.Length < 3)
-                    VehicleNo.ItemsSource = null;
-                else
-                {
-                    var VehicleNoSuggestions = await vm.GetVehicalLookupData(vehicleNo.Text);
-                    VehicleNo.ItemsSource = VehicleNoSuggestions.ToList();
-                }
-            }
-        }
-        private async void BookingLocation_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            var location = (AutoSuggestBox)sender;
-
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(location.Text) || location.Text.Length < 3)
-                    BookingLocation.ItemsSource = null;
-                else
-                {
-                    var LocationSuggestions = await vm.GetBookingLocationLookupData(location.Text);
-                    BookingLocation.ItemsSource = LocationSuggestions.ToList();
-                }
-            }
-        }
-        private async void BillingParty_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            var billingpary = (AutoSuggestBox)sender;
-
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(billingpary.Text) || billingpary.Text.Length < 3)
-                    BillingParty.ItemsSource = null;
-                else
-                {
-                    var BillingParySuggestions = await vm.BillingPartyLookupData(billingpary.Text);
-                    BillingParty.ItemsSource = BillingParySuggestions.ToList();
-                }
-            }
-        }
-        private async void BillingStation_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            var billingstation = (AutoSuggestBox)sender;
-
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(billingstation.Text) || billingstation.Text.Length < 3)
-                    BillingStation.ItemsSource = null;
-                else
-                {
-                    BillingSuggestions = await vm.BillingStationLookupData(billingstation.Text);
-                    BillingStation.ItemsSource = BillingSuggestions.ToList();
-                }
-            }
-        }
-        private void BookingLocation_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox1
-            if (e.SelectedItem != null)
-            {
-                Selectedbookingloc = e.SelectedItem as ObjectReference;
-                olrHead.CollectionArea = new ObjectReference();
-                olrHead.CollectionArea = Selectedbookingloc;
-                olrHead.CollectionAddress = new ObjectReference();
-                olrHead.CollectionAddress = Selectedbookingloc;
-            }
-        }
-        private void Consignor_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox1
-            if (e.SelectedItem != null)
-            {
-                ObjectReference objectReference = e.SelectedItem as ObjectReference;
-                olrHead.Consignor = objectReference;
-            }
-        }
-        private void Consignor_QuerySubmitted(object sender, AutoSuggestBoxQuerySubmittedEventArgs e)
-        {
-            if (e.ChosenSuggestion != null)
-            {
-                GCPayableBy.IsEnabled = true;
-            }
-        }
-        private async void Consignee_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-
-            var Consignee = (AutoSuggestBox)sender;
-
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(Consignee.Text) || Consignee.Text.Length < 3)
-                    Consignee.ItemsSource = null;
-                else
-                {
-                    if (App.seedData.AppVariables.MOBILEAPP_PARTY_LOOKUPCONTEXT == "2")
+                    if (_olrentry.lrHead.IndentRowId != 0)
                     {
-                        if (App.sectedTocity != null)
-                        {
-                            var ConsigneeSuggestions = await vm.GetConsigneeLookupData(Consignee.Text);
-                            Consignee.ItemsSource = ConsigneeSuggestions.ToList();
-                        }
-                        else
-                        {
-                            await Application.Current.MainPage.DisplayAlert("Message", "Please Select Del. Location!!", "Ok");
-                        }
+                        SaveLrEntry.Text = "Save Lr Entry";
+                        GCNo.Text = "";
                     }
                     else
                     {
-                        var ConsigneeSuggestions = await vm.ConsigneeLookupData(Consignee.Text);
-                        Consignee.ItemsSource = ConsigneeSuggestions.ToList();
+                        SaveLrEntry.Text = "Update LR Entry";
+                        GCNo.Text = _olrentry.lrHead.LrId;
                     }
-                }
-            }
-        }
-        private void Consignee_QuerySubmitted(object sender, AutoSuggestBoxQuerySubmittedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox1
-            if (e.ChosenSuggestion != null)
-            {
-                GCPayableBy.IsEnabled = true;
-            }
-        }
-        private void Consignee_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox1
-            if (e.SelectedItem != null)
-            {
-                ObjectReference objectReference = e.SelectedItem as ObjectReference;
-                olrHead.Consignee = objectReference;
-            }
-        }
-        private void BillingParty_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox1
-            if (e.SelectedItem != null)
-            {
-                ObjectReference objectReference = e.SelectedItem as ObjectReference;
-                olrHead.BillingParty = objectReference;
-            }
-        }
 
-        private void BillingStation_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            // https://github.com/dotMorten/XamarinFormsControls#AutoSuggestBox1
-            if (e.SelectedItem != null)
-            {
-                ObjectReference objectReference = e.SelectedItem as ObjectReference;
-                olrHead.BillingStationBranch = objectReference;
-            }
-        }
+                    lrdetails = _olrentry;
+                    BindingContext = new LrDetailViewModel(this.Navigation, _olrentry);
+                    olrHead.IndentRowId = lrdetails.lrHead.RowId;
+                    olrHead.IndentId = lrdetails.lrHead.LrId;
+                    CreatedDate.Date = lrdetails.lrHead.CreationDate.Value;
+                    RefNo.Text = lrdetails.lrHead.FranchiseRefNo;
+                    olrHead.RowId = lrdetails.lrHead.RowId;
+                    olrHead.BillingParty = new ObjectReference();
+                    olrHead.BillingParty = lrdetails.lrHead.BillingParty;
+                    BillingParty.Text = lrdetails.lrHead.BillingParty.Text;
+                    olrHead.CollectionArea = new ObjectReference();
+                    olrHead.CollectionArea = lrdetails.lrHead.CollectionArea;
+                    BookingLocation.Text = lrdetails.lrHead.CollectionArea.Text;
+                    Selectedbookingloc = lrdetails.lrHead.CollectionArea;
+                    olrHead.VehicleNo = new ObjectReference();
+                    olrHead.VehicleNo = lrdetails.lrHead.VehicleNo;
+                    VehicleNo.Text = lrdetails.lrHead.VehicleNo.Text;
+                    olrHead.Consignee = new ObjectReference();
+                    olrHead.Consignee = lrdetails.lrHead.Consignee;
+                    Consignee.Text = lrdetails.lrHead.Consignee.Text;
+                    olrHead.Consignor = new ObjectReference();
+                    olrHead.Consignor = lrdetails.lrHead.Consignor;
+                    Consignor.Text = lrdetails.lrHead.Consignor.Text;
+                    BillingStation.Text = lrdetails.lrHead.BillingStationBranch.Text;
+                    LrDetailViewModel viewModel = BindingContext as LrDetailViewModel;
+                    BillingPartyGst.Text = lrdetails.lrHead.BillingPartyGstNo;
+                    viewModel.EnableGCPayableBy = true;
+                    GCType.SelectedItem = lrdetails.lrHead.LrType;
+                    GCType.SelectedIndex = GetSelectedGCType(viewModel.GCType, viewModel.selectedType);
+                    VehicleType.SelectedItem = lrdetails.lrHead.VehicleType;
+                    if (viewModel.selectedVehicleType != null)
+                    {
+                        VehicleType.SelectedIndex = GetSelectedGCType(viewModel.VehicleType, viewModel.selectedVehicleType);
+                    }
+                    GCPayableBy.SelectedItem = lrdetails.lrHead.PayableBy;
+                    GCPayableBy.SelectedIndex = GetSelectedGCType(viewModel.PayableBy, viewModel.selectedGCPayableBy);
+                    olrHead.BillingParty = lrdetails.lrHead.BillingParty;
+                    BillingParty.Text = lrdetails.lrHead.BillingParty.Text;
+                    BillingStation.Text = lrdetails.lrHead.BillingStationBranch.Text;
+                    TransportMode.SelectedItem = lrdetails.lrHead.TransportMode;
+                    if (viewModel.selectedTransportMode != null)
+                    {
+                        TransportMode.SelectedIndex = GetSelectedGCType(viewModel.TransportMode, viewModel.selectedTransportMode);
+                    }
+                    EWayBillNo.Text = lrdetails.lrHead.EwayBillNumber;
+                    Remark.Text = lrdetails.lrHead.Remarks;
 
-        private void VehicleNo_QuerySubmitted(object sender, AutoSuggestBoxQuerySubmittedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            if (e.ChosenSuggestion is ObjectReference)
-            {
-                olrHead.VehicleNo = new ObjectReference();
-                olrHead.VehicleNo = e.ChosenSuggestion as ObjectReference;
-                vm.selectedVehicleNo = e.ChosenSuggestion as ObjectReference;
-
-                if ((e.ChosenSuggestion) is ObjectReference)
-                {
-                    VehicleType.SelectedIndex = GetSelectedIdex(((e.ChosenSuggestion) as ObjectReference), vm.VehicleType);
-                }
-            }
-        }
-        private async void ToCity_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            var DelLocation = (AutoSuggestBox)sender;
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(ToCity.Text) || ToCity.Text.Length < 3)
-                    ToCity.ItemsSource = null;
-                else
-                {
-                    var DellocationSuggestions = await vm.DelLocationLookupData(ToCity.Text);
-                    ToCity.ItemsSource = DellocationSuggestions.ToList();
-                }
-            }
-        }
-        private void ToCity_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            if (e.SelectedItem != null)
-            {
-                var ox = e.SelectedItem as ObjectReference;
-                if (ox != null)
-                {
-                    olrHead.ToCity = new ObjectReference();
-                    olrHead.ToCity = ox;
-                    App.sectedTocity = ox;
-
-                    olrHead.DeliveryAddress = new ObjectReference();
-                    olrHead.DeliveryAddress = ox;
-                    vm.ConsigneeEnable = true;
-                }
-            }
-        }
-        private async void DeliveryArea_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            var DelAt = (AutoSuggestBox)sender;
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(DeliveryArea.Text) || DeliveryArea.Text.Length < 3)
-                    DeliveryArea.ItemsSource = null;
-                else
-                {
-                    var DelAtSuggestions = await vm.DelAtLookupData(DeliveryArea.Text);
-                    DeliveryArea.ItemsSource = DelAtSuggestions.ToList();
-                }
-            }
-        }
-        private void DeliveryArea_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            if (e.SelectedItem != null)
-            {
-                var ox = e.SelectedItem as ObjectListReference;
-                if (ox != null)
-                {
+                    olrHead.FranchiseAgent = new ObjectReference();
+                    olrHead.FranchiseAgent = lrdetails.lrHead.FranchiseAgent;
+                    olrHead.ChallanId = new ObjectReference();
+                    olrHead.ChallanId = lrdetails.lrHead.ChallanId;
+                    olrHead.UserCreated = new ObjectReference();
+                    olrHead.UserCreated = lrdetails.lrHead.UserCreated;
+                    olrHead.CollectionType = new ObjectReference();
+                    olrHead.CollectionType = lrdetails.lrHead.CollectionType;
+                    olrHead.FromBranch = new ObjectReference();
+                    if (lrdetails.lrHead.FromBranch != null)
+                    {
+                        olrHead.FromBranch = lrdetails.lrHead.FromBranch;
+                    }
+                    else
+                    {
+                        olrHead.FromBranch.Code = App.SelectedBranch.Id.ToString();
+                        olrHead.FromBranch.Text = App.SelectedBranch.Name;
+                    }
+                    olrHead.ToBranch = new ObjectReference();
+                    olrHead.ToBranch = lrdetails.lrHead.ToBranch;
+                    ToBranch.Text = lrdetails.lrHead.ToBranch.Text;
                     olrHead.DeliveryArea = new ObjectReference();
-                    olrHead.DeliveryArea.Code = ox.Code;
-                    olrHead.DeliveryArea.Text = ox.Text;
-                }
-            }
-        }
-        private async void ToBranch_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            var DelLocation = (AutoSuggestBox)sender;
-            if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
-            {
-                if (string.IsNullOrEmpty(ToBranch.Text) || ToBranch.Text.Length < 3)
-                    ToBranch.ItemsSource = null;
-                else
-                {
-                    var ToBranchSuggestions = await vm.BranchLookupData(ToBranch.Text);
-                    ToBranch.ItemsSource = ToBranchSuggestions.ToList();
-                }
-            }
-        }
-
-        private void ToBranch_SuggestionChosen(object sender, AutoSuggestBoxSuggestionChosenEventArgs e)
-        {
-            if (e.SelectedItem != null)
-            {
-                ObjectReference objectReference = e.SelectedItem as ObjectReference;
-                olrHead.ToBranch = objectReference;
-            }
-        }
-
-        private int GetSelectedIdex(ObjectReference vehicleNo, List<ObjectReference> vehicleType)
-        {
-            int i = 0;
-            foreach (ObjectReference objectReference in vehicleType)
-            {
-                if (objectReference.Code.ToString() == vehicleNo.Code.ToString())
-                {
-                    return i;
-                }
-                i++;
-            }
-            return i;
-        }
-
-        private async void GCPayableBy_SelectedIndexChanged(object sender, EventArgs e)
-        {
-            LrDetailViewModel vm = BindingContext as LrDetailViewModel;
-            olrHead.PayableBy = vm.selectedGCPayableBy;
-            List<ObjectReference> pay = vm.PaymentType;
-            if (olrHead.PayableBy.Text == "Billing Party")
-            {
-                if (olrHead.Consignor != null)
-                {
-                    BillingParty.Text = olrHead.Consignor.Text;
-                    BillingParty.TextMemberPath = "Text";
-                    olrHead.BillingParty = olrHead.Consignor;
-                }
-                else
-                {
-                    await Application.Current.MainPage.DisplayAlert("Message", "Please select consignor! ", "Ok");
-                }
-
-                foreach (ObjectReference o in pay)
-                {
-                    if (o.Text == "TBB")
+                    olrHead.DeliveryArea = lrdetails.lrHead.DeliveryArea;
+                    DeliveryArea.Text = lrdetails.lrHead.DeliveryArea.Text;
+                    olrHead.CreatedByBranch = new ObjectReference();
+                    olrHead.CreatedByBranch = lrdetails.lrHead.CreatedByBranch;
+                    olrHead.ChargeTmpl = new ObjectReference();
+                    olrHead.ChargeTmpl = lrdetails.lrHead.ChargeTmpl;
+                    olrHead.TaxTmpl = new ObjectReference();
+                    olrHead.TaxTmpl = lrdetails.lrHead.TaxTmpl;
+                    olrHead.OperationalStatus = new ObjectReference();
+                    olrHead.OperationalStatus = lrdetails.lrHead.OperationalStatus;
+                    olrHead.CurrentBranch = new ObjectReference();
+                    if (lrdetails.lrHead.CurrentBranch != null)
                     {
-                        PayType.SelectedItem = o;
-                        olrHead.PaymentType = PayType.SelectedItem as ObjectReference;
+                        olrHead.CurrentBranch = lrdetails.lrHead.CurrentBranch;
+                    }
+                    else
+                    {
+                        olrHead.CurrentBranch.Code = App.SelectedBranch.Id.ToString();
+                        olrHead.CurrentBranch.Text = App.SelectedBranch.Name;
+                    }
+                    olrHead.CreatedForAccount = new ObjectReference();
+                    olrHead.CreatedForAccount = lrdetails.lrHead.CreatedForAccount;
+                    olrHead.Route = new ObjectReference();
+                    olrHead.Route = lrdetails.lrHead.Route;
+                    olrHead.CreatedForBusDept = new ObjectReference();
+                    olrHead.CreatedForBusDept = lrdetails.lrHead.CreatedForBusDept;
+                    olrHead.CollectionStatus = new ObjectReference();
+                    olrHead.CollectionStatus = lrdetails.lrHead.CollectionStatus;
+                    olrHead.CollectionAddress = new ObjectReference();
+                    olrHead.CollectionAddress = lrdetails.lrHead.CollectionAddress;
+                    olrHead.DeliveryAddress = new ObjectReference();
+                    olrHead.DeliveryAddress = lrdetails.lrHead.DeliveryAddress;
+                    olrHead.LrState = new ObjectReference();
+                    olrHead.LrState = lrdetails.lrHead.LrState;
+                    olrHead.BillingStationBranch = new ObjectReference();
+                    olrHead.BillingStationBranch = lrdetails.lrHead.BillingStationBranch;
+                    olrHead.ServiceTaxPayableBy = new ObjectReference();
+                    olrHead.ServiceTaxPayableBy = lrdetails.lrHead.ServiceTaxPayableBy;
+                    olrHead.InsuranceBy = new ObjectReference();
+                    olrHead.InsuranceBy = lrdetails.lrHead.InsuranceBy;
+                    olrHead.InsuranceCompany = new ObjectReference();
+                    olrHead.InsuranceCompany = lrdetails.lrHead.InsuranceCompany;
+                    olrHead.Contact = new ObjectReference();
+                    olrHead.Contact = lrdetails.lrHead.Contact;
+                    olrHead.GowdownBranch = new ObjectReference();
+                    olrHead.GowdownBranch = lrdetails.lrHead.GowdownBranch;
+                    olrHead.CCType = new ObjectReference();
+                    olrHead.CCType = lrdetails.lrHead.CCType;
+                    olrHead.ToCity = new ObjectReference();
+                    olrHead.ToCity = lrdetails.lrHead.ToCity;
+                    ToCity.Text = lrdetails.lrHead.ToCity.Text;
+                    olrHead.City = new ObjectReference();
+                    olrHead.City = lrdetails.lrHead.City;
+                    olrHead.ReceiptMode = new ObjectReference();
+                    olrHead.ReceiptMode = lrdetails.lrHead.ReceiptMode;
+                    olrHead.ModificationReason = new ObjectReference();
+                    olrHead.ModificationReason = lrdetails.lrHead.ModificationReason;
+                    olrHead.AddressCountry = new ObjectReference();
+                    olrHead.AddressCountry = lrdetails.lrHead.AddressCountry;
+                    olrHead.AddressState = new ObjectReference();
+                    olrHead.AddressState = lrdetails.lrHead.AddressState;
+                    olrHead.AddressDistrict = new ObjectReference();
+                    olrHead.AddressDistrict = lrdetails.lrHead.AddressDistrict;
+                    olrHead.AddressCity = new ObjectReference();
+                    olrHead.AddressCity = lrdetails.lrHead.AddressCity;
+                    olrHead.Vendor = new ObjectReference();
+                    olrHead.Vendor = lrdetails.lrHead.Vendor;
+                    olrHead.NewVehicleType = new ObjectReference();
+                    olrHead.NewVehicleType = lrdetails.lrHead.NewVehicleType;
+                    olrHead.TransportVendor = new ObjectReference();
+                    olrHead.TransportVendor = lrdetails.lrHead.TransportVendor;
+                    olrHead.PickupCity = new ObjectReference();
+                    olrHead.PickupCity = lrdetails.lrHead.PickupCity;
+                    olrHead.DeliveryType = new ObjectReference();
+                    olrHead.DeliveryType = lrdetails.lrHead.DeliveryType;
+                    olrHead.DropCity = new ObjectReference();
+                    olrHead.DropCity = lrdetails.lrHead.DropCity;
+                    olrHead.SubDivision = new ObjectReference();
+                    olrHead.SubDivision = lrdetails.lrHead.SubDivision;
+                    olrHead.BillingStatus = new ObjectReference();
+                    olrHead.BillingStatus = lrdetails.lrHead.BillingStatus;
+                    olrHead.IndentDate = lrdetails.lrHead.CreationDate;
+                }
+                catch (Exception ex)
+                {
+                    AlertHelper.DisplayAlert(AlertConstants.Error, ExceptionHelper.GetDetailedError(ex), ButtonConstants.OkayButton);
+                    System.Diagnostics.Debug.WriteLine("\\tERROR {0}", ex.Message);
+                }
+            }
+            else if (lrdetails == null)
+            {
+                try
+                {
+                    if (App.SaveLREntry != null)
+                    {
+                        GCNo.Text = App.SaveLREntry.NextGcIdHint;
+                    }
+                    olrHead.BillingPartyGstNo = BillingPartyGst.Text;
+                    BindingContext = new LrDetailViewModel(this.Navigation, lrdetails);
+                    olrHead.FranchiseAgent = new ObjectReference();
+                    olrHead.ChallanId = new ObjectReference();
+                    olrHead.UserCreated = new ObjectReference();
+                    olrHead.UserCreated.Code = App.Login.Id.ToString();
+                    LrDetailViewModel ViewModel = BindingContext as LrDetailViewModel;
+                    if (App.Company.ClientCode == "JD@21")
+                    {
+                        olrHead.CollectionArea = new ObjectReference();
+                        olrHead.ToCity = new ObjectReference();
+                        olrHead.VehicleNo = new ObjectReference();
+                        olrHead.VehicleType = new ObjectReference();
+                        olrHead.TransportMode = new ObjectReference();
+                        GCType.SelectedItem = ViewModel.GCType.Where(x => x.Text == "P- Part Load").FirstOrDefault();
                     }
 
-                }
-            }
-            else if (olrHead.PayableBy.Text == "Consignee")
-            {
-                if (olrHead.Consignee != null)
-                {
-                    BillingParty.Text = olrHead.Consignee.Text;
-                    BillingParty.TextMemberPath = "Text";
-                    olrHead.BillingParty = olrHead.Consignee;
-                }
-                else
-                {
-                    await Application.Current.MainPage.DisplayAlert("Message", "Please select consignee! ", "Ok");
-                }
-                foreach (ObjectReference o in pay)
-                {
-                    if (o.Text == "To Pay")
+                    else if (App.seedData.GcId.GcIdScheme == 1)
                     {
-                        PayType.SelectedItem = o;
-                        olrHead.PaymentType = PayType.SelectedItem as ObjectReference;
+                        GCType.SelectedItem = ViewModel.GCType.Where(x => x.Text == "P-PARTLOAD").FirstOrDefault();
+                    }
+                    else if (App.seedData.GcId.GcIdScheme == (int)GcIdScheme.QRScan || App.Company.ClientCode == "BATCOTEST" || App.Company.ClientCode == "EVTARO@21")
+                    {
+                        GCType.SelectedItem = ViewModel.GCType.Where(x => x.Text == "P- Part Load").FirstOrDefault();
+                    }
+                    else
+                    {
+                        GCType.SelectedItem = ViewModel.GCType.Where(x => x.Text == "FTL LOAD" || x.Text == "FTL").FirstOrDefault();
                     }
 
-                }
-
-            }
-            else if (olrHead.PayableBy.Text == "Consignor")
-            {
-                if (olrHead.Consignor != null)
-                {
-                    BillingParty.Text = olrHead.Consignor.Text;
-                    BillingParty.TextMemberPath = "Text";
-                    olrHead.BillingParty = olrHead.Consignor;
-                }
-                else
-                {
-                    await Application.Current.MainPage.DisplayAlert("Message", "Please select consignor! ", "Ok");
-                }
-                foreach (ObjectReference o in pay)
-                {
-                    if (o.Text == "Paid")
+                    if (ViewModel.selectedType != null)
                     {
-                        PayType.SelectedItem = o;
-                        olrHead.PaymentType = PayType.SelectedItem as ObjectReference;
+                        GCType.SelectedIndex = GetSelectedGCType(ViewModel.GCType, ViewModel.selectedType);
                     }
+                    olrHead.CollectionType = new ObjectReference();
+                    foreach (var item in ViewModel.CollectionType.Where(ct => ct.Text == "LOCAL COLLECTION"))
+                    {
+                        olrHead.CollectionType.Text = item.Text;
+                        olrHead.CollectionType.Code = item.Code;
+                    }
+                    olrHead.FromBranch = new ObjectReference();
+                    olrHead.FromBranch.Code = App.SelectedBranch.Id.ToString();
+                    olrHead.FromBranch.Text = App.SelectedBranch.Name;
+                    olrHead.ToBranch = new ObjectReference();
+                    if (App.seedData.AppVariables.JWFLRPAGETYPE == "FTL")
+                    {
+                        olrHead.ToBranch.Code = "268436206";
+                        olrHead.ToBranch.Text = "FTL BRANCH";
+                        GCType.SelectedItem = ViewModel.GCType.Where(x => x.Text == "SPECIALLOAD").FirstOrDefault();
+                    }
+                    olrHead.FromBranchStateRowId = App.seedData.GcId.FromBranchStateRowId;
+                    olrHead.DeliveryArea = new ObjectReference();
+                    olrHead.CreatedByBranch = new ObjectReference();
+                    olrHead.CreatedByBranch.Code = App.SelectedBranch.Id.ToString();
+                    olrHead.CreatedByBranch.Text = App.SelectedBranch.Name;
+                    olrHead.ChargeTmpl = new ObjectReference();
+                    olrHead.TaxTmpl = new ObjectReference();
+                    olrHead.OperationalStatus = new ObjectReference();
+                    foreach (var item in ViewModel.OperationalStatus.Where(ct => ct.Text == "Indent Received"))
+                    {
+                        olrHead.OperationalStatus.Text = item.Text;
+                        olrHead.OperationalStatus.Code = item.Code;
+                    }
+                    olrHead.CurrentBranch = new ObjectReference();
+                    olrHead.CurrentBranch.Code = App.SelectedBranch.Id.ToString();
+                    olrHead.CurrentBranch.Text = App.SelectedBranch.Name;
+                    olrHead.CreatedForAccount = new ObjectReference();
+                    olrHead.CreatedForAccount.Code = App.SelectedCompany.Id.ToString();
+                    olrHead.Route = new ObjectReference();
+                    olrHead.CreatedForBusDept = new ObjectReference();
+                    olrHead.CreatedForBusDept.Code = App.SelectedDepartment.Id.ToString();
+                    olrHead.CreatedForBusDept.Text = App.SelectedDepartment.Name;
+                    olrHead.CollectionStatus = new ObjectReference();
+                    olrHead.CollectionStatus.Code = "268435465";
+                    olrHead.CollectionStatus.Text = "Collection pending";
+                    olrHead.CollectionArea = new ObjectReference();
+                    olrHead.ToCity = new ObjectReference();
+                    olrHead.CollectionAddress = new ObjectReference();
+                    olrHead.DeliveryAddress = new ObjectReference();
+                    olrHead.LrState = new ObjectReference();
+                    foreach (var item in ViewModel.LrState.Where(ct => ct.Text == "New"))
+                    {
+                        olrHead.LrState.Text = item.Text;
+                        olrHead.LrState.Code = item.Code;
+                    }
+                    olrHead.BillingStationBranch = new ObjectReference();
+                    olrHead.ServiceTaxPayableBy = new ObjectReference();
+                    foreach (var item in ViewModel.ServiceTaxPayableBy.Where(ct => ct.Text == "Transporter"))
+                    {
+                        olrHead.ServiceTaxPayableBy.Text = item.Text;
+                        olrHead.ServiceTaxPayableBy.Code = item.Code;
+                    }
+                    olrHead.InsuranceBy = new ObjectReference();
+                    olrHead.InsuranceCompany = new ObjectReference();
+                    olrHead.Contact = new ObjectReference();
+                    olrHead.GowdownBranch = new ObjectReference();
+                    olrHead.CCType = new ObjectReference();
+                    olrHead.ToCity = new ObjectReference();
+                    olrHead.City = new ObjectReference();
+                    olrHead.ReceiptMode = new ObjectReference();
+                    olrHead.ModificationReason = new ObjectReference();
+                    olrHead.AddressCountry = new ObjectReference();
+                    foreach (var item in ViewModel.AddressCountry.Where(ct => ct.Text == "India"))
+                    {
+                        olrHead.AddressCountry.Text = item.Text;
+                        olrHead.AddressCountry.Code = item.Code;
+                    }
+                    olrHead.AddressState = new ObjectReference();
+                    foreach (var item in ViewModel.AddressState.Where(ct => ct.Text == "Maharashtra"))
+                    {
+                        olrHead.AddressState.Text = item.Text;
+                        olrHead.AddressState.Code = item.Code;
+                    }
+                    olrHead.AddressDistrict = new ObjectReference();
+                    olrHead.AddressCity = new ObjectReference();
+                    olrHead.Vendor = new ObjectReference();
+                    olrHead.NewVehicleType = new ObjectReference();
+                    olrHead.TransportVendor = new ObjectReference();
+                    olrHead.PickupCity = new ObjectReference();
+                    olrHead.DeliveryType = new ObjectReference();
+                    foreach (var iteminner in ViewModel.DeliveryType)
+                    {
+                        if (iteminner.Code == App.seedData.GcId.DeliveryTypeRowId.ToString())
+                        {
+                            olrHead.DeliveryType.Text = iteminner.Text;
+                            olrHead.DeliveryType.Code = iteminner.Code;
+                        }
+                    }
+                    olrHead.DropCity = new ObjectReference();
+                    olrHead.SubDivision = new ObjectReference();
+                    olrHead.BillingStatus = new ObjectReference();
+                    olrHead.EwayBillNumber = ViewModel.EwayBillNumber;
                 }
-
+                catch (Exception ex)
+                {
+                    AlertHelper.DisplayAlert(AlertConstants.Error, ExceptionHelper.GetDetailedError(ex), ButtonConstants.OkayButton);
+                    System.Diagnostics.Debug.WriteLine("\\tERROR {0}", ex.Message);
+                }
             }
         }
 
-        #region LorryReceiptItems
-        private void AddItem_Clicked(object sender, EventArgs e)
-        {
-            App.LrEntryEntity = lrdetails;
-            App.IndentLrEntryEntity = null;
-            Navigation.PushAsync(new GCItemsDetailPage(null));
-        }
-        private void ItemList_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            GCList.SelectedItem = null;
-            var lrdetails = e.Item as LrDetail;
-            if (lrdetails != null)
-                Navigation.PushAsync(new GCItemsDetailPage(lrdetails));
-        }
-        #endregion
     }
 }

@@ -57,9 +57,7 @@ namespace Booking_Delivery_App.ViewModel
 
         private void GetChargeList()
         {
-            List<LrCharge> chargelist = new List<LrCharge>();
-            chargelist = App.seedData.NewLrEntities.lrHead.lrCharges;
-            ChargeList = new ObservableCollection<LrCharge>(chargelist);
+            ChargeList = new ObservableCollection<LrCharge>(App.seedData.NewLrEntities.lrHead.lrCharges);
         }
 
         public ObservableCollection<LHS> LHSlist { get; set; }
@@ -215,9 +213,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.Contains(sUserInput))
                     {
@@ -269,9 +267,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -326,9 +324,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -379,9 +377,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -445,9 +443,9 @@ namespace Booking_Delivery_App.ViewModel
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 List<string> dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) };
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -497,9 +495,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -549,9 +547,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -606,9 +604,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -659,9 +657,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectListReference> dummyData = JsonConvert.DeserializeObject<List<ObjectListReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectListReference> lookupData = JsonConvert.DeserializeObject<List<ObjectListReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectListReference suggestion in dummyData)
+                foreach (ObjectListReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -709,9 +707,9 @@ namespace Booking_Delivery_App.ViewModel
 
                 LookupResult oLookupResult = JsonConvert.DeserializeObject<LookupResult>(resp.dataOutPacket[0]);
                 apiDataOutWrap apiDataOutWrap = new apiDataOutWrap { Result = 1, ErrorMsg = "", dataOutPacket = new List<string> { JsonConvert.SerializeObject(oLookupResult.LookupData) } };
-                List<ObjectReference> dummyData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
+                List<ObjectReference> lookupData = JsonConvert.DeserializeObject<List<ObjectReference>>(apiDataOutWrap.dataOutPacket[0]);
 
-                foreach (ObjectReference suggestion in dummyData)
+                foreach (ObjectReference suggestion in lookupData)
                 {
                     if (suggestion.Text.StartsWith(sUserInput, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -1268,17 +1266,17 @@ namespace Booking_Delivery_App.ViewModel
                 OnPropertyChanged("selectedPaymentType");
             }
         }
-        bool _VisibleStatus;
+        bool _enableBillingParty;
         public bool EnableBillingParty
         {
             set
             {
-                _VisibleStatus = value;
+                _enableBillingParty = value;
                 OnPropertyChanged("EnableBillingParty");
             }
             get
             {
-                return _VisibleStatus;
+                return _enableBillingParty;
             }
         }
         bool _enable;
@@ -1462,8 +1460,8 @@ namespace Booking_Delivery_App.ViewModel
             {
                 List<LrDetail> _olr = ItemList?.ToList() ?? new List<LrDetail>();
                 List<IndentDetail> _Indent_olr = new List<IndentDetail>();
-                MessagingCenter.Unsubscribe<LrDetail>((object)this, "LrItem");
-                MessagingCenter.Subscribe<LrDetail>((object)this, "LrItem", (value) =>
+                MessagingCenter.Unsubscribe<LrDetail>(this, "LrItem");
+                MessagingCenter.Subscribe<LrDetail>(this, "LrItem", (value) =>
                 {
                     _olr.Add(value);
                     _Indent_olr.AddRange(JsonConvert.DeserializeObject<List<IndentDetail>>(JsonConvert.SerializeObject(_olr)));
@@ -1473,8 +1471,8 @@ namespace Booking_Delivery_App.ViewModel
                     IndentItemList = App.IndentItemlistdata;
                 });
 
-                MessagingCenter.Unsubscribe<string>((object)this, "LrItemdetail");
-                MessagingCenter.Subscribe<string>((object)this, "LrItemdetail", (value) =>
+                MessagingCenter.Unsubscribe<string>(this, "LrItemdetail");
+                MessagingCenter.Subscribe<string>(this, "LrItemdetail", (value) =>
                 {
                     _olr = JsonConvert.DeserializeObject<List<LrDetail>>(value);
                     _Indent_olr = JsonConvert.DeserializeObject<List<IndentDetail>>(value);

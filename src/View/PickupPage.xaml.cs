@@ -279,20 +279,20 @@ namespace Booking_Delivery_App.View
                     }
                     olrHead.CollectionType = new ObjectReference();
                     var collectionType = LrDetailVM.CollectionType.Where(ct => ct.Text == "GDM COLLECTION" || ct.Text == "Godown collection");
-                    foreach (var itemct in collectionType)
+                    foreach (var item in collectionType)
                     {
-                        olrHead.CollectionType.Text = itemct.Text;
-                        olrHead.CollectionType.Code = itemct.Code;
+                        olrHead.CollectionType.Text = item.Text;
+                        olrHead.CollectionType.Code = item.Code;
                     }
                     olrHead.FromBranchStateRowId = App.seedData.GcId.FromBranchStateRowId;
                     olrHead.ChargeTmpl = new ObjectReference();
                     olrHead.TaxTmpl = new ObjectReference();
                     olrHead.OperationalStatus = new ObjectReference();
                     var opStatus = LrDetailVM.OperationalStatus.Where(ct => ct.Text == "Indent Received");
-                    foreach (var itct in opStatus)
+                    foreach (var item in opStatus)
                     {
-                        olrHead.OperationalStatus.Text = itct.Text;
-                        olrHead.OperationalStatus.Code = itct.Code;
+                        olrHead.OperationalStatus.Text = item.Text;
+                        olrHead.OperationalStatus.Code = item.Code;
                     }
                     olrHead.CurrentBranch = new ObjectReference();
                     olrHead.CreatedForAccount = new ObjectReference();
@@ -307,18 +307,18 @@ namespace Booking_Delivery_App.View
                     olrHead.DeliveryAddress = new ObjectReference(); 
                     olrHead.LrState = new ObjectReference();
                     var lrState = LrDetailVM.LrState.Where(ct => ct.Text == "New");
-                    foreach (var lrsct in lrState)
+                    foreach (var item in lrState)
                     {
-                        olrHead.LrState.Text = lrsct.Text;
-                        olrHead.LrState.Code = lrsct.Code;
+                        olrHead.LrState.Text = item.Text;
+                        olrHead.LrState.Code = item.Code;
                     }
                     olrHead.BillingStationBranch = new ObjectReference();
                     olrHead.ServiceTaxPayableBy = new ObjectReference();
-                    var spb = LrDetailVM.ServiceTaxPayableBy.Where(ct => ct.Text == "Transporter");
-                    foreach (var spbct in spb)
+                    var serviceTaxPayableBy = LrDetailVM.ServiceTaxPayableBy.Where(ct => ct.Text == "Transporter");
+                    foreach (var item in serviceTaxPayableBy)
                     {
-                        olrHead.ServiceTaxPayableBy.Text = spbct.Text;
-                        olrHead.ServiceTaxPayableBy.Code = spbct.Code;
+                        olrHead.ServiceTaxPayableBy.Text = item.Text;
+                        olrHead.ServiceTaxPayableBy.Code = item.Code;
                     }
                     
                     olrHead.InsuranceBy = new ObjectReference();
@@ -331,18 +331,18 @@ namespace Booking_Delivery_App.View
                     olrHead.ReceiptMode = new ObjectReference();
                     olrHead.ModificationReason = new ObjectReference();
                     olrHead.AddressCountry = new ObjectReference();
-                    var addcont = LrDetailVM.AddressCountry.Where(ct => ct.Text == "India");
-                    foreach (var isact in addcont)
+                    var country = LrDetailVM.AddressCountry.Where(ct => ct.Text == "India");
+                    foreach (var item in country)
                     {
-                        olrHead.AddressCountry.Text = isact.Text;
-                        olrHead.AddressCountry.Code = isact.Code;
+                        olrHead.AddressCountry.Text = item.Text;
+                        olrHead.AddressCountry.Code = item.Code;
                     }
                     olrHead.AddressState = new ObjectReference();
                     var state = LrDetailVM.AddressState.Where(ct => ct.Text == "Maharashtra");
-                    foreach (var sct in state)
+                    foreach (var item in state)
                     {
-                        olrHead.AddressState.Text = sct.Text;
-                        olrHead.AddressState.Code = sct.Code;
+                        olrHead.AddressState.Text = item.Text;
+                        olrHead.AddressState.Code = item.Code;
                     }
                     
                     olrHead.AddressDistrict = new ObjectReference();

@@ -389,7 +389,7 @@ namespace Booking_Delivery_App.View
 
         private void GCNo_Focused(object sender, FocusEventArgs e)
         {
-            var twentyDigitValue = GCNo.Focus();
+            GCNo.Focus();
         }
 
         private void GCNo_Unfocused(object sender, FocusEventArgs e)

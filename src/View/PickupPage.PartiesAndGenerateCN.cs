@@ -51,8 +51,8 @@ namespace Booking_Delivery_App.View
 
         private void PayType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Picker vm = sender as Picker;
-            ObjectReference item = vm.SelectedItem as ObjectReference;
+            Picker picker = sender as Picker;
+            ObjectReference item = picker.SelectedItem as ObjectReference;
             olrHead.PaymentType = new ObjectReference();           
             olrHead.PaymentType = item;           
         }

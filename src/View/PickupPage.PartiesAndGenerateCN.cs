@@ -164,7 +164,7 @@ namespace Booking_Delivery_App.View
         {           
             apiDataInWrap oInput = new apiDataInWrap();
             oInput.context = 0;
-            oInput.component = 11;
+            oInput.component = (int)Component.Seed;
             oInput.ClientSessionInfo = ClientSessionInfo.GetInstance();
             oInput.dataInPacket = new List<string>();
 

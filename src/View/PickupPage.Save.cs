@@ -1,3 +1,4 @@
+using Booking_Delivery_App.Common;
 using Booking_Delivery_App.Helper;
 using Booking_Delivery_App.Model;
 using static Booking_Delivery_App.Model.IndentEntity;
@@ -330,13 +331,13 @@ namespace Booking_Delivery_App.View
                                 {
                                     lrCharges.DataState.DBAction = 2;
                                 }
-                                else if (i.DataState.DBAction == -1)
+                                else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                                 {
-                                    lrCharges.DataState.DBAction = -1;
+                                    lrCharges.DataState.DBAction = (sbyte)DBAction.DELETE;
                                 }
                                 else
                                 {
-                                    lrCharges.DataState.DBAction = 1;
+                                    lrCharges.DataState.DBAction = (sbyte)ActionForDB.Update;
                                 }
                                 olrCharges.Add(lrCharges);
                             }
@@ -379,13 +380,13 @@ namespace Booking_Delivery_App.View
                                 {
                                     lrDetail.DataState.DBAction = 2;
                                 }
-                                else if (i.DataState.DBAction == -1)
+                                else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                                 {
-                                    lrDetail.DataState.DBAction = -1;
+                                    lrDetail.DataState.DBAction = (sbyte)DBAction.DELETE;
                                 }
                                 else
                                 {
-                                    lrDetail.DataState.DBAction = 1;
+                                    lrDetail.DataState.DBAction = (sbyte)ActionForDB.Update;
                                 }
                                 sumItemQty += i.ItemQty.Value;
                                 sumItemActualWeight += i.ItemActualWeight.Value;
@@ -446,9 +447,9 @@ namespace Booking_Delivery_App.View
 
                             lrEntryEntity.lrHead = new IndentHead();
                             lrEntryEntity.lrHead.DataState = new DataState();
-                            lrEntryEntity.lrHead.DataState.DBAction = 1;
+                            lrEntryEntity.lrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                             olrHead.DataState = new DataState();
-                            olrHead.DataState.DBAction = 1;
+                            olrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                             lrEntryEntity.lrHead = olrHead;
 
                             App.seedData.GcId.NumRange = null;
@@ -569,13 +570,13 @@ namespace Booking_Delivery_App.View
                                 {
                                     lrCharges.DataState.DBAction = 2;
                                 }
-                                else if (i.DataState.DBAction == -1)
+                                else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                                 {
-                                    lrCharges.DataState.DBAction = -1;
+                                    lrCharges.DataState.DBAction = (sbyte)DBAction.DELETE;
                                 }
                                 else
                                 {
-                                    lrCharges.DataState.DBAction = 1;
+                                    lrCharges.DataState.DBAction = (sbyte)ActionForDB.Update;
                                 }
                                 olrCharges.Add(lrCharges);
                             }
@@ -617,13 +618,13 @@ namespace Booking_Delivery_App.View
                                 {
                                     lrDetail.DataState.DBAction = 2;
                                 }
-                                else if (i.DataState.DBAction == -1)
+                                else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                                 {
-                                    lrDetail.DataState.DBAction = -1;
+                                    lrDetail.DataState.DBAction = (sbyte)DBAction.DELETE;
                                 }
                                 else
                                 {
-                                    lrDetail.DataState.DBAction = 1;
+                                    lrDetail.DataState.DBAction = (sbyte)ActionForDB.Update;
                                 }
                                 sumItemQty += i.ItemQty.Value;
                                 sumItemActualWeight += i.ItemActualWeight.Value;
@@ -684,9 +685,9 @@ namespace Booking_Delivery_App.View
 
                             lrEntryEntity.lrHead = new IndentHead();
                             lrEntryEntity.lrHead.DataState = new DataState();
-                            lrEntryEntity.lrHead.DataState.DBAction = 1;
+                            lrEntryEntity.lrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                             olrHead.DataState = new DataState();
-                            olrHead.DataState.DBAction = 1;
+                            olrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                             lrEntryEntity.lrHead = olrHead;
 
                             App.seedData.GcId.NumRange = null;
@@ -765,13 +766,13 @@ namespace Booking_Delivery_App.View
                                 {
                                     lrCharges.DataState.DBAction = 2;
                                 }
-                                else if (i.DataState.DBAction == -1)
+                                else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                                 {
-                                    lrCharges.DataState.DBAction = -1;
+                                    lrCharges.DataState.DBAction = (sbyte)DBAction.DELETE;
                                 }
                                 else
                                 {
-                                    lrCharges.DataState.DBAction = 1;
+                                    lrCharges.DataState.DBAction = (sbyte)ActionForDB.Update;
                                 }
                                 olrChargesdata.Add(lrCharges);
                             }
@@ -808,13 +809,13 @@ namespace Booking_Delivery_App.View
                             {
                                 lrDetaildata.DataState.DBAction = 2;
                             }
-                            else if (i.DataState.DBAction == -1)
+                            else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                             {
-                                lrDetaildata.DataState.DBAction = -1;
+                                lrDetaildata.DataState.DBAction = (sbyte)DBAction.DELETE;
                             }
                             else
                             {
-                                lrDetaildata.DataState.DBAction = 1;
+                                lrDetaildata.DataState.DBAction = (sbyte)ActionForDB.Update;
                             }
                             sumItemQty += i.ItemQty.Value;
                             sumItemActualWeight += i.ItemActualWeight.Value;
@@ -892,9 +893,9 @@ namespace Booking_Delivery_App.View
 
                             lrEntity.lrHead = new IndentHead();
                             lrEntity.lrHead.DataState = new DataState();
-                            lrEntity.lrHead.DataState.DBAction = 1;
+                            lrEntity.lrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                             olrHead.DataState = new DataState();
-                            olrHead.DataState.DBAction = 1;
+                            olrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
 
 
                             lrEntity.lrHead = olrHead;

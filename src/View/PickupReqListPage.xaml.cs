@@ -20,26 +20,26 @@ namespace Booking_Delivery_App.View
         async void PickupCloseList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             PickupCloseList.SelectedItem = null;
-            var closelists = e.Item as PickupRequest;
-            if (closelists != null)
+            var request = e.Item as PickupRequest;
+            if (request != null)
             {
-                await Navigation.PushAsync(new PickupRequestPage(closelists));
+                await Navigation.PushAsync(new PickupRequestPage(request));
             }
         }
         protected override void OnAppearing()
             {
                 base.OnAppearing();
-                PickupReqListData readmodel = (PickupReqListData)this.BindingContext;
-                if (Title == "Close List") readmodel.GetCloseList(); else readmodel.GetOpenList();
+                PickupReqListData viewModel = (PickupReqListData)this.BindingContext;
+                if (Title == "Close List") viewModel.GetCloseList(); else viewModel.GetOpenList();
             }
 
         async void PickupOpenList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             PickupOpenList.SelectedItem = null;
-            var openlists = e.Item as PickupRequest;
-            if (openlists != null)
+            var request = e.Item as PickupRequest;
+            if (request != null)
             {
-                await Navigation.PushAsync(new PickupRequestPage(openlists));
+                await Navigation.PushAsync(new PickupRequestPage(request));
             }
         }
 
@@ -49,8 +49,8 @@ namespace Booking_Delivery_App.View
             this.Title = tabbedPage.CurrentPage.Title;
             if (this.Title == "Close List")
             {
-                PickupReqListData readmodel = (PickupReqListData)this.BindingContext;
-                readmodel.GetCloseList();
+                PickupReqListData viewModel = (PickupReqListData)this.BindingContext;
+                viewModel.GetCloseList();
             }
             else ((PickupReqListData)this.BindingContext).GetOpenList();
         }

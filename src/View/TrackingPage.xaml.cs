@@ -50,8 +50,8 @@ namespace Booking_Delivery_App.View
             apiDataOutWrap response = await restservices.GetUserData(values);
             if (response.Result > 0)
             {
-                Tracking IsTracking = JsonConvert.DeserializeObject<Tracking>(response.dataOutPacket[0]);
-                if (IsTracking.IsTrack)
+                Tracking tracking = JsonConvert.DeserializeObject<Tracking>(response.dataOutPacket[0]);
+                if (tracking.IsTrack)
                 {
                     TrackingData(lrid);
                 }
@@ -68,7 +68,7 @@ namespace Booking_Delivery_App.View
         }
         public async void TrackingData(string lrid)
         {
-            List<Tracking> TrackingData = new List<Tracking>();
+            List<Tracking> trackingEvents = new List<Tracking>();
             if (!string.IsNullOrWhiteSpace(SearchText.Text))
             {
                 var values = new Dictionary<string, string>
@@ -82,8 +82,8 @@ namespace Booking_Delivery_App.View
                 if (response.Result > 0)
                 {
                     DependencyService.Get<IHud>().Dismiss();
-                    TrackingData = JsonConvert.DeserializeObject<List<Tracking>>(response.dataOutPacket[0]);
-                    TrackListView.ItemsSource = TrackingData;
+                    trackingEvents = JsonConvert.DeserializeObject<List<Tracking>>(response.dataOutPacket[0]);
+                    TrackListView.ItemsSource = trackingEvents;
                 }
                 else
                 {

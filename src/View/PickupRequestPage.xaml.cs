@@ -18,8 +18,8 @@ namespace Booking_Delivery_App.View
             pickupRequest = pickupdata;
             BindingContext = new PickupViewModel(this.Navigation, pickupRequest);
 
-            PickupViewModel rec = this.BindingContext as PickupViewModel;
-            statusType.SelectedItem = rec.SatatusType.Where(x => x.Text == (rec.selectedType?.Text ?? "Open")).FirstOrDefault();
+            PickupViewModel vm = this.BindingContext as PickupViewModel;
+            statusType.SelectedItem = vm.SatatusType.Where(x => x.Text == (vm.selectedType?.Text ?? "Open")).FirstOrDefault();
         }
 
         async void PickupSubmit_Clicked(object sender, EventArgs e)

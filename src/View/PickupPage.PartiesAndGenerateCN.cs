@@ -51,8 +51,8 @@ namespace Booking_Delivery_App.View
 
         private void PayType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Picker vm = sender as Picker;
-            ObjectReference item = vm.SelectedItem as ObjectReference;
+            Picker picker = sender as Picker;
+            ObjectReference item = picker.SelectedItem as ObjectReference;
             olrHead.PaymentType = new ObjectReference();           
             olrHead.PaymentType = item;           
         }
@@ -164,7 +164,7 @@ namespace Booking_Delivery_App.View
         {           
             apiDataInWrap oInput = new apiDataInWrap();
             oInput.context = 0;
-            oInput.component = 11;
+            oInput.component = (int)Component.Seed;
             oInput.ClientSessionInfo = ClientSessionInfo.GetInstance();
             oInput.dataInPacket = new List<string>();
 

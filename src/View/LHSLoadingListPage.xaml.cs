@@ -1,44 +1,52 @@
+using Booking_Delivery_App.Interfaces;
+using Booking_Delivery_App.Model;
+using Booking_Delivery_App.Services;
+using Booking_Delivery_App.ViewModel;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Booking_Delivery_App.View
 {
-[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-public partial class LHSLoadingListPage : global::Xamarin.Forms.ContentPage {
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class LHSLoadingListPage : ContentPage {
     public LHSLoadingListPage() {
-        this.InitializeComponent();
+        InitializeComponent();
         status.IsVisible = false;
-        this.BindingContext = new Booking_Delivery_App.ViewModel.LHS_LoadingViewModel(this.Navigation);
+        BindingContext = new LHS_LoadingViewModel(Navigation);
     }
-    private void ImageButton_Clicked(object sender, System.EventArgs e) {
-        Booking_Delivery_App.ViewModel.LHS_LoadingViewModel vm = this.BindingContext as Booking_Delivery_App.ViewModel.LHS_LoadingViewModel;
+    private void ImageButton_Clicked(object sender, EventArgs e) {
+        LHS_LoadingViewModel vm = BindingContext as LHS_LoadingViewModel;
         SearchText.Text = null;
         status.Text = null;
         vm.GetLHSList();
         LRList.ItemsSource = vm.LHSHeadList;
     }
-    private async void Searchbtn_Clicked(object sender, System.EventArgs e)
+    private async void Searchbtn_Clicked(object sender, EventArgs e)
     {
-        System.Collections.Generic.List<Booking_Delivery_App.Model.LAREntity> oLrList = new System.Collections.Generic.List<Booking_Delivery_App.Model.LAREntity>();
-        Booking_Delivery_App.ViewModel.LHS_LoadingViewModel vm = BindingContext as Booking_Delivery_App.ViewModel.LHS_LoadingViewModel;
+        List<LAREntity> oLrList = new List<LAREntity>();
+        LHS_LoadingViewModel vm = BindingContext as LHS_LoadingViewModel;
            
             if (!string.IsNullOrWhiteSpace(SearchText.Text))
             {
 
-                System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>
+                Dictionary<string, string> values = new Dictionary<string, string>
                 {
                     { "GDMNo", SearchText.Text},
                     { "PageNo", "0" },
                     { "LoginBranch",App.SelectedBranch.Id.ToString() },
                     {"ClientCode",App.Company.ClientCode }
                 };
-                DependencyService.Get<Interfaces.IHud>().Show("Loading...");
-                Services.RestService restservice = new Booking_Delivery_App.Services.RestService();
-                Model.apiDataOutWrap res = await restservice.GetLHSData(values);
+                DependencyService.Get<IHud>().Show("Loading...");
+                RestService restservice = new RestService();
+                apiDataOutWrap res = await restservice.GetLHSData(values);
                 if (res.Result > 0)
                 {
-                    oLrList = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Booking_Delivery_App.Model.LAREntity>>(res.dataOutPacket[0]);
+                    oLrList = JsonConvert.DeserializeObject<List<LAREntity>>(res.dataOutPacket[0]);
                     LRList.ItemsSource = oLrList;
-                    DependencyService.Get<Interfaces.IHud>().Dismiss();
+                    DependencyService.Get<IHud>().Dismiss();
                     if (oLrList.Count == 0)
                     {
                         status.IsVisible = true;
@@ -52,7 +60,7 @@ public partial class LHSLoadingListPage : global::Xamarin.Forms.ContentPage {
                 }
                 else
                 {
-                    DependencyService.Get<Interfaces.IHud>().Dismiss();
+                    DependencyService.Get<IHud>().Dismiss();
                 }
             
         }
@@ -65,37 +73,37 @@ public partial class LHSLoadingListPage : global::Xamarin.Forms.ContentPage {
     protected override void OnAppearing()
     {
         base.OnAppearing();
-        Booking_Delivery_App.ViewModel.LHS_LoadingViewModel vm = this.BindingContext as Booking_Delivery_App.ViewModel.LHS_LoadingViewModel;
+        LHS_LoadingViewModel vm = BindingContext as LHS_LoadingViewModel;
         vm.GetLHSList();
     }
-    private void Cancelimg_Clicked(object sender, System.EventArgs e)
+    private void Cancelimg_Clicked(object sender, EventArgs e)
     {
-        Booking_Delivery_App.ViewModel.LHS_LoadingViewModel vm = this.BindingContext as Booking_Delivery_App.ViewModel.LHS_LoadingViewModel;
+        LHS_LoadingViewModel vm = BindingContext as LHS_LoadingViewModel;
         SearchText.Text = null;
         status.Text = null;
         vm.GetLHSList();
     }
-    private async void LRList_ItemTapped(object sender, Xamarin.Forms.ItemTappedEventArgs e)
+    private async void LRList_ItemTapped(object sender, ItemTappedEventArgs e)
     {
-        System.Collections.Generic.List<Booking_Delivery_App.Model.LAREntity> olarEntity = new System.Collections.Generic.List<Booking_Delivery_App.Model.LAREntity>();
+        List<LAREntity> olarEntity = new List<LAREntity>();
         LRList.SelectedItem = null;
-        Booking_Delivery_App.Model.LAREntity _lrdata = e.Item as Booking_Delivery_App.Model.LAREntity;
-        System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>
+        LAREntity _lrdata = e.Item as LAREntity;
+        Dictionary<string, string> values = new Dictionary<string, string>
             {
                 {"LHSNo",_lrdata.LHSNo },
                 {"LoginBranch",App.SelectedBranch.Id.ToString()},
                 {"PageNo","0" },
                 {"ClientCode",App.Company.ClientCode }
             };
-        DependencyService.Get<Interfaces.IHud>().Show("Loading...");
-        Services.RestService restservice = new Booking_Delivery_App.Services.RestService();
-        Model.apiDataOutWrap res = await restservice.GetLHSDetailData(values);
-        if (res.Result <= 0) { DependencyService.Get<Interfaces.IHud>().Dismiss(); return; }
-        olarEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Model.LAREntity>>(res.dataOutPacket[0]);
-        DependencyService.Get<Interfaces.IHud>().Dismiss();
+        DependencyService.Get<IHud>().Show("Loading...");
+        RestService restservice = new RestService();
+        apiDataOutWrap res = await restservice.GetLHSDetailData(values);
+        if (res.Result <= 0) { DependencyService.Get<IHud>().Dismiss(); return; }
+        olarEntity = JsonConvert.DeserializeObject<List<LAREntity>>(res.dataOutPacket[0]);
+        DependencyService.Get<IHud>().Dismiss();
         await Navigation.PushAsync(new LHSPage(olarEntity));
     }
-    private void BtnNewLrEntry_Clicked(object sender, System.EventArgs e)
+    private void BtnNewLrEntry_Clicked(object sender, EventArgs e)
     {
         Navigation.PushAsync(new LHSPage(null));
     }

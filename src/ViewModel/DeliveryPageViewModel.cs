@@ -25,7 +25,7 @@ namespace Booking_Delivery_App.ViewModel
         PagingResult<DeliveryLrData> lrlists = new PagingResult<DeliveryLrData>();
 
         bool _isVisibleStatus;
-        bool _VisibleStatus;
+        bool _nodataIsVisible;
         bool _lblVisible;
         bool _DelAddressVisible;
         bool _isBusy;
@@ -235,10 +235,10 @@ namespace Booking_Delivery_App.ViewModel
 
         public bool NodataIsVisible
         {
-            get => _VisibleStatus;
+            get => _nodataIsVisible;
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

@@ -31,16 +31,16 @@ namespace Booking_Delivery_App.ViewModel
         }
         PagingResult<LAREntity> lrlists = new PagingResult<LAREntity>();
 
-        private string _delcount;
+        private string _entriesCount;
         public string Entriescount
         {
             get
             {
-                return _delcount;
+                return _entriesCount;
             }
             set
             {
-                _delcount = value;
+                _entriesCount = value;
                 OnPropertyChanged("Entriescount");
             }
         }
@@ -71,16 +71,16 @@ namespace Booking_Delivery_App.ViewModel
                 OnPropertyChanged("IsVisibleStatus");
             }
         }
-        private bool _VisibleStatus = false;
+        private bool _nodataIsVisible = false;
         public bool NodataIsVisible
         {
             get
             {
-                return _VisibleStatus;
+                return _nodataIsVisible;
             }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

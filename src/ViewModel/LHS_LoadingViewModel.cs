@@ -24,13 +24,13 @@ namespace Booking_Delivery_App.ViewModel
         }
         PagingResult<LAREntity> lrlists = new PagingResult<LAREntity>();
 
-        private string _delcount;
+        private string _entriesCount;
         public string Entriescount
         {
-            get => _delcount;
+            get => _entriesCount;
             set
             {
-                _delcount = value;
+                _entriesCount = value;
                 OnPropertyChanged("Entriescount");
             }
         }
@@ -44,13 +44,13 @@ namespace Booking_Delivery_App.ViewModel
                 OnPropertyChanged("SearchText");
             }
         }
-        private bool _VisibleStatus = false;
+        private bool _nodataIsVisible = false;
         public bool NodataIsVisible
         {
-            get => _VisibleStatus;
+            get => _nodataIsVisible;
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

@@ -50,9 +50,9 @@ namespace Booking_Delivery_App.View
 
         private async void GC_Tapped(object sender, EventArgs e)
         {
-            var TapGestureRecognizer = e as Xamarin.Forms.TappedEventArgs;
-            var vm = TapGestureRecognizer.Parameter as DeliveryLrData;
-            await Navigation.PushAsync(new DeliveryDetailPage(vm));
+            var tappedArgs = e as Xamarin.Forms.TappedEventArgs;
+            var lrData = tappedArgs.Parameter as DeliveryLrData;
+            await Navigation.PushAsync(new DeliveryDetailPage(lrData));
         }
 
         private async void LRSearch_Clicked(object sender, EventArgs e)

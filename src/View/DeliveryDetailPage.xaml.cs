@@ -280,8 +280,7 @@ namespace Booking_Delivery_App.View
                         {
                             captureImage.Source = ImageSource.FromStream(() =>
                             {
-                                var stream = file.GetStream();
-                                return stream;
+                                return file.GetStream();
                             });
                             CaptureImages.Add(file);
                         }
@@ -314,8 +313,7 @@ namespace Booking_Delivery_App.View
                             {
                                 captureImage.Source = ImageSource.FromStream(() =>
                                 {
-                                    var stream = file.GetStream();
-                                    return stream;
+                                    return file.GetStream();
                                 });
                                 CaptureImages.Add(file);
                             }
@@ -366,8 +364,7 @@ namespace Booking_Delivery_App.View
                         {
                             captureImage1.Source = ImageSource.FromStream(() =>
                             {
-                                var stream = file.GetStream();
-                                return stream;
+                                return file.GetStream();
                             });
                             CaptureImages.Add(file);
                         }
@@ -400,8 +397,7 @@ namespace Booking_Delivery_App.View
                             {
                                 captureImage1.Source = ImageSource.FromStream(() =>
                                 {
-                                    var stream = file.GetStream();
-                                    return stream;
+                                    return file.GetStream();
                                 });
                                 CaptureImages.Add(file);
                             }
@@ -452,8 +448,7 @@ namespace Booking_Delivery_App.View
                         {
                             captureImage2.Source = ImageSource.FromStream(() =>
                             {
-                                var stream = file.GetStream();
-                                return stream;
+                                return file.GetStream();
                             });
                             CaptureImages.Add(file);
                         }
@@ -486,8 +481,7 @@ namespace Booking_Delivery_App.View
                             {
                                 captureImage2.Source = ImageSource.FromStream(() =>
                                 {
-                                    var stream = file.GetStream();
-                                    return stream;
+                                    return file.GetStream();
                                 });
                                 CaptureImages.Add(file);
                             }

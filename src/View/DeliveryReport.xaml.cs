@@ -241,8 +241,8 @@ namespace Booking_Delivery_App.View
 			reportData.FromDate = viewModel.FromDate.Date;
 			reportData.ToDate = viewModel.ToDate.Date;
 
-			var x = OpenRideShareAsync(reportData);
-			if (x.IsCompleted)
+			var openTask = OpenReportPdfAsync(reportData);
+			if (openTask.IsCompleted)
 			{
 				Navigation.PopAsync();
 				Application.Current.MainPage.DisplayAlert("Message", "PDF downloaded sucessfully! ", "Ok");
@@ -252,7 +252,7 @@ namespace Booking_Delivery_App.View
 
 		public async
 		Task<bool>
-		OpenRideShareAsync(ReportData pendingData)
+		OpenReportPdfAsync(ReportData pendingData)
 		{
 			var Url = "";
 			if (pendingData.Type == "DeliveryPendingReport")

@@ -89,7 +89,7 @@ namespace Booking_Delivery_App.View
         async void ToBranch_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
         {
             LrDetailViewModel vm = this.BindingContext as LrDetailViewModel;
-            AutoSuggestBox DelLocation = (AutoSuggestBox)sender;
+            AutoSuggestBox toBranch = (AutoSuggestBox)sender;
 
             if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
             {

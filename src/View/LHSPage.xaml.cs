@@ -143,7 +143,7 @@ namespace Booking_Delivery_App.View
         private async void ToBranch_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
         {
             LrDetailViewModel vm = this.BindingContext as LrDetailViewModel;
-            AutoSuggestBox DelLocation = (AutoSuggestBox)sender;            
+            AutoSuggestBox toBranch = (AutoSuggestBox)sender;            
             if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
             {
                 if (string.IsNullOrEmpty(ToBranch.Text) || ToBranch.Text.Length < 3)

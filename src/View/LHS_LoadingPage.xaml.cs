@@ -166,7 +166,7 @@ namespace Booking_Delivery_App.View
         private async void ToBranch_TextChanged(object sender, dotMorten.Xamarin.Forms.AutoSuggestBoxTextChangedEventArgs e)
         {
             var vm = this.BindingContext as ViewModel.LrDetailViewModel;
-            var DelLocation = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
+            var toBranch = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
             if (e.Reason == dotMorten.Xamarin.Forms.AutoSuggestionBoxTextChangeReason.UserInput)
             {
                 if (string.IsNullOrEmpty(ToBranch.Text) || ToBranch.Text.Length < 3)
@@ -269,7 +269,7 @@ namespace Booking_Delivery_App.View
         private async void ToBranches_TextChanged(object sender, dotMorten.Xamarin.Forms.AutoSuggestBoxTextChangedEventArgs e)
         {
             var vm = this.BindingContext as ViewModel.LrDetailViewModel;
-            var DelLocation = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
+            var toBranches = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
             if (e.Reason == dotMorten.Xamarin.Forms.AutoSuggestionBoxTextChangeReason.UserInput)
             {
                 if (string.IsNullOrEmpty(ToBranches.Text) || ToBranches.Text.Length < 3)

@@ -94,12 +94,12 @@ namespace Booking_Delivery_App.View
                 {
                     lHS_Head.LHSList = new List<LHS>(vm.LRList);
 
-                    List<string> testList = new List<string>();
+                    List<string> lrRowIds = new List<string>();
                     foreach (var item in vm.LRList)
                     {
-                        testList.Add(item.LrRowid.ToString());
+                        lrRowIds.Add(item.LrRowid.ToString());
                     }
-                    lHS_Head.Lr_RowIds = String.Join(",", testList);
+                    lHS_Head.Lr_RowIds = String.Join(",", lrRowIds);
                 }
 
                 DependencyService.Get<IHud>().Show("Loading...");

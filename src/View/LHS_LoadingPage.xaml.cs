@@ -110,11 +110,11 @@ namespace Booking_Delivery_App.View
                 {
                     lHS_Head.LHSList =  new List<LHS>(vm.LHSList);
 
-                     List<string> testList = new List<string>();
+                     List<string> lrRowIds = new List<string>();
                       foreach(var item in vm.LHSList){
-                        testList.Add(item.LrRowid.ToString());
+                        lrRowIds.Add(item.LrRowid.ToString());
                       }
-                      lHS_Head.Lr_RowIds = string.Join(",", testList.Distinct());
+                      lHS_Head.Lr_RowIds = string.Join(",", lrRowIds.Distinct());
                  
                 }
                

@@ -222,8 +222,8 @@ namespace Booking_Delivery_App.View
         private void MenuItem_Clicked(object sender, EventArgs e)
         {
             var menuItem = sender as SwipeItem;
-            var bind = menuItem.BindingContext as ObjectReference;
-            vm.BranchList.Remove(bind);
+            var branch = menuItem.BindingContext as ObjectReference;
+            vm.BranchList.Remove(branch);
             ToBranches.Text = "";
         }
 
@@ -249,8 +249,8 @@ namespace Booking_Delivery_App.View
             lHS_Head.LHS_NO = LHSNo.Text;
             if (!String.IsNullOrEmpty(LHSNo.Text))
             {
-                var isDigitsOnly = (lHS_Head.LHS_NO.Length == App.seedData.GcId.GcIdLength);
-                if (!isDigitsOnly)
+                var isGCIdLen = (lHS_Head.LHS_NO.Length == App.seedData.GcId.GcIdLength);
+                if (!isGCIdLen)
                 {
                     var counter = GetGcIdAsPaddedCounter(lHS_Head.LHS_NO);
                     LHSNo.Text = App.seedData.GcId.AlfaCode + counter;
@@ -261,8 +261,8 @@ namespace Booking_Delivery_App.View
         string GetGcIdAsPaddedCounter(string lrId)
         {
             var counter = lrId.TrimStart(new Char[] { '0' });
-            var numOfZerosOnes = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode.Length + (counter.Length)));
-            var zeros = numOfZerosOnes > 0 ? string.Concat(Enumerable.Repeat("0", numOfZerosOnes)) : "";
+            var numOfZeros = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode.Length + (counter.Length)));
+            var zeros = numOfZeros > 0 ? string.Concat(Enumerable.Repeat("0", numOfZeros)) : "";
             return zeros + counter;
         }
 
@@ -309,15 +309,15 @@ namespace Booking_Delivery_App.View
         private void DeleteBranch_Clicked(object sender, EventArgs e)
         {
             var menuItem = sender as MenuItem;
-            var model = menuItem.BindingContext as Model.ObjectReference;
+            var branch = menuItem.BindingContext as Model.ObjectReference;
             Device.BeginInvokeOnMainThread(async () =>
             {
                 bool confirm = await DisplayAlert("Alert!", "Do you want to delete item?", "Yes", "No");
                 if (confirm)
                 {
-                    vm.BranchList.Remove(model);
+                    vm.BranchList.Remove(branch);
                     App.BranchList = vm.BranchList;
-                    branchListdata.Remove(model);
+                    branchListdata.Remove(branch);
                     ToBranches.Text = "";
 
                 }

@@ -181,14 +181,14 @@ namespace Booking_Delivery_App.View
                 _lAREntity.DeliveryList = new List<LHS>();
                 var lhslist = vm.LARList.GroupBy(l => new { l.LrRowid, l.Lrid, l.GDMToBranch, l.LrToBranch, l.Qty }).Select(g => new LHS { LrRowid = g.Key.LrRowid, Lrid = g.Key.Lrid, Qty = g.Key.Qty, LrToBranch = g.Key.LrToBranch, GDMToBranch = g.Key.GDMToBranch, ScannedQty = g.Count(), LoadingStatus = g.Key.Qty == g.Count() ? "Complete" : "Partial" }).ToList();
 
-                var gdmList = new List<string>();
+                var gdmRowIds = new List<string>();
                 var gdmlist = _lAR.GroupBy(l => new { l.GDM_Rowid, }).Select(g => new LAREntity { GDM_Rowid = g.Key.GDM_Rowid, }).ToList();
                 foreach (var item in gdmlist)
                 {
-                    gdmList.Add(item.GDM_Rowid.ToString());
+                    gdmRowIds.Add(item.GDM_Rowid.ToString());
                 }
-                _lAREntity.GDM_Rowids = string.Join(",", gdmList);
-                var lrList = new List<string>();
+                _lAREntity.GDM_Rowids = string.Join(",", gdmRowIds);
+                var lrRowIds = new List<string>();
                 foreach (var items in lhslist)
                 {
                     var cnt = vm.LRList.Where(u => u.Lrid == items.Lrid).Select(x => x.ScannedQty).Sum();
@@ -205,7 +205,7 @@ namespace Booking_Delivery_App.View
 
                     }
 
-                    lrList.Add(items.LrRowid.ToString());
+                    lrRowIds.Add(items.LrRowid.ToString());
                     var CheckedItemList = vm.LRList.Where(m => m.Lrid == items.Lrid && m.IsChecked == true).ToList();
                     _lAREntity.DeliveryList.AddRange(CheckedItemList);
                     var datalist = vm.LRList.Where(l => l.Lrid == items.Lrid).ToList();
@@ -213,7 +213,7 @@ namespace Booking_Delivery_App.View
 
                 }
 
-                _lAREntity.Lr_RowIds = string.Join(",", lrList);
+                _lAREntity.Lr_RowIds = string.Join(",", lrRowIds);
 
                 DependencyService.Get<IHud>().Show("Loading...");
                 RestService restservice = new RestService();

@@ -372,10 +372,10 @@ namespace Booking_Delivery_App.View
 
         string GetGcIdAsPaddedCounter(string lrId)
         {
-            var i = lrId.TrimStart('0');
-            int padNumber = App.seedData.GcId.GcIdLength - (App.seedData.GcId.AlfaCode.Length + i.Length);
-            var s = padNumber > 0 ? string.Concat(Enumerable.Repeat("0", padNumber)) : "";
-            return s + i;
+            var counter = lrId.TrimStart('0');
+            int padNumber = App.seedData.GcId.GcIdLength - (App.seedData.GcId.AlfaCode.Length + counter.Length);
+            var zeros = padNumber > 0 ? string.Concat(Enumerable.Repeat("0", padNumber)) : "";
+            return zeros + counter;
         }
 
     }

@@ -176,13 +176,13 @@ namespace Booking_Delivery_App.View
         }
         private void Returned_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            RadioButton controlvalues = sender as RadioButton;
-            podDetails.Status = controlvalues.Content.ToString();
+            RadioButton radioButton = sender as RadioButton;
+            podDetails.Status = radioButton.Content.ToString();
         }
         private void Deliverd_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            RadioButton controlvalues = sender as RadioButton;
-            podDetails.Status = controlvalues.Content.ToString();
+            RadioButton radioButton = sender as RadioButton;
+            podDetails.Status = radioButton.Content.ToString();
         }
 
         private void PayType_SelectedIndexChanged(object sender, EventArgs e)

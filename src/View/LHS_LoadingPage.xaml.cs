@@ -110,11 +110,11 @@ namespace Booking_Delivery_App.View
                 {
                     lHS_Head.LHSList =  new List<LHS>(vm.LHSList);
 
-                     List<string> testList = new List<string>();
+                     List<string> lrRowIds = new List<string>();
                       foreach(var item in vm.LHSList){
-                        testList.Add(item.LrRowid.ToString());
+                        lrRowIds.Add(item.LrRowid.ToString());
                       }
-                      lHS_Head.Lr_RowIds = string.Join(",", testList.Distinct());
+                      lHS_Head.Lr_RowIds = string.Join(",", lrRowIds.Distinct());
                  
                 }
                
@@ -166,7 +166,7 @@ namespace Booking_Delivery_App.View
         private async void ToBranch_TextChanged(object sender, dotMorten.Xamarin.Forms.AutoSuggestBoxTextChangedEventArgs e)
         {
             var vm = this.BindingContext as ViewModel.LrDetailViewModel;
-            var DelLocation = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
+            var toBranch = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
             if (e.Reason == dotMorten.Xamarin.Forms.AutoSuggestionBoxTextChangeReason.UserInput)
             {
                 if (string.IsNullOrEmpty(ToBranch.Text) || ToBranch.Text.Length < 3)
@@ -222,8 +222,8 @@ namespace Booking_Delivery_App.View
         private void MenuItem_Clicked(object sender, EventArgs e)
         {
             var menuItem = sender as SwipeItem;
-            var bind = menuItem.BindingContext as ObjectReference;
-            vm.BranchList.Remove(bind);
+            var branch = menuItem.BindingContext as ObjectReference;
+            vm.BranchList.Remove(branch);
             ToBranches.Text = "";
         }
 
@@ -249,8 +249,8 @@ namespace Booking_Delivery_App.View
             lHS_Head.LHS_NO = LHSNo.Text;
             if (!String.IsNullOrEmpty(LHSNo.Text))
             {
-                var isDigitsOnly = (lHS_Head.LHS_NO.Length == App.seedData.GcId.GcIdLength);
-                if (!isDigitsOnly)
+                var isGCIdLen = (lHS_Head.LHS_NO.Length == App.seedData.GcId.GcIdLength);
+                if (!isGCIdLen)
                 {
                     var counter = GetGcIdAsPaddedCounter(lHS_Head.LHS_NO);
                     LHSNo.Text = App.seedData.GcId.AlfaCode + counter;
@@ -261,15 +261,15 @@ namespace Booking_Delivery_App.View
         string GetGcIdAsPaddedCounter(string lrId)
         {
             var counter = lrId.TrimStart(new Char[] { '0' });
-            var numOfZerosOnes = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode.Length + (counter.Length)));
-            var zeros = numOfZerosOnes > 0 ? string.Concat(Enumerable.Repeat("0", numOfZerosOnes)) : "";
+            var numOfZeros = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode.Length + (counter.Length)));
+            var zeros = numOfZeros > 0 ? string.Concat(Enumerable.Repeat("0", numOfZeros)) : "";
             return zeros + counter;
         }
 
         private async void ToBranches_TextChanged(object sender, dotMorten.Xamarin.Forms.AutoSuggestBoxTextChangedEventArgs e)
         {
             var vm = this.BindingContext as ViewModel.LrDetailViewModel;
-            var DelLocation = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
+            var toBranches = (dotMorten.Xamarin.Forms.AutoSuggestBox)sender;
             if (e.Reason == dotMorten.Xamarin.Forms.AutoSuggestionBoxTextChangeReason.UserInput)
             {
                 if (string.IsNullOrEmpty(ToBranches.Text) || ToBranches.Text.Length < 3)
@@ -309,15 +309,15 @@ namespace Booking_Delivery_App.View
         private void DeleteBranch_Clicked(object sender, EventArgs e)
         {
             var menuItem = sender as MenuItem;
-            var model = menuItem.BindingContext as Model.ObjectReference;
+            var branch = menuItem.BindingContext as Model.ObjectReference;
             Device.BeginInvokeOnMainThread(async () =>
             {
                 bool confirm = await DisplayAlert("Alert!", "Do you want to delete item?", "Yes", "No");
                 if (confirm)
                 {
-                    vm.BranchList.Remove(model);
+                    vm.BranchList.Remove(branch);
                     App.BranchList = vm.BranchList;
-                    branchListdata.Remove(model);
+                    branchListdata.Remove(branch);
                     ToBranches.Text = "";
 
                 }

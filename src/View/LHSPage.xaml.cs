@@ -94,12 +94,12 @@ namespace Booking_Delivery_App.View
                 {
                     lHS_Head.LHSList = new List<LHS>(vm.LRList);
 
-                    List<string> testList = new List<string>();
+                    List<string> lrRowIds = new List<string>();
                     foreach (var item in vm.LRList)
                     {
-                        testList.Add(item.LrRowid.ToString());
+                        lrRowIds.Add(item.LrRowid.ToString());
                     }
-                    lHS_Head.Lr_RowIds = String.Join(",", testList);
+                    lHS_Head.Lr_RowIds = String.Join(",", lrRowIds);
                 }
 
                 DependencyService.Get<IHud>().Show("Loading...");
@@ -143,7 +143,7 @@ namespace Booking_Delivery_App.View
         private async void ToBranch_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
         {
             LrDetailViewModel vm = this.BindingContext as LrDetailViewModel;
-            AutoSuggestBox DelLocation = (AutoSuggestBox)sender;            
+            AutoSuggestBox toBranch = (AutoSuggestBox)sender;            
             if (e.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
             {
                 if (string.IsNullOrEmpty(ToBranch.Text) || ToBranch.Text.Length < 3)

@@ -81,16 +81,16 @@ namespace Booking_Delivery_App.View
         }
         private int GetSelectedPayTypeIdex(System.Collections.IList itemsSource, object selectedItem)
         {
-            int selectedMontgageCategory = 0;
+            int index = 0;
             foreach (string item in itemsSource)
             {
                 if (item == selectedItem.ToString())
                 {
-                    return selectedMontgageCategory;
+                    return index;
                 }
-                selectedMontgageCategory++;
+                index++;
             }
-            return selectedMontgageCategory;
+            return index;
         }
         private void PayType_SelectedIndexChanged(object sender, EventArgs e)
         {

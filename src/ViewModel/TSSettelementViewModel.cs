@@ -43,8 +43,8 @@ namespace Booking_Delivery_App.ViewModel
         public INavigation Navigation { get; set; }
         public List<Booking_Delivery_App.Model.TSSettlement> PendingPoddata { get; set; }
 
-        bool _isVisibleStatus = true;
-        bool _VisibleStatus;
+        bool _deliveredChecked = true;
+        bool _returnedChecked;
         public TSSettelementViewModel(INavigation navigation, List<Model.TSSettlement> data)
         {
             Navigation = navigation;
@@ -168,18 +168,18 @@ namespace Booking_Delivery_App.ViewModel
 
         public bool Deliverd_Checked
         {
-            get => _isVisibleStatus;
+            get => _deliveredChecked;
             set
             {
-                _isVisibleStatus = value;
+                _deliveredChecked = value;
                 OnPropertyChanged("Deliverd_Checked");
             }
         }
 
         public bool Returned_Checked
         {
-            get => _VisibleStatus;
-            set { _VisibleStatus = value; OnPropertyChanged("Returned_Checked"); }
+            get => _returnedChecked;
+            set { _returnedChecked = value; OnPropertyChanged("Returned_Checked"); }
         }
     }
 }

@@ -117,8 +117,7 @@ namespace Booking_Delivery_App.ViewModel
                                     {
                                         ImageCaptured = ImageSource.FromStream(() =>
                                         {
-                                            var stream = file.GetStream();
-                                            return stream;
+                                            return file.GetStream();
                                         });
                                         break;
                                     }
@@ -152,8 +151,7 @@ namespace Booking_Delivery_App.ViewModel
                                     {
                                         ImageCaptured = ImageSource.FromStream(() =>
                                         {
-                                            var stream = file.GetStream();
-                                            return stream;
+                                            return file.GetStream();
                                         });
                                         break;
                                     }                            

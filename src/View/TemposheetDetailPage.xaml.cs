@@ -94,12 +94,11 @@ namespace Booking_Delivery_App.View
         }
         private void VehicleNo_QuerySubmitted(object sender, AutoSuggestBoxQuerySubmittedEventArgs e)
         {
-            var vehicleNoData = vmodel;
             if (e.ChosenSuggestion is ObjectReference)
             {
-                vehicleNoData.selectedVehicleNo = e.ChosenSuggestion as ObjectReference;
-                _temposheetEntity.VehicleNo_Code = vehicleNoData.selectedVehicleNo.Code;
-                _temposheetEntity.VehicleNo_Text = vehicleNoData.selectedVehicleNo.Text;
+                vmodel.selectedVehicleNo = e.ChosenSuggestion as ObjectReference;
+                _temposheetEntity.VehicleNo_Code = vmodel.selectedVehicleNo.Code;
+                _temposheetEntity.VehicleNo_Text = vmodel.selectedVehicleNo.Text;
             }
         }
 
@@ -253,8 +252,7 @@ namespace Booking_Delivery_App.View
             string TemposheetIdWithoutLeadingZero = TemposheetId.TrimStart('0');
             var padded = App.seedData.GcId.GcIdLength - ((App.seedData.GcId.AlfaCode).Length + TemposheetIdWithoutLeadingZero.Length);
             var zeroslength = padded > 0 ? new string('0', padded) : "";
-            var TemposheetByZeroLength = zeroslength + TemposheetIdWithoutLeadingZero;
-            return TemposheetByZeroLength;
+            return zeroslength + TemposheetIdWithoutLeadingZero;
         }
 
     }

@@ -120,7 +120,7 @@ namespace Booking_Delivery_App.View
                         {
                             ScanList.Add(ScannedData);
                             vmodel.LHSList = new System.Collections.ObjectModel.ObservableCollection<LHS>(ScanList);
-                            var LARScanList = vmodel.LHSList.GroupBy(s => new { s.LrRowid, s.Lrid, s.Qty, s.GDMToBranch })
+                            var scannedLrs = vmodel.LHSList.GroupBy(s => new { s.LrRowid, s.Lrid, s.Qty, s.GDMToBranch })
                                 .Select(g => new LHS
                                 {
                                     LrRowid = g.Key.LrRowid,
@@ -130,7 +130,7 @@ namespace Booking_Delivery_App.View
                                     ScannedQty = g.Count(),
                                     LoadingStatus = (g.Key.Qty == g.Count()) ? "Complete" : "Partial"
                                 }).ToList();
-                            vm.TSScanList = new System.Collections.ObjectModel.ObservableCollection<LHS>(vm.TSScanList.Where(x => !LARScanList.Any(s => s.Lrid == x.Lrid)).Concat(LARScanList));
+                            vm.TSScanList = new System.Collections.ObjectModel.ObservableCollection<LHS>(vm.TSScanList.Where(x => !scannedLrs.Any(s => s.Lrid == x.Lrid)).Concat(scannedLrs));
                             TSScanListData.ItemsSource = vm.TSScanList;
                         }
                         else
@@ -184,12 +184,12 @@ namespace Booking_Delivery_App.View
                 if (vm.TSScanList != null)
                 {
                     _temposheetEntity.LHSList = new List<LHS>(vm.TSScanList);
-                    List<string> testList = new List<string>();
+                    List<string> lrRowIds = new List<string>();
                     foreach (var item in vm.TSScanList)
                     {
-                        testList.Add(item.LrRowid.ToString());
+                        lrRowIds.Add(item.LrRowid.ToString());
                     }
-                    _temposheetEntity.Lr_RowIds = string.Join(",", testList);                    
+                    _temposheetEntity.Lr_RowIds = string.Join(",", lrRowIds);                    
                 }
 
                 DependencyService.Get<IHud>().Show("Loading...");
@@ -241,8 +241,8 @@ namespace Booking_Delivery_App.View
                 bool IsEqual = (_temposheetEntity.TemposheetNo.Length) == (App.seedData.GcId.GcIdLength) ? true : false;
                 if (!IsEqual)
                 {
-                    string counterWithAlfaCode = GetGcIdAsPaddedCounter(_temposheetEntity.TemposheetNo);
-                    TsNo.Text = (App.seedData.GcId.AlfaCode) + counterWithAlfaCode;
+                    string paddedCounter = GetGcIdAsPaddedCounter(_temposheetEntity.TemposheetNo);
+                    TsNo.Text = (App.seedData.GcId.AlfaCode) + paddedCounter;
                 }
             }
 

@@ -120,14 +120,14 @@ namespace Booking_Delivery_App.View
             reportData.PageNo = 0;
             reportData.FromDate = viewModel.FromDate.Date;
             reportData.ToDate = viewModel.ToDate.Date;
-            var isopened = OpenRideShareAsync(reportData);
+            var isopened = OpenReportPdfAsync(reportData);
             if (isopened.IsCompleted)
             {
                 Navigation.PopAsync();
                 Application.Current.MainPage.DisplayAlert("Message", "PDF downloaded sucessfully! ", "Ok");
             }
         }
-        public async Task<bool> OpenRideShareAsync(ReportData pendingData)
+        public async Task<bool> OpenReportPdfAsync(ReportData pendingData)
         {
             string Url = App.seedData.AppVariables.OutstandingReport_URL;
             if (pendingData.FromDate != null && pendingData.ToDate != null)

@@ -168,10 +168,10 @@ namespace Booking_Delivery_App.View
 		{
 			if (e.SelectedItem != null)
 			{
-              var cc = (e.SelectedItem as ObjectReference);
+              var fromLocation = (e.SelectedItem as ObjectReference);
 				olrHead.CollectionArea = new ObjectReference();
-				olrHead.CollectionArea = cc;
-				MasterAccount.From_loc = cc;
+				olrHead.CollectionArea = fromLocation;
+				MasterAccount.From_loc = fromLocation;
 			}
 
 		}
@@ -215,10 +215,10 @@ namespace Booking_Delivery_App.View
 			var vm = this.BindingContext as LrDetailViewModel;
 			if (e.SelectedItem != null)
 			{
-				var dd = (e.SelectedItem as ObjectReference);
-				if (dd != null)
+				var toLocation = (e.SelectedItem as ObjectReference);
+				if (toLocation != null)
 				{
-					MasterAccount.To_loc = dd;
+					MasterAccount.To_loc = toLocation;
 				}
 			}
 		}

@@ -40,10 +40,10 @@ namespace Booking_Delivery_App.View
         async void TransactionList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             TransactionList.SelectedItem = null;
-            var lists = e.Item as MasterAccountResponse;
-            if (lists != null)
+            var transaction = e.Item as MasterAccountResponse;
+            if (transaction != null)
             {
-                await Navigation.PushAsync(new View.TransactionPage(lists));
+                await Navigation.PushAsync(new View.TransactionPage(transaction));
             }
         }
 

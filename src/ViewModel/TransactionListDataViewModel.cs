@@ -190,33 +190,33 @@ namespace Booking_Delivery_App.ViewModel
             {
                 return new Command((e) =>
                 {
-                    MasterAccountResponse Lrlist = e as MasterAccountResponse;
-                    if (Lrlist != null)
+                    MasterAccountResponse transaction = e as MasterAccountResponse;
+                    if (transaction != null)
                     {
                         MasterAccount pendingData = new MasterAccount();
                         pendingData.ClientCode = App.Company.ClientCode;
 
                         pendingData.Type = "Update";
-                        pendingData.Rowid = Lrlist.Rowid;
-                        pendingData.VehicleNo = new ObjectReference() { Code = Lrlist.VehicleNo_Code, Text = Lrlist.VehicleNo_Text };
+                        pendingData.Rowid = transaction.Rowid;
+                        pendingData.VehicleNo = new ObjectReference() { Code = transaction.VehicleNo_Code, Text = transaction.VehicleNo_Text };
 
-                        pendingData.VehicleType = new ObjectReference() { Code = Lrlist.VehicleType_Code, Text = Lrlist.VehicleType_Text };
+                        pendingData.VehicleType = new ObjectReference() { Code = transaction.VehicleType_Code, Text = transaction.VehicleType_Text };
 
-                        pendingData.From_loc = new ObjectReference() { Code = Lrlist.From_loc_Code, Text = Lrlist.From_loc_Text };
+                        pendingData.From_loc = new ObjectReference() { Code = transaction.From_loc_Code, Text = transaction.From_loc_Text };
 
-                        pendingData.To_loc = new ObjectReference() { Code = Lrlist.To_loc_Code, Text = Lrlist.To_loc_Text };
+                        pendingData.To_loc = new ObjectReference() { Code = transaction.To_loc_Code, Text = transaction.To_loc_Text };
 
-                        pendingData.Freight = Lrlist.Freight;
+                        pendingData.Freight = transaction.Freight;
 
-                        pendingData.Diesel_adv = Lrlist.Diesel_adv;
+                        pendingData.Diesel_adv = transaction.Diesel_adv;
 
-                        pendingData.Cash_adv = Lrlist.Cash_adv;
+                        pendingData.Cash_adv = transaction.Cash_adv;
 
-                        pendingData.Toll_amount = Lrlist.Toll_amount;
+                        pendingData.Toll_amount = transaction.Toll_amount;
 
-                        pendingData.DateTime = Lrlist.DateTime;
+                        pendingData.DateTime = transaction.DateTime;
 
-                        pendingData.Created_by = Lrlist.Created_by;
+                        pendingData.Created_by = transaction.Created_by;
                         if (App.Login.UserType == "Approver")
                         {
                             pendingData.Status = new ObjectReference() { Code = "268436119", Text = "ApproveTransEntry" };
@@ -239,33 +239,33 @@ namespace Booking_Delivery_App.ViewModel
             {
                 return new Command((e) =>
                 {
-                    MasterAccountResponse Lrlist = e as MasterAccountResponse;
-                    if (Lrlist != null)
+                    MasterAccountResponse transaction = e as MasterAccountResponse;
+                    if (transaction != null)
                     {
                         MasterAccount pendingData = new MasterAccount();
                         pendingData.ClientCode = App.Company.ClientCode;
 
                         pendingData.Type = "Update";
-                        pendingData.Rowid = Lrlist.Rowid;
-                        pendingData.VehicleNo = new ObjectReference() { Code = Lrlist.VehicleNo_Code, Text = Lrlist.VehicleNo_Text };
+                        pendingData.Rowid = transaction.Rowid;
+                        pendingData.VehicleNo = new ObjectReference() { Code = transaction.VehicleNo_Code, Text = transaction.VehicleNo_Text };
 
-                        pendingData.VehicleType = new ObjectReference() { Code = Lrlist.VehicleType_Code, Text = Lrlist.VehicleType_Text };
+                        pendingData.VehicleType = new ObjectReference() { Code = transaction.VehicleType_Code, Text = transaction.VehicleType_Text };
 
-                        pendingData.From_loc = new ObjectReference() { Code = Lrlist.From_loc_Code, Text = Lrlist.From_loc_Text };
+                        pendingData.From_loc = new ObjectReference() { Code = transaction.From_loc_Code, Text = transaction.From_loc_Text };
 
-                        pendingData.To_loc = new ObjectReference() { Code = Lrlist.To_loc_Code, Text = Lrlist.To_loc_Text };
+                        pendingData.To_loc = new ObjectReference() { Code = transaction.To_loc_Code, Text = transaction.To_loc_Text };
 
-                        pendingData.Freight = Lrlist.Freight;
+                        pendingData.Freight = transaction.Freight;
 
-                        pendingData.Diesel_adv = Lrlist.Diesel_adv;
+                        pendingData.Diesel_adv = transaction.Diesel_adv;
 
-                        pendingData.Cash_adv = Lrlist.Cash_adv;
+                        pendingData.Cash_adv = transaction.Cash_adv;
 
-                        pendingData.Toll_amount = Lrlist.Toll_amount;
+                        pendingData.Toll_amount = transaction.Toll_amount;
 
-                        pendingData.DateTime = Lrlist.DateTime;
+                        pendingData.DateTime = transaction.DateTime;
 
-                        pendingData.Created_by = Lrlist.Created_by;
+                        pendingData.Created_by = transaction.Created_by;
 
                         pendingData.Status = new ObjectReference() { Code = "268436120", Text = "RejectTransEntry" };
 

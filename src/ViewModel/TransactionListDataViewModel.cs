@@ -15,11 +15,11 @@ namespace Booking_Delivery_App.ViewModel
         public INavigation Navigation { get; set; }
         int MaxRecords = 200, PageSize = 10;
 
-        InfiniteScrollCollection<MasterAccountResponse> _pending;
+        InfiniteScrollCollection<MasterAccountResponse> _transactionList;
 
         public InfiniteScrollCollection<MasterAccountResponse> DataList = new InfiniteScrollCollection<MasterAccountResponse>();
         PagingResult<MasterAccountResponse> pendinglists = new PagingResult<MasterAccountResponse>();
-        string _delcount;
+        string _entriesCount;
         public TransactionListDataViewModel(INavigation navigation)
         {
             Navigation = navigation;
@@ -138,12 +138,12 @@ namespace Booking_Delivery_App.ViewModel
         }
         public InfiniteScrollCollection<MasterAccountResponse> TransactionList
         {
-            get { return _pending; }
+            get { return _transactionList; }
             set
             {
                 if (value != null)
                 {
-                    _pending = value;
+                    _transactionList = value;
                     OnPropertyChanged("TransactionList");
                 }
             }
@@ -153,11 +153,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _delcount;
+                return _entriesCount;
             }
             set
             {
-                _delcount = value;
+                _entriesCount = value;
                 OnPropertyChanged("Entriescount");
             }
         }

@@ -22,7 +22,7 @@ namespace Booking_Delivery_App.ViewModel
         public InfiniteScrollCollection<ReportData> pendingDataList = new InfiniteScrollCollection<ReportData>();
         PagingResult<ReportData> pendinglists = new PagingResult<ReportData>();
         bool _isRefreshing = false;
-        private InfiniteScrollCollection<ReportData> _pending;
+        private InfiniteScrollCollection<ReportData> _outstandingReportDataList;
         private bool _isBusy;
         private string _count;
         private DateTime _fromDate = DateTime.Today.AddMonths(-1);
@@ -109,13 +109,13 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _pending;
+                return _outstandingReportDataList;
             }
             set
             {
                 if (value != null)
                 {
-                    _pending = value;
+                    _outstandingReportDataList = value;
                     OnPropertyChanged("OutstandingReportDataList");
                 }
             }

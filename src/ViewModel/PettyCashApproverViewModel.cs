@@ -22,11 +22,11 @@ namespace Booking_Delivery_App.ViewModel
         public InfiniteScrollCollection<CashApprover> bookingDataList = new InfiniteScrollCollection<CashApprover>();
         PagingResult<CashApprover> bookinglists = new PagingResult<CashApprover>();
         bool _isRefreshing = false;
-        private string _bookingcount;
+        private string _entriesCount;
         private bool _isVisibleStatus;
         private bool _VisibleStatus;
         private string _search;
-        private InfiniteScrollCollection<CashApprover> _lrlist;
+        private InfiniteScrollCollection<CashApprover> _pettyCashApproverList;
         private bool _isBusy;
         private DateTime _fromDate = new DateTime(2021,1,1);
         private DateTime _toDate = DateTime.Today;
@@ -175,11 +175,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _bookingcount;
+                return _entriesCount;
             }
             set
             {
-                _bookingcount = value;
+                _entriesCount = value;
                 OnPropertyChanged("Entriescount");
             }
         }
@@ -223,11 +223,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _lrlist;
+                return _pettyCashApproverList;
             }
             set
             {
-                _lrlist = value;
+                _pettyCashApproverList = value;
                 OnPropertyChanged("PettyCashApproverList");
             }
         }

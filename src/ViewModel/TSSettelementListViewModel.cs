@@ -19,7 +19,7 @@ namespace Booking_Delivery_App.ViewModel
 
         public InfiniteScrollCollection<TSSettlement> lrHeadList = new InfiniteScrollCollection<TSSettlement>();
         private PagingResult<TSSettlement> lrlists = new PagingResult<TSSettlement>();
-        private string _delcount, _search;
+        private string _entriesCount, _search;
         private bool _isVisibleStatus, _VisibleStatus;
         public TSSettelementListViewModel(INavigation navigation)
         {
@@ -119,11 +119,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _delcount;
+                return _entriesCount;
             }
             set
             {
-                _delcount = value;
+                _entriesCount = value;
                 OnPropertyChanged("TSEntriescount");
             }
         }

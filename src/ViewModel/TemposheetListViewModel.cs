@@ -19,7 +19,7 @@ namespace Booking_Delivery_App.ViewModel
 
         public InfiniteScrollCollection<TemposheetEntity> temposheetHeadList = new InfiniteScrollCollection<TemposheetEntity>();
         private PagingResult<TemposheetEntity> lrlists = new PagingResult<TemposheetEntity>();
-        private string _delcount, _search;
+        private string _entriesCount, _search;
         private bool _isVisibleStatus, _VisibleStatus;
         public TemposheetListViewModel(INavigation navigation)
         {
@@ -118,11 +118,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _delcount;
+                return _entriesCount;
             }
             set
             {
-                _delcount = value;
+                _entriesCount = value;
                 OnPropertyChanged("Entriescount");
             }
         }

@@ -57,20 +57,20 @@ namespace Booking_Delivery_App.ViewModel
                     var restservice = new RestService();
                     var resp = await restservice.GetPettyCashData(values);
                     bookinglists.LrLists = JsonConvert.DeserializeObject<List<CashApprover>>(resp.dataOutPacket[0].ToString());
-                    List<CashApprover> lhsDatas = bookinglists.LrLists.GroupBy(a =>
+                    List<CashApprover> vouchers = bookinglists.LrLists.GroupBy(a =>
                              new { a.Id, a.DocketNo, a.Customer, a.VoucherDate, a.Remark, a.Status, a.PettyCashPerson, a.TotalAmount, a.TotalCount })
                               .Select(g => new CashApprover() { Id = g.Key.Id, DocketNo = g.Key.DocketNo, Customer = g.Key.Customer, VoucherDate = g.Key.VoucherDate, Remark = g.Key.Remark, Status = g.Key.Status, PettyCashPerson = g.Key.PettyCashPerson, TotalAmount = g.Key.TotalAmount, TotalCount = g.Key.TotalCount, LrCharges = bookinglists.LrLists.Where(b => b.Id == g.Key.Id).Select(b => new PettyChargeHead { Amount = b.ChargeAmount, ChargeText = b.ChargeHead }).ToList() })
                               .ToList();
 
                     int count = 0;
-                    foreach (CashApprover l in lhsDatas)
+                    foreach (CashApprover l in vouchers)
                     {
                         count = l.TotalCount;
                     }
                     bookinglists.TotalCount = count;
                     MaxRecords = bookinglists.TotalCount;
                     IsBusy = false;
-                    return lhsDatas;
+                    return vouchers;
                 },
                 OnCanLoadMore = () =>
                 {
@@ -106,13 +106,13 @@ namespace Booking_Delivery_App.ViewModel
             if (resp.Result > 0)
             {
                 bookinglists.LrLists = JsonConvert.DeserializeObject<List<CashApprover>>(resp.dataOutPacket[0]);
-                List<CashApprover> lhsDatas = bookinglists.LrLists.GroupBy(a =>
+                List<CashApprover> vouchers = bookinglists.LrLists.GroupBy(a =>
                              new { a.Id, a.DocketNo, a.Customer, a.VoucherDate, a.Remark, a.Status, a.PettyCashPerson, a.TotalAmount, a.TotalCount })
                               .Select(g => new CashApprover() { Id = g.Key.Id, DocketNo = g.Key.DocketNo, Customer = g.Key.Customer, VoucherDate = g.Key.VoucherDate, Remark = g.Key.Remark, Status = g.Key.Status, PettyCashPerson = g.Key.PettyCashPerson, TotalAmount = g.Key.TotalAmount, TotalCount = g.Key.TotalCount, LrCharges = bookinglists.LrLists.Where(b => b.Id == g.Key.Id).Select(b => new PettyChargeHead { Amount = b.ChargeAmount, ChargeText = b.ChargeHead }).ToList() })
                               .ToList();
 
                 int totalcount = 0;
-                foreach (CashApprover l in lhsDatas)
+                foreach (CashApprover l in vouchers)
                 {
                     totalcount = l.TotalCount;
                 }
@@ -121,7 +121,7 @@ namespace Booking_Delivery_App.ViewModel
                 {
                     MaxRecords = bookinglists.TotalCount;
                     PettyCashApproverList.Clear();
-                    PettyCashApproverList.AddRange(lhsDatas);
+                    PettyCashApproverList.AddRange(vouchers);
                     Entriescount = "Count :" + bookinglists.TotalCount;
                 }
                 else

@@ -16,24 +16,24 @@ namespace Booking_Delivery_App.View
         public CashApprover OPettyCashApproverdocket;
         PettyCashApproverViewModel viewModel;
 
-        public PettyCashApproverPage(CashApprover _olrentry)
+        public PettyCashApproverPage(CashApprover voucher)
         {
             InitializeComponent();
 			BindingContext = viewModel = new PettyCashApproverViewModel(Navigation);
             PettyChargeList.ItemTemplate = new DataTemplate(CreateChargeCell);
-            OPettyCashApproverdocket = _olrentry;
+            OPettyCashApproverdocket = voucher;
 
-            DocketNo.Text = _olrentry.DocketNo;
-            if (_olrentry.VoucherDate != null)
+            DocketNo.Text = voucher.DocketNo;
+            if (voucher.VoucherDate != null)
             {
-                VoucherDate.Date = _olrentry.VoucherDate ?? default(DateTime);
+                VoucherDate.Date = voucher.VoucherDate ?? default(DateTime);
             }
-            Remark.Text = _olrentry.Remark;
-            Customer.Text = _olrentry.Customer;
-            PettyCashPerson.Text = _olrentry.PettyCashPerson;
-            TotalAmount.Text = _olrentry.TotalAmount;
+            Remark.Text = voucher.Remark;
+            Customer.Text = voucher.Customer;
+            PettyCashPerson.Text = voucher.PettyCashPerson;
+            TotalAmount.Text = voucher.TotalAmount;
 
-			viewModel.PettyChargeHeadList = _olrentry.LrCharges;
+			viewModel.PettyChargeHeadList = voucher.LrCharges;
         }
 
 

@@ -35,8 +35,8 @@ namespace Booking_Delivery_App.View
         {
             CashApprover olrdata = new CashApprover();
             CashApproverList.SelectedItem = null;
-            var _lrdata = e.Item as CashApprover; 
-            await Navigation.PushAsync(new PettyCashApproverPage(_lrdata));
+            var voucher = e.Item as CashApprover; 
+            await Navigation.PushAsync(new PettyCashApproverPage(voucher));
         }
 
         

@@ -40,7 +40,7 @@ namespace Booking_Delivery_App.View
         }
         private async void GC_Tapped(object sender, EventArgs e)
         {
-            List<TSSettlement> olarEntity = new List<TSSettlement>();
+            List<TSSettlement> settlements = new List<TSSettlement>();
             var tappedEvent = e as TappedEventArgs;
             TSSettlement _tsdata = tappedEvent.Parameter as TSSettlement;
             var values = new Dictionary<string, string>
@@ -54,9 +54,9 @@ namespace Booking_Delivery_App.View
             DependencyService.Get<IHud>().Show("Loading...");
             RestService restservice = new RestService();
             var res = await restservice.GetTSDetailData(values); 
-            olarEntity = JsonConvert.DeserializeObject<List<TSSettlement>>(res.dataOutPacket[0]);
+            settlements = JsonConvert.DeserializeObject<List<TSSettlement>>(res.dataOutPacket[0]);
             DependencyService.Get<IHud>().Dismiss();
-            await Navigation.PushAsync(new Booking_Delivery_App.View.TSSettelemenPage(olarEntity));
+            await Navigation.PushAsync(new Booking_Delivery_App.View.TSSettelemenPage(settlements));
         }
         private async void TSSearch_Clicked(object sender, EventArgs e)
         {
@@ -175,12 +175,12 @@ namespace Booking_Delivery_App.View
                         };
                             RestService restservice = new RestService();
                             var res = await restservice.GetTSDetailData(values);
-                            List<TSSettlement> olardata = res.Result > 0 ? JsonConvert.DeserializeObject<List<TSSettlement>>(res.dataOutPacket[0]) : new List<TSSettlement>();
-                            if (olardata.Any())
+                            List<TSSettlement> settlements = res.Result > 0 ? JsonConvert.DeserializeObject<List<TSSettlement>>(res.dataOutPacket[0]) : new List<TSSettlement>();
+                            if (settlements.Any())
                             {
                                 String delqty = LHSLists.Where(x => x.Lrid == _lrdata.Lrid).Select(x => x.ScannedQty).FirstOrDefault().ToString();
-                                olardata.Where(c => c.LrNo == _lrdata.Lrid).ToList().ForEach(cc => cc.DelQty = delqty);
-                                await Navigation.PushAsync(new Booking_Delivery_App.View.TSSettelemenPage(olardata));
+                                settlements.Where(c => c.LrNo == _lrdata.Lrid).ToList().ForEach(cc => cc.DelQty = delqty);
+                                await Navigation.PushAsync(new Booking_Delivery_App.View.TSSettelemenPage(settlements));
                             }
                          }
                          else

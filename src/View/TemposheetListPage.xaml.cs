@@ -113,10 +113,10 @@ namespace Booking_Delivery_App.View
             List<TemposheetEntity> temposheetEntities = new List<TemposheetEntity>();
             SearchText.Text = "";            
             TemposheetList.SelectedItem = null;
-            TemposheetEntity _lrdata = e.Item as TemposheetEntity;
+            TemposheetEntity temposheet = e.Item as TemposheetEntity;
             Dictionary<string, string> value = new Dictionary<string, string>()
                 {
-                     {"TemposheetNo",_lrdata.TemposheetNo},
+                     {"TemposheetNo",temposheet.TemposheetNo},
                     {"LoginBranch",App.SelectedBranch.Id.ToString() },
                     {"PageNo","0"},
                     {"ClientCode",App.Company.ClientCode}

@@ -68,7 +68,7 @@ namespace Booking_Delivery_App.View
                 string color = string.Format("#{0:X6}", random.Next(0x1000000));
                 entries.Add(new ChartEntry(float.Parse(chartData.TotalCount.ToString()))
                 {
-                    Label = chartData.Status.ToUpper().ToString(), Color = SkiaSharp.SKColor.Parse(color), ValueLabel = chartData.RecordCount.ToString(), TextColor = SkiaSharp.SKColor.Parse("#000000"),
+                    Label = chartData.Status.ToUpper(), Color = SkiaSharp.SKColor.Parse(color), ValueLabel = chartData.RecordCount.ToString(), TextColor = SkiaSharp.SKColor.Parse("#000000"),
                     ValueLabelColor = SkiaSharp.SKColor.Parse(color)
                 });
                 Chart.Chart = new PieChart { Entries = entries, Margin=10f, LabelTextSize = 25 };
@@ -113,7 +113,7 @@ namespace Booking_Delivery_App.View
                 string color = string.Format("#{0:X6}", random.Next(0x1000000));
                 filterchartdata.Add(new ChartEntry(float.Parse(chartData.TotalCount.ToString()))
                 {
-                    Label = chartData.Status.ToUpper().ToString(),
+                    Label = chartData.Status.ToUpper(),
                     Color = SkiaSharp.SKColor.Parse(color),
                     ValueLabel = chartData.RecordCount.ToString(),
                     TextColor = SkiaSharp.SKColor.Parse("#000000"),

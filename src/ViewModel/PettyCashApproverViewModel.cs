@@ -24,7 +24,7 @@ namespace Booking_Delivery_App.ViewModel
         bool _isRefreshing = false;
         private string _entriesCount;
         private bool _isVisibleStatus;
-        private bool _VisibleStatus;
+        private bool _nodataIsVisible;
         private string _search;
         private InfiniteScrollCollection<CashApprover> _pettyCashApproverList;
         private bool _isBusy;
@@ -199,11 +199,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _VisibleStatus;
+                return _nodataIsVisible;
             }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

@@ -20,7 +20,7 @@ namespace Booking_Delivery_App.ViewModel
         public InfiniteScrollCollection<TSSettlement> lrHeadList = new InfiniteScrollCollection<TSSettlement>();
         private PagingResult<TSSettlement> lrlists = new PagingResult<TSSettlement>();
         private string _entriesCount, _search;
-        private bool _isVisibleStatus, _VisibleStatus;
+        private bool _isVisibleStatus, _nodataIsVisible;
         public TSSettelementListViewModel(INavigation navigation)
         {
             Navigation = navigation;
@@ -157,10 +157,10 @@ namespace Booking_Delivery_App.ViewModel
         }
         public bool NodataIsVisible
         {
-            get { return _VisibleStatus; }
+            get { return _nodataIsVisible; }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

@@ -20,7 +20,7 @@ namespace Booking_Delivery_App.ViewModel
         public InfiniteScrollCollection<TemposheetEntity> temposheetHeadList = new InfiniteScrollCollection<TemposheetEntity>();
         private PagingResult<TemposheetEntity> lrlists = new PagingResult<TemposheetEntity>();
         private string _entriesCount, _search;
-        private bool _isVisibleStatus, _VisibleStatus;
+        private bool _isVisibleStatus, _nodataIsVisible;
         public TemposheetListViewModel(INavigation navigation)
         {
             Navigation = navigation;
@@ -156,10 +156,10 @@ namespace Booking_Delivery_App.ViewModel
         }
         public bool NodataIsVisible
         {
-            get { return _VisibleStatus; }
+            get { return _nodataIsVisible; }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

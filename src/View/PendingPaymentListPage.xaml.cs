@@ -29,15 +29,15 @@ namespace Booking_Delivery_App.View
       List<PendingData> oPending = new List<PendingData>();
       if (!string.IsNullOrWhiteSpace(SearchText.Text))
       {
-        PendingData PD = new PendingData();
-        PD.ClientCode = App.Company.ClientCode;
-        PD.Type = "Pending";
-        PD.PageNo = 0;
-        PD.Branch = SearchText.Text;
+        PendingData pendingData = new PendingData();
+        pendingData.ClientCode = App.Company.ClientCode;
+        pendingData.Type = "Pending";
+        pendingData.PageNo = 0;
+        pendingData.Branch = SearchText.Text;
 
         DependencyService.Get<IHud>().Show("Loading...");
         RestService restservice = new RestService();
-        apiDataOutWrap res = await restservice.GetPendingData(PD);
+        apiDataOutWrap res = await restservice.GetPendingData(pendingData);
 
         if (res.Result > 0)
         {

@@ -62,7 +62,7 @@ namespace Booking_Delivery_App.View
 
         private async void Search_Clicked(object sender, EventArgs e)
         {
-            List<MasterAccountResponse> oLrList = new List<MasterAccountResponse>();
+            List<MasterAccountResponse> transactions = new List<MasterAccountResponse>();
             if (viewModel.IsDateChecked)
             {
                 var date = viewModel.Date;
@@ -81,10 +81,10 @@ namespace Booking_Delivery_App.View
                     apiDataOutWrap res = await restservice.TransactionListData(AccData);
                     if (res.Result > 0)
                     {
-                        oLrList = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
-                        TransactionList.ItemsSource = oLrList;
+                        transactions = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
-                        if (oLrList.Count == 0)
+                        if (transactions.Count == 0)
                         {
                             status.IsVisible = true;
                         }
@@ -95,7 +95,7 @@ namespace Booking_Delivery_App.View
                     }                   
                     else
                     {
-                        TransactionList.ItemsSource = oLrList;
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
                         status.IsVisible = true;
                     }
@@ -123,10 +123,10 @@ namespace Booking_Delivery_App.View
                     apiDataOutWrap res = await restservice.TransactionListData(AccData);
                     if (res.Result > 0)
                     {
-                        oLrList = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
-                        TransactionList.ItemsSource = oLrList;
+                        transactions = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
-                        if (oLrList.Count == 0)
+                        if (transactions.Count == 0)
                         {
                             status.IsVisible = true;
                         }
@@ -137,7 +137,7 @@ namespace Booking_Delivery_App.View
                     }          
                     else
                     {
-                        TransactionList.ItemsSource = oLrList;
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
                         status.IsVisible = true;
                     }

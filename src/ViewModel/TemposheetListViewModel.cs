@@ -11,39 +11,39 @@ using Xamarin.Forms.Extended;
 
 namespace Booking_Delivery_App.ViewModel
 {
-    public class TSSettelementListViewModel : BaseViewModel
+    public class TemposheetListViewModel : BaseViewModel
     {
         public INavigation Navigation { get; set; }
         private int MaxRecords = 100;
         private const int PageSize = 10;
 
-        public InfiniteScrollCollection<TSSettlement> lrHeadList = new InfiniteScrollCollection<TSSettlement>();
-        private PagingResult<TSSettlement> lrlists = new PagingResult<TSSettlement>();
-        private string _delcount, _search;
-        private bool _isVisibleStatus, _VisibleStatus;
-        public TSSettelementListViewModel(INavigation navigation)
+        public InfiniteScrollCollection<TemposheetEntity> temposheetHeadList = new InfiniteScrollCollection<TemposheetEntity>();
+        private PagingResult<TemposheetEntity> lrlists = new PagingResult<TemposheetEntity>();
+        private string _entriesCount, _search;
+        private bool _isVisibleStatus, _nodataIsVisible;
+        public TemposheetListViewModel(INavigation navigation)
         {
             Navigation = navigation;
-            LrHeadList = new InfiniteScrollCollection<TSSettlement>
+            TempoSheetHeadList = new InfiniteScrollCollection<TemposheetEntity>
             {
 
                 OnLoadMore = async () =>
                 {
                     IsBusy = true;
                     RestService rest = new RestService();
-                    var page = LrHeadList.Count / PageSize;
+                    var page = TempoSheetHeadList.Count / PageSize;
 
                     Dictionary<string, string> values = new Dictionary<string, string>
                         {
-                            { "LrNo", "%" },
-                            { "Contactno", App.Login.MobileNo },
+                            { "TemposheetNo", string.Empty },
+                            { "LoginBranch", App.SelectedBranch.Id.ToString() },
                             { "LoginId", App.Login.Id.ToString() },
-                            { "pageno", page.ToString() },
+                            { "PageNo", page.ToString() },
                             { "ClientCode", App.Company.ClientCode }
                         };
 
-                    apiDataOutWrap result = await rest.GetTSListData(values);
-                    lrlists.LrLists = JsonConvert.DeserializeObject<List<TSSettlement>>(result.dataOutPacket[0].ToString());
+                    apiDataOutWrap result = await rest.GetTemposheetListData(values);
+                    lrlists.LrLists = JsonConvert.DeserializeObject<List<TemposheetEntity>>(result.dataOutPacket[0].ToString());
 
                     var count = 0;
                     foreach (var l in lrlists.LrLists)
@@ -59,7 +59,7 @@ namespace Booking_Delivery_App.ViewModel
                 {
                     if (string.IsNullOrEmpty(SearchText))
                     {
-                        return LrHeadList.Count < MaxRecords;
+                        return TempoSheetHeadList.Count < MaxRecords;
                     }
                     else
                     {
@@ -67,64 +67,63 @@ namespace Booking_Delivery_App.ViewModel
                     }
                 }
             };
-            GetTSSettelementList();
+            GetTempoSheetList();
         }
 
-        public async void GetTSSettelementList()
+        public async void GetTempoSheetList()
         {
-            List<TSSettlement> oLrList = new List<TSSettlement>();
+            List<TemposheetEntity> oLrList = new List<TemposheetEntity>();
 
             Dictionary<string, string> values = new Dictionary<string, string>
              {
-                 { "LrNo", "%" },
-                 { "Contactno",  App.Login.MobileNo },
+                 { "TemposheetNo", string.Empty },
+                 { "LoginBranch", App.SelectedBranch.Id.ToString() },
                  { "LoginId", App.Login.Id.ToString() },
-                 { "pageno", "0" },
+                 { "PageNo", "0" },
                  { "ClientCode", App.Company.ClientCode }
              };
 
             DependencyService.Get<IHud>().Show("Loading...");
 
             RestService restservice = new RestService();
-            apiDataOutWrap result = await restservice.GetTSListData(values);
+            apiDataOutWrap result = await restservice.GetTemposheetListData(values);
             if (result.Result > 0)
             {
 
-                lrlists.LrLists = JsonConvert.DeserializeObject<List<TSSettlement>>(result.dataOutPacket[0].ToString());
+                lrlists.LrLists = JsonConvert.DeserializeObject<List<TemposheetEntity>>(result.dataOutPacket[0].ToString());
+
                 var count = 0;
                 foreach (var l in lrlists.LrLists)
                 {
                     count = l.TotalCount;
                 }
                 lrlists.TotalCount = count;
+
                 if (lrlists.TotalCount > 0)
                 {
                     MaxRecords = lrlists.TotalCount;
-                    LrHeadList.Clear();
-                    LrHeadList.AddRange(lrlists.LrLists);
-                    TSEntriescount = "Count :" + lrlists.TotalCount.ToString();
+                    TempoSheetHeadList.Clear();
+                    TempoSheetHeadList.AddRange(lrlists.LrLists);
+                    Entriescount = "Count :" + lrlists.TotalCount.ToString();
                 }
                 else
                 {
-                    LrHeadList.Clear();
-                    TSEntriescount = "Count :0";
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
-
 
             }
             DependencyService.Get<IHud>().Dismiss();
         }
-        public string TSEntriescount
+        public string Entriescount
         {
             get
             {
-                return _delcount;
+                return _entriesCount;
             }
             set
             {
-                _delcount = value;
-                OnPropertyChanged("TSEntriescount");
+                _entriesCount = value;
+                OnPropertyChanged("Entriescount");
             }
         }
         public string SearchText
@@ -137,13 +136,13 @@ namespace Booking_Delivery_App.ViewModel
             }
         }
 
-        public InfiniteScrollCollection<TSSettlement> LrHeadList
+        public InfiniteScrollCollection<TemposheetEntity> TempoSheetHeadList
         {
             get
             {
-                return lrHeadList;
+                return temposheetHeadList;
             }
-            private set { SetProperty(ref lrHeadList, value); }
+            private set { SetProperty(ref temposheetHeadList, value); }
         }
 
         public bool IsVisibleStatus
@@ -157,10 +156,10 @@ namespace Booking_Delivery_App.ViewModel
         }
         public bool NodataIsVisible
         {
-            get { return _VisibleStatus; }
+            get { return _nodataIsVisible; }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }
@@ -178,8 +177,8 @@ namespace Booking_Delivery_App.ViewModel
         public ICommand RefreshCommand => new Command(
                    async () => {
                        IsRefreshing = true;
-                       LrHeadList.Clear();
-                       GetTSSettelementList();
+                       TempoSheetHeadList.Clear();
+                       GetTempoSheetList();
 
                        IsRefreshing = false;
                    });
@@ -187,6 +186,7 @@ namespace Booking_Delivery_App.ViewModel
         bool _isBusy;
 
         public bool IsBusy
+
         {
             get => _isBusy;
             set

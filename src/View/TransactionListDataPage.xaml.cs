@@ -40,10 +40,10 @@ namespace Booking_Delivery_App.View
         async void TransactionList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             TransactionList.SelectedItem = null;
-            var lists = e.Item as MasterAccountResponse;
-            if (lists != null)
+            var transaction = e.Item as MasterAccountResponse;
+            if (transaction != null)
             {
-                await Navigation.PushAsync(new View.TransactionPage(lists));
+                await Navigation.PushAsync(new View.TransactionPage(transaction));
             }
         }
 
@@ -62,7 +62,7 @@ namespace Booking_Delivery_App.View
 
         private async void Search_Clicked(object sender, EventArgs e)
         {
-            List<MasterAccountResponse> oLrList = new List<MasterAccountResponse>();
+            List<MasterAccountResponse> transactions = new List<MasterAccountResponse>();
             if (viewModel.IsDateChecked)
             {
                 var date = viewModel.Date;
@@ -81,10 +81,10 @@ namespace Booking_Delivery_App.View
                     apiDataOutWrap res = await restservice.TransactionListData(AccData);
                     if (res.Result > 0)
                     {
-                        oLrList = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
-                        TransactionList.ItemsSource = oLrList;
+                        transactions = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
-                        if (oLrList.Count == 0)
+                        if (transactions.Count == 0)
                         {
                             status.IsVisible = true;
                         }
@@ -95,7 +95,7 @@ namespace Booking_Delivery_App.View
                     }                   
                     else
                     {
-                        TransactionList.ItemsSource = oLrList;
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
                         status.IsVisible = true;
                     }
@@ -123,10 +123,10 @@ namespace Booking_Delivery_App.View
                     apiDataOutWrap res = await restservice.TransactionListData(AccData);
                     if (res.Result > 0)
                     {
-                        oLrList = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
-                        TransactionList.ItemsSource = oLrList;
+                        transactions = JsonConvert.DeserializeObject<List<MasterAccountResponse>>(res.dataOutPacket[0]);
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
-                        if (oLrList.Count == 0)
+                        if (transactions.Count == 0)
                         {
                             status.IsVisible = true;
                         }
@@ -137,7 +137,7 @@ namespace Booking_Delivery_App.View
                     }          
                     else
                     {
-                        TransactionList.ItemsSource = oLrList;
+                        TransactionList.ItemsSource = transactions;
                         DependencyService.Get<Interfaces.IHud>().Dismiss();
                         status.IsVisible = true;
                     }

@@ -11,39 +11,39 @@ using Xamarin.Forms.Extended;
 
 namespace Booking_Delivery_App.ViewModel
 {
-    public class TemposheetListViewModel : BaseViewModel
+    public class TSSettelementListViewModel : BaseViewModel
     {
         public INavigation Navigation { get; set; }
         private int MaxRecords = 100;
         private const int PageSize = 10;
 
-        public InfiniteScrollCollection<TemposheetEntity> temposheetHeadList = new InfiniteScrollCollection<TemposheetEntity>();
-        private PagingResult<TemposheetEntity> lrlists = new PagingResult<TemposheetEntity>();
-        private string _delcount, _search;
-        private bool _isVisibleStatus, _VisibleStatus;
-        public TemposheetListViewModel(INavigation navigation)
+        public InfiniteScrollCollection<TSSettlement> lrHeadList = new InfiniteScrollCollection<TSSettlement>();
+        private PagingResult<TSSettlement> lrlists = new PagingResult<TSSettlement>();
+        private string _entriesCount, _search;
+        private bool _isVisibleStatus, _nodataIsVisible;
+        public TSSettelementListViewModel(INavigation navigation)
         {
             Navigation = navigation;
-            TempoSheetHeadList = new InfiniteScrollCollection<TemposheetEntity>
+            LrHeadList = new InfiniteScrollCollection<TSSettlement>
             {
 
                 OnLoadMore = async () =>
                 {
                     IsBusy = true;
                     RestService rest = new RestService();
-                    var page = TempoSheetHeadList.Count / PageSize;
+                    var page = LrHeadList.Count / PageSize;
 
                     Dictionary<string, string> values = new Dictionary<string, string>
                         {
-                            { "TemposheetNo", string.Empty },
-                            { "LoginBranch", App.SelectedBranch.Id.ToString() },
+                            { "LrNo", "%" },
+                            { "Contactno", App.Login.MobileNo },
                             { "LoginId", App.Login.Id.ToString() },
-                            { "PageNo", page.ToString() },
+                            { "pageno", page.ToString() },
                             { "ClientCode", App.Company.ClientCode }
                         };
 
-                    apiDataOutWrap result = await rest.GetTemposheetListData(values);
-                    lrlists.LrLists = JsonConvert.DeserializeObject<List<TemposheetEntity>>(result.dataOutPacket[0].ToString());
+                    apiDataOutWrap result = await rest.GetTSListData(values);
+                    lrlists.LrLists = JsonConvert.DeserializeObject<List<TSSettlement>>(result.dataOutPacket[0].ToString());
 
                     var count = 0;
                     foreach (var l in lrlists.LrLists)
@@ -59,7 +59,7 @@ namespace Booking_Delivery_App.ViewModel
                 {
                     if (string.IsNullOrEmpty(SearchText))
                     {
-                        return TempoSheetHeadList.Count < MaxRecords;
+                        return LrHeadList.Count < MaxRecords;
                     }
                     else
                     {
@@ -67,63 +67,64 @@ namespace Booking_Delivery_App.ViewModel
                     }
                 }
             };
-            GetTempoSheetList();
+            GetTSSettelementList();
         }
 
-        public async void GetTempoSheetList()
+        public async void GetTSSettelementList()
         {
-            List<TemposheetEntity> oLrList = new List<TemposheetEntity>();
+            List<TSSettlement> oLrList = new List<TSSettlement>();
 
             Dictionary<string, string> values = new Dictionary<string, string>
              {
-                 { "TemposheetNo", string.Empty },
-                 { "LoginBranch", App.SelectedBranch.Id.ToString() },
+                 { "LrNo", "%" },
+                 { "Contactno",  App.Login.MobileNo },
                  { "LoginId", App.Login.Id.ToString() },
-                 { "PageNo", "0" },
+                 { "pageno", "0" },
                  { "ClientCode", App.Company.ClientCode }
              };
 
             DependencyService.Get<IHud>().Show("Loading...");
 
             RestService restservice = new RestService();
-            apiDataOutWrap result = await restservice.GetTemposheetListData(values);
+            apiDataOutWrap result = await restservice.GetTSListData(values);
             if (result.Result > 0)
             {
 
-                lrlists.LrLists = JsonConvert.DeserializeObject<List<TemposheetEntity>>(result.dataOutPacket[0].ToString());
-
+                lrlists.LrLists = JsonConvert.DeserializeObject<List<TSSettlement>>(result.dataOutPacket[0].ToString());
                 var count = 0;
                 foreach (var l in lrlists.LrLists)
                 {
                     count = l.TotalCount;
                 }
                 lrlists.TotalCount = count;
-
                 if (lrlists.TotalCount > 0)
                 {
                     MaxRecords = lrlists.TotalCount;
-                    TempoSheetHeadList.Clear();
-                    TempoSheetHeadList.AddRange(lrlists.LrLists);
-                    Entriescount = "Count :" + lrlists.TotalCount.ToString();
+                    LrHeadList.Clear();
+                    LrHeadList.AddRange(lrlists.LrLists);
+                    TSEntriescount = "Count :" + lrlists.TotalCount.ToString();
                 }
                 else
                 {
+                    LrHeadList.Clear();
+                    TSEntriescount = "Count :0";
                     await Application.Current.MainPage.DisplayAlert("Alert", "No Data Found!!", "OK");
                 }
+
 
             }
             DependencyService.Get<IHud>().Dismiss();
         }
-        public string Entriescount
+        public string TSEntriescount
         {
             get
             {
-                return _delcount;
+                return _entriesCount;
             }
             set
             {
-                _delcount = value;
-                OnPropertyChanged("Entriescount");
+                _entriesCount = value;
+                OnPropertyChanged("TSEntriescount");
             }
         }
         public string SearchText
@@ -136,13 +137,13 @@ namespace Booking_Delivery_App.ViewModel
             }
         }
 
-        public InfiniteScrollCollection<TemposheetEntity> TempoSheetHeadList
+        public InfiniteScrollCollection<TSSettlement> LrHeadList
         {
             get
             {
-                return temposheetHeadList;
+                return lrHeadList;
             }
-            private set { SetProperty(ref temposheetHeadList, value); }
+            private set { SetProperty(ref lrHeadList, value); }
         }
 
         public bool IsVisibleStatus
@@ -156,10 +157,10 @@ namespace Booking_Delivery_App.ViewModel
         }
         public bool NodataIsVisible
         {
-            get { return _VisibleStatus; }
+            get { return _nodataIsVisible; }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }
@@ -177,8 +178,8 @@ namespace Booking_Delivery_App.ViewModel
         public ICommand RefreshCommand => new Command(
                    async () => {
                        IsRefreshing = true;
-                       TempoSheetHeadList.Clear();
-                       GetTempoSheetList();
+                       LrHeadList.Clear();
+                       GetTSSettelementList();
 
                        IsRefreshing = false;
                    });
@@ -186,7 +187,6 @@ namespace Booking_Delivery_App.ViewModel
         bool _isBusy;
 
         public bool IsBusy
-
         {
             get => _isBusy;
             set

@@ -150,7 +150,7 @@ namespace Booking_Delivery_App.View {
         private async void GetSeedData() {
             apiDataInWrap request = new apiDataInWrap();
             request.context = 0;
-            request.component = 11;
+            request.component = (int)Component.Seed;
             request.ClientSessionInfo = ClientSessionInfo.GetInstance();
             request.dataInPacket = new List<string>();
             var parameters = new Dictionary<string, string>();

@@ -52,7 +52,7 @@ namespace Booking_Delivery_App
                     Title = "WebTrans",
                     TargetType = typeof(WebTransPage)
                 });
-                var mob_features = Preferences.Get(("Mob_page_config"), "default_value");
+                var mob_features = Preferences.Get("Mob_page_config", "default_value");
                 if (mob_features != "default_value")
                 {
                     App.Mob_Feature_User = JsonConvert.DeserializeObject<List<Mob_Feature_User>>(mob_features);

@@ -257,10 +257,10 @@ namespace Booking_Delivery_App
         public static bool IsASmallDevice()
         {
             DisplayInfo displayInfo = DeviceDisplay.MainDisplayInfo;
-            double screenScreenWidth = displayInfo.Width;
-            double screenScreenHeight = displayInfo.Height;
+            double screenWidth = displayInfo.Width;
+            double screenHeight = displayInfo.Height;
 
-            return screenScreenWidth <= smallWightResolution && screenScreenHeight <= smallHeightResolution;
+            return screenWidth <= smallWightResolution && screenHeight <= smallHeightResolution;
         }
         protected override void OnStart()
         {

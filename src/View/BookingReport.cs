@@ -221,14 +221,14 @@ namespace Booking_Delivery_App.View
             pendingData.PageNo = 0;
             pendingData.FromDate = viewModel.FromDate.Date;
             pendingData.ToDate = viewModel.ToDate.Date;
-            var openRideShare = OpenRideShareAsync(pendingData);
-            if(openRideShare.IsCompleted)
+            var openTask = OpenReportPdfAsync(pendingData);
+            if(openTask.IsCompleted)
             {
                 Navigation.PopAsync();
                 Application.Current.MainPage.DisplayAlert("Message", "PDF downloaded sucessfully! ", "Ok");
             }
         }
-        public async Task<bool> OpenRideShareAsync(ReportData pendingData)
+        public async Task<bool> OpenReportPdfAsync(ReportData pendingData)
         {
             var Url = App.seedData.AppVariables.BookingReport_URL;
             if (pendingData.FromDate.HasValue && pendingData.ToDate.HasValue)

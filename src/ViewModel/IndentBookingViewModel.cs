@@ -47,16 +47,16 @@ namespace Booking_Delivery_App.ViewModel
                 OnPropertyChanged("IsVisibleStatus");
             }
         }
-        private bool _VisibleStatus = false;
+        private bool _nodataIsVisible = false;
         public bool NodataIsVisible
         {
             get
             {
-                return _VisibleStatus;
+                return _nodataIsVisible;
             }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

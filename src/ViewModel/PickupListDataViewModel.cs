@@ -16,7 +16,7 @@ namespace Booking_Delivery_App.ViewModel
     {
         private ObservableCollection<LrEntity> _lrlist;
         private bool _isVisibleStatus;
-        private bool _VisibleStatus;
+        private bool _nodataIsVisible;
 
         public INavigation Navigation { get; set; }
         private bool _isRefreshing = false;
@@ -85,11 +85,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _VisibleStatus;
+                return _nodataIsVisible;
             }
             set
             {
-                _VisibleStatus = value;
+                _nodataIsVisible = value;
                 OnPropertyChanged("NodataIsVisible");
             }
         }

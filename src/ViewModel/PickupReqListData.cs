@@ -13,7 +13,7 @@ namespace Booking_Delivery_App.ViewModel
     {
         private List<PickupRequest> _openlist;
         private List<PickupRequest> _closelist;
-        private string _delcount;
+        private string _entriesCount;
         public INavigation Navigation { get; set; }
         private bool _isRefreshing = false;
 
@@ -143,11 +143,11 @@ namespace Booking_Delivery_App.ViewModel
         {
             get
             {
-                return _delcount;
+                return _entriesCount;
             }
             set
             {
-                _delcount = value;
+                _entriesCount = value;
                 OnPropertyChanged("Entriescount");
             }
         }

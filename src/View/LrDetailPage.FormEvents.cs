@@ -1,3 +1,4 @@
+using Booking_Delivery_App.Common;
 using Booking_Delivery_App.Model;
 using Booking_Delivery_App.ViewModel;
 using Rg.Plugins.Popup.Services;
@@ -38,7 +39,7 @@ namespace Booking_Delivery_App.View
                     {
                         if (itemToDelete.RowId == i.RowId)
                         {
-                            i.DataState.DBAction = -1;
+                            i.DataState.DBAction = (sbyte)DBAction.DELETE;
                         }
                     }
                 }

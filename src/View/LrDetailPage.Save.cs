@@ -1,3 +1,4 @@
+using Booking_Delivery_App.Common;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -381,13 +382,13 @@ namespace Booking_Delivery_App.View
                                         {
                                             lrCharges.DataState.DBAction = 2;
                                         }
-                                        else if (i.DataState.DBAction == -1)
+                                        else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                                         {
-                                            lrCharges.DataState.DBAction = -1;
+                                            lrCharges.DataState.DBAction = (sbyte)DBAction.DELETE;
                                         }
                                         else
                                         {
-                                            lrCharges.DataState.DBAction = 1;
+                                            lrCharges.DataState.DBAction = (sbyte)ActionForDB.Update;
                                         }
                                         olrChargesdata.Add(lrCharges);
                                     }
@@ -475,13 +476,13 @@ namespace Booking_Delivery_App.View
                                 {
                                     lrDetaildata.DataState.DBAction = 2;
                                 }
-                                else if (i.DataState.DBAction == -1)
+                                else if (i.DataState.DBAction == (sbyte)DBAction.DELETE)
                                 {
-                                    lrDetaildata.DataState.DBAction = -1;
+                                    lrDetaildata.DataState.DBAction = (sbyte)DBAction.DELETE;
                                 }
                                 else
                                 {
-                                    lrDetaildata.DataState.DBAction = 1;
+                                    lrDetaildata.DataState.DBAction = (sbyte)ActionForDB.Update;
                                 }
                                 sumItemQty += (double)i.ItemQty;
                                 sumItemActualWeight += i.ItemActualWeight ?? 0;
@@ -531,9 +532,9 @@ namespace Booking_Delivery_App.View
                                     lrEntity.lrHead = new LrHead();
                                 lrEntity.lrHead.lrHead = new LrHeadDetail();
                                     lrEntity.lrHead.lrHead.DataState = new DataState();
-                                    lrEntity.lrHead.lrHead.DataState.DBAction = 1;
+                                    lrEntity.lrHead.lrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                                     olrHead.DataState = new DataState();
-                                    olrHead.DataState.DBAction = 1;
+                                    olrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                                     lrEntity.lrHead = olrHead;
                                     App.seedData.GcId.NumRange = null;
                                     lrEntity.CargoData = JsonConvert.SerializeObject(App.seedData.GcId);

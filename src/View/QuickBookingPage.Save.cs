@@ -1,3 +1,4 @@
+using Booking_Delivery_App.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,13 +69,13 @@ namespace Booking_Delivery_App.View
                                 {
                                     lrCharges.DataState.DBAction = 2;
                                 }
-                                else if (ch.DataState.DBAction == -1)
+                                else if (ch.DataState.DBAction == (sbyte)DBAction.DELETE)
                                 {
-                                    lrCharges.DataState.DBAction = -1;
+                                    lrCharges.DataState.DBAction = (sbyte)DBAction.DELETE;
                                 }
                                 else
                                 {
-                                    lrCharges.DataState.DBAction = 1;
+                                    lrCharges.DataState.DBAction = (sbyte)ActionForDB.Update;
                                 }
                                 olrCharges.Add(lrCharges);
                             }
@@ -100,13 +101,13 @@ namespace Booking_Delivery_App.View
                             {
                                 lrDetaildata.DataState.DBAction = 2;
                             }
-                            else if (data.DataState.DBAction == -1)
+                            else if (data.DataState.DBAction == (sbyte)DBAction.DELETE)
                             {
-                                lrDetaildata.DataState.DBAction = -1;
+                                lrDetaildata.DataState.DBAction = (sbyte)DBAction.DELETE;
                             }
                             else
                             {
-                                lrDetaildata.DataState.DBAction = 1;
+                                lrDetaildata.DataState.DBAction = (sbyte)ActionForDB.Update;
                             }
 
                             olrDetail.Add(lrDetaildata);
@@ -281,9 +282,9 @@ namespace Booking_Delivery_App.View
                         lrEntryEntity.lrHead = new LrHead();
                         lrEntryEntity.lrHead.lrHead = new LrHeadDetail();
                         lrEntryEntity.lrHead.lrHead.DataState = new DataState();
-                        lrEntryEntity.lrHead.lrHead.DataState.DBAction = 1;
+                        lrEntryEntity.lrHead.lrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                         olrHead.DataState = new DataState();
-                        olrHead.DataState.DBAction = 1;
+                        olrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
                         lrEntryEntity.lrHead = olrHead;
                         lrEntryEntity.lrDetails = olrDetail;
                         App.seedData.GcId.NumRange = null;

@@ -1,3 +1,4 @@
+using Booking_Delivery_App.Common;
 using Booking_Delivery_App.Interfaces;
 using Booking_Delivery_App.Helper;
 using Booking_Delivery_App.Model;
@@ -59,13 +60,13 @@ namespace Booking_Delivery_App.View
 									{
 										lrCharges.DataState.DBAction = 2;
 									}
-									else if (item.DataState.DBAction == -1)
+									else if (item.DataState.DBAction == (sbyte)DBAction.DELETE)
 									{
-										lrCharges.DataState.DBAction = -1;
+										lrCharges.DataState.DBAction = (sbyte)DBAction.DELETE;
 									}
 									else
 									{
-										lrCharges.DataState.DBAction = 1;
+										lrCharges.DataState.DBAction = (sbyte)ActionForDB.Update;
 									}
 									olrCharges.Add(lrCharges);
 								}
@@ -88,13 +89,13 @@ namespace Booking_Delivery_App.View
 								{
 									lrDetaildata.DataState.DBAction = 2;
 								}
-								else if (item.DataState.DBAction == -1)
+								else if (item.DataState.DBAction == (sbyte)DBAction.DELETE)
 								{
-									lrDetaildata.DataState.DBAction = -1;
+									lrDetaildata.DataState.DBAction = (sbyte)DBAction.DELETE;
 								}
 								else
 								{
-									lrDetaildata.DataState.DBAction = 1;
+									lrDetaildata.DataState.DBAction = (sbyte)ActionForDB.Update;
 								}
 								olrDetail.Add(lrDetaildata);
 							}
@@ -218,9 +219,9 @@ namespace Booking_Delivery_App.View
 							lrEntryEntity.lrHead = new LrHead();
 							lrEntryEntity.lrHead.lrHead = new LrHeadDetail();
 							lrEntryEntity.lrHead.lrHead.DataState = new DataState();
-							lrEntryEntity.lrHead.lrHead.DataState.DBAction = 1;
+							lrEntryEntity.lrHead.lrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
 							olrHead.DataState = new DataState();
-							olrHead.DataState.DBAction = 1;
+							olrHead.DataState.DBAction = (sbyte)ActionForDB.Update;
 							lrEntryEntity.lrHead = olrHead;
 							lrEntryEntity.lrDetails = olrDetail;
 							App.seedData.GcId.NumRange = null;

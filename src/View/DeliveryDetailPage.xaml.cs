@@ -23,6 +23,7 @@ namespace Booking_Delivery_App.View
         public DeliveryLrData PendingPoddata { get; set; }
         public DeliveryDetailViewModel ViewModel { get; set; }
         List<MediaFile> CaptureImages;
+        MediaFile[] slotImages = new MediaFile[3];
         public DeliveryDetailPage(DeliveryLrData data)
         {
             podDetails = new PodDetails();
@@ -282,7 +283,8 @@ namespace Booking_Delivery_App.View
                             {
                                 return file.GetStream();
                             });
-                            CaptureImages.Add(file);
+                            CaptureImages.Remove(slotImages[0]);
+                            CaptureImages.Add(slotImages[0] = file);
                         }
                     }
 
@@ -315,7 +317,8 @@ namespace Booking_Delivery_App.View
                                 {
                                     return file.GetStream();
                                 });
-                                CaptureImages.Add(file);
+                                CaptureImages.Remove(slotImages[0]);
+                                CaptureImages.Add(slotImages[0] = file);
                             }
                         }
 
@@ -366,7 +369,8 @@ namespace Booking_Delivery_App.View
                             {
                                 return file.GetStream();
                             });
-                            CaptureImages.Add(file);
+                            CaptureImages.Remove(slotImages[1]);
+                            CaptureImages.Add(slotImages[1] = file);
                         }
                     }
 
@@ -399,7 +403,8 @@ namespace Booking_Delivery_App.View
                                 {
                                     return file.GetStream();
                                 });
-                                CaptureImages.Add(file);
+                                CaptureImages.Remove(slotImages[1]);
+                                CaptureImages.Add(slotImages[1] = file);
                             }
                         }
 
@@ -450,7 +455,8 @@ namespace Booking_Delivery_App.View
                             {
                                 return file.GetStream();
                             });
-                            CaptureImages.Add(file);
+                            CaptureImages.Remove(slotImages[2]);
+                            CaptureImages.Add(slotImages[2] = file);
                         }
                     }
 
@@ -483,7 +489,8 @@ namespace Booking_Delivery_App.View
                                 {
                                     return file.GetStream();
                                 });
-                                CaptureImages.Add(file);
+                                CaptureImages.Remove(slotImages[2]);
+                                CaptureImages.Add(slotImages[2] = file);
                             }
                         }
 

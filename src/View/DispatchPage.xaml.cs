@@ -73,8 +73,8 @@ namespace Booking_Delivery_App.View
                 {
                     VehicleType.SelectedIndex = GetSelectedIdex((e.ChosenSuggestion as ObjectReference), vm.VehicleType);
                     olrHead.VehicleType = new ObjectReference();
-                    olrHead.VehicleType.Text = vm.selectedVehicleType.Text;
-                    olrHead.VehicleType.Code = vm.selectedVehicleType.Code;
+                    olrHead.VehicleType.Text = vm.selectedVehicleType?.Text;
+                    olrHead.VehicleType.Code = vm.selectedVehicleType?.Code;
 
                     MasterAccount.VehicleType = new ObjectReference();
                     MasterAccount.VehicleType = olrHead.VehicleType;
@@ -126,7 +126,7 @@ namespace Booking_Delivery_App.View
                 idx++;
             }
 
-            return idx;
+            return -1;
         }
     }
 }

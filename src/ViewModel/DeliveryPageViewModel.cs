@@ -197,6 +197,7 @@ namespace Booking_Delivery_App.ViewModel
             }
 
             DependencyService.Get<IHud>().Dismiss();
+            IsRefreshing = false;
         }
 
         public string DeliveryEntriescount
@@ -283,8 +284,6 @@ namespace Booking_Delivery_App.ViewModel
                     IsRefreshing = true;
                     LrHeadList.Clear();
                     GetDeliveryLrList();
-                   
-                    IsRefreshing = false;
                 });
             }
         }

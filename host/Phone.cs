@@ -89,7 +89,7 @@ namespace Host
             {
                 Run(verb, rest);
             }
-            catch (Exception e) when (e is InvalidOperationException || e is ArgumentException || e is FormatException)
+            catch (Exception e) when (e is InvalidOperationException || e is ArgumentException || e is FormatException || e is InvalidCastException)
             {
                 Settle();
                 return "?? " + e.Message + "\n" + Screen();

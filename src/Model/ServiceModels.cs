@@ -129,7 +129,7 @@ namespace Booking_Delivery_App.Model
             set
             {
                 _listHeight = value;
-                _listHeight = LrCharges.Count * 30;
+                _listHeight = LrCharges?.Count * 30 ?? value;
                 OnPropertyChanged("HeightList");
             }
         }

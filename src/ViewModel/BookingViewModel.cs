@@ -61,7 +61,6 @@ namespace Booking_Delivery_App.ViewModel
         {
             IsRefreshing = true;
             GetLrData();
-            IsRefreshing = false;
         });
 
         // the row's download button: the LR's document from the POD server, as the Download page opens it
@@ -131,6 +130,7 @@ namespace Booking_Delivery_App.ViewModel
                 NodataIsVisible = bookinglists.LrLists.Count == 0;
             }
             DependencyService.Get<IHud>().Dismiss();
+            IsRefreshing = false;
         }
     }
 }

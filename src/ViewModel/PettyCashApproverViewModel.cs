@@ -132,6 +132,7 @@ namespace Booking_Delivery_App.ViewModel
                 }
             }
             DependencyService.Get<IHud>().Dismiss();
+            IsRefreshing = false;
         }
 
         public Command BackClicked
@@ -166,7 +167,6 @@ namespace Booking_Delivery_App.ViewModel
                 {
                     IsRefreshing = true;
                     LoadCashApproverList();
-                    IsRefreshing = false;
 
                 });
             }

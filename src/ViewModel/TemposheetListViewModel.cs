@@ -113,6 +113,7 @@ namespace Booking_Delivery_App.ViewModel
 
             }
             DependencyService.Get<IHud>().Dismiss();
+            IsRefreshing = false;
         }
         public string Entriescount
         {
@@ -179,8 +180,6 @@ namespace Booking_Delivery_App.ViewModel
                        IsRefreshing = true;
                        TempoSheetHeadList.Clear();
                        GetTempoSheetList();
-
-                       IsRefreshing = false;
                    });
 
         bool _isBusy;

@@ -131,7 +131,6 @@ namespace Booking_Delivery_App.ViewModel
                 {
                     IsRefreshing = true;
                     GetLrData();
-                    IsRefreshing = false;
                 });
             }
         }
@@ -209,6 +208,7 @@ namespace Booking_Delivery_App.ViewModel
                 }
             }
             DependencyService.Get<IHud>().Dismiss();
+            IsRefreshing = false;
         }
     }
 }
